@@ -5,8 +5,7 @@ using GTA.Native;
 using GTA.UI;
 using System.Windows.Forms;
 using LemonUI.Scaleform;
-using DracarysModHelper;
-using static Resurrection.JsonDatas;
+using static JsonDatas;
 
 public class DroneCameraPhysics : Script
 {

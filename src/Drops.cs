@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DracarysModHelperScript;
 using GTA;
 using GTA.Math;
 using GTA.Native;
-using static DracarysModHelperScript.DracarysModHelper;
+using static DracarysModHelper;
 
 
 public class Drops : Script

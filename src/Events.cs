@@ -1,4 +1,3 @@
-using Dracarys;
 using GTA;
 using GTA.Math;
 using GTA.Native;

@@ -230,9 +230,7 @@ public class Fuel : Script
                                         // Electric vehicles are fully recharged at once for one
                                         // stored battery, whatever their current level.
                                         Vehicles[Veh] = 100;
-                                        // The second argument is taken here as the amount to spend
-                                        // from the stored loot.
-                                        JsonDatas.AddRemoveLoot("Battery", 1);
+                                        JsonDatas.AddRemoveLoot("Battery", 1, false);
                                     }
                                     else
                                     {

@@ -1037,9 +1037,7 @@ public class ItemsFunctionnality : Script
                         }
                         break;
                     case CraftInteractionState.WorkbenchMenu:
-                        // Only a move key ends this state. Closing the workbench menu by itself
-                        // does not return to None.
-                        if (DracarysModHelper.AnyMovePressed())
+                        if (DracarysModHelper.AnyMovePressed() || !Menu.pool.AreAnyVisible)
                         {
                             WorkbenchMenu.Menu.Visible = false;
                             WorkbenchMenu.Menu.MouseBehavior = MenuMouseBehavior.Disabled;

@@ -5,9 +5,8 @@ using System.Linq;
 using System.Windows.Forms;
 using System.IO;
 using Newtonsoft.Json;
-using static Lemonui_Menu;
 using System.Xml;
-using Z_Settings;
+using static Z_Settings;
 
 [JsonObject(MemberSerialization.OptIn)]
 public class JsonDatas

@@ -12,7 +12,7 @@ using LemonUI;
 using LemonUI.Menus;
 using LemonUI.Scaleform;
 
-using static LorvofenModHelper;
+using static DracarysModHelper;
 using static JsonDatas;
 using static RandomPeds;
 
@@ -511,7 +511,7 @@ public class Menu : Script
                 // The backpack is detached and reattached to the SkelSpine3 bone so the new offset
                 // takes effect immediately.
                 ItemsFunctionnality.CurrentBP.Detach();
-                ItemsFunctionnality.CurrentBP.AttachTo(LorvofenModHelper.player.Bones[Bone.SkelSpine3], Offset, ZombiModDatas.Player.Backpack.Rotation);
+                ItemsFunctionnality.CurrentBP.AttachTo(DracarysModHelper.player.Bones[Bone.SkelSpine3], Offset, ZombiModDatas.Player.Backpack.Rotation);
                 JsonDatas.ZombiModDatas.Player.Backpack.Position = Offset;
                 JsonDatas.SaveJson();
             };
@@ -534,7 +534,7 @@ public class Menu : Script
                                          rotation == RotY ? value.Object : rot.Y,
                                          rotation == RotZ ? value.Object : rot.Z);
                 ItemsFunctionnality.CurrentBP.Detach();
-                ItemsFunctionnality.CurrentBP.AttachTo(LorvofenModHelper.player.Bones[Bone.SkelSpine3], ZombiModDatas.Player.Backpack.Position, Rotation);
+                ItemsFunctionnality.CurrentBP.AttachTo(DracarysModHelper.player.Bones[Bone.SkelSpine3], ZombiModDatas.Player.Backpack.Position, Rotation);
                 JsonDatas.ZombiModDatas.Player.Backpack.Rotation = Rotation;
                 JsonDatas.SaveJson();
             };
@@ -798,6 +798,7 @@ public class Menu : Script
                     RandomPeds.RemoveFromRandomPeds(bodyguard.ped);
                     UpdateBodyguards();
                     _bgSubMenu.MouseBehavior = MenuMouseBehavior.Disabled;
+                    _bgSubMenu.Visible = false;
                     _bodyguards.Visible = true;
                 };
             }
@@ -1037,7 +1038,7 @@ public class Menu : Script
         int i4 = 0;
         foreach (var item in OffsetValuesX)
         {
-            if ((float)Math.Round(item, 1) == JsonDatas.ZombiModDatas.Settings.HelpMessageOffsetX)
+            if ((float)Math.Round(item, 2) == JsonDatas.ZombiModDatas.Settings.HelpMessageOffsetX)
                 selectedIndex3 = i4;
 
             i4 += 1;
@@ -1054,7 +1055,7 @@ public class Menu : Script
         int i5 = 0;
         foreach (var item in OffsetValuesY)
         {
-            if ((float)Math.Round(item, 1) == JsonDatas.ZombiModDatas.Settings.HelpMessageOffsetY)
+            if ((float)Math.Round(item, 2) == JsonDatas.ZombiModDatas.Settings.HelpMessageOffsetY)
                 selectedIndex4 = i5;
 
             i5 += 1;
@@ -1468,7 +1469,8 @@ public class Menu : Script
                             PropName = childrenCraft.PropName,
                             Forward = childrenCraft.Forward,
                             Frozen = childrenCraft.Frozen,
-                            Collision = childrenCraft.Collision
+                            Collision = childrenCraft.Collision,
+                            KeepAttach = childrenCraft.KeepAttach
 
                         };
                         subChildren.Prop = World.CreateProp(childrenCraft.PropName, Vector3.Zero, false, false);

@@ -124,16 +124,16 @@ public class PlayerJson : Script
                         if (ChangedSuccessfully)
                         {
                             toReAdd = new List<BodyguardConfig>(RandomPeds.bodyguards.ToList());
+                            // Health and armour are taken once, before ChangeModel replaces the
+                            // ped, and Done writes them back onto the new ped.
+                            playerDatas.Health = player.Health;
+                            playerDatas.Armor = player.Armor;
                         }
 
                         ChangedSuccessfully = false;
                         Function.Call((Hash)0x0E5173C163976E38, player);
                         Function.Call((Hash)0xE3B27E70CEAB9F0C, player);
 
-                        // Health and armour are taken before ChangeModel replaces the ped, and
-                        // Done writes them back onto the new ped.
-                        playerDatas.Health = player.Health;
-                        playerDatas.Armor = player.Armor;
                         if (CurrentOutfit.Model != player.Model.ToString())
                         {
                             Model playerModel = StringToModel(CurrentOutfit.Model);
@@ -1104,6 +1104,12 @@ public class PlayerJson : Script
                                 uint value2 = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Name);
                                 Function.Call((Hash)0x5F5D1665E352A839, player, collection, value2);
                             }
+                            foreach (var checkTattoos in CurrentOutfit.decalOverlays.Tattoos.Head)
+                            {
+                                uint collection = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Collection);
+                                uint value7 = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Name);
+                                Function.Call((Hash)0x5F5D1665E352A839, player, collection, value7);
+                            }
                             foreach (var checkTattoos in CurrentOutfit.decalOverlays.Tattoos.RightArm)
                             {
                                 uint collection = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Collection);
@@ -1202,16 +1208,16 @@ public class PlayerJson : Script
             int[] range = Enumerable.Range(-1, property_length + 1).ToArray();
             NativeListItem<int> type = new NativeListItem<int>("Type", range);
 
-            // The texture count is queried for the list's initial selection, before the saved type
-            // is restored. It yields count + 1 values plus -1, so 3 textures give [0, 1, 2, 3,
-            // -1].
+            // Saved values outside the freshly queried ranges are ignored, and the lists keep
+            // their defaults.
+            if (range.Contains(prev_type)) type.SelectedItem = prev_type;
+
+            // The texture count is queried for the restored type. It yields count + 1 values plus
+            // -1, so 3 textures give [0, 1, 2, 3, -1].
             int texture_length = Function.Call<int>(Hash.GET_NUMBER_OF_PED_PROP_TEXTURE_VARIATIONS, player, accessoryID, type.SelectedItem);
             int[] texture_range = Enumerable.Range(0, texture_length + 1).Concat(new[] { -1 }).ToArray();
             NativeListItem<int> texture = new NativeListItem<int>("Texture", texture_range);
 
-            // Saved values outside the freshly queried ranges are ignored, and the lists keep
-            // their defaults.
-            if (range.Contains(prev_type)) type.SelectedItem = prev_type;
             if (texture_range.Contains(prev_text)) texture.SelectedItem = prev_text;
 
             // The slot is cleared first, then set from the current selections.

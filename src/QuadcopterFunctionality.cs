@@ -5,17 +5,13 @@ using GTA.UI;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using static FreemodeFunctionnality;
 using static JsonDatas;
-using static JsonDataManager;
-using static Zombimod_FiveM.Zombies;
+using static Zombies;
 using static ItemsFunctionnality;
 using static DracarysModHelper;
-using static Zombimod_FiveM.InventaireMenu;
 using Newtonsoft.Json;
 using LemonUI.Elements;
 using LemonUI;
-using System.Windows.Forms;
 
 public static class RopePhysics
 {
@@ -145,7 +141,7 @@ public class Quadcopter
 
     public void UpdateBar()
     {
-        Clamp(Battery, 0, 100);
+        Battery = Clamp(Battery, 0, 100);
         BatteryPB.Value = Battery;
         float maxWidth = BatteryPB.MainRectBack.Size.Width;
         float newWidth = maxWidth * BatteryPB.Value / 100;
@@ -163,7 +159,7 @@ public class Quadcopter
         if (LastBatteryDecrease >= 1)
         {
             Battery -= .03f;
-            Clamp(Battery, 0, 100);
+            Battery = Clamp(Battery, 0, 100);
             LastBatteryDecrease = 0;
         }
         BatteryPB.Draw();

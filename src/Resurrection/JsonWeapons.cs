@@ -6,7 +6,6 @@ using LemonUI.Menus;
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using DracarysModHelper;
 
 
 namespace Resurrection

@@ -7,10 +7,9 @@ using GTA.Native;
 using GTA.UI;
 using LemonUI;
 using LemonUI.Menus;
-using DracarysModHelper;
-using static DracarysModHelper.DracarysModHelper;
-using static Zombimod.ItemsFunctionnality;
-using static Zombimod.EmbeddedJsons;
+using static DracarysModHelper;
+using static ItemsFunctionnality;
+using static Zombimod.Embeddedjsons;
 namespace Zombimod {
     /// <summary>
     /// Workbench menu built once from the embedded gunsmith data. Each weapon category gets a

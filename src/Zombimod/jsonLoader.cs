@@ -1,4 +1,4 @@
-using DracarysModHelper;
+using static DracarysModHelper;
 using GTA.NaturalMotion;
 using System;
 using System.Collections.Generic;
@@ -197,6 +197,20 @@ namespace Zombimod
     internal class Zone
     {
         [JsonProperty("OVERLAY")] private object Overlay { get; set; }
+
+        /// <summary>
+        /// The zone's overlays; the file gives one object or an array of them.
+        /// </summary>
+        [JsonIgnore]
+        public IEnumerable<Overlay> Overlays
+        {
+            get
+            {
+                if (Overlay is Newtonsoft.Json.Linq.JArray array) return array.ToObject<List<Overlay>>();
+                if (Overlay is Newtonsoft.Json.Linq.JObject single) return new List<Overlay> { single.ToObject<Overlay>() };
+                return new List<Overlay>();
+            }
+        }
     }
 
     internal class Overlay

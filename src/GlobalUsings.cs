@@ -1,0 +1,2 @@
+global using Resurrection;
+global using Zombimod;

@@ -1,0 +1,27 @@
+using System.IO;
+using System.Reflection;
+using Newtonsoft.Json;
+using Resurrection;
+
+namespace Zombimod
+{
+    /// <summary>
+    /// Data shipped inside the mod's assembly (src/Data, embedded under the file names).
+    /// </summary>
+    public static class Embeddedjsons
+    {
+        /// <summary>
+        /// Gunsmith bench catalogue. GunsmithMenu reads its categories by reflection.
+        /// </summary>
+        public static GunsmithDatas GunsmithDatas { get; } = Load<GunsmithDatas>("Gunsmith.json");
+
+        private static T Load<T>(string name)
+        {
+            using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(name))
+            using (StreamReader reader = new StreamReader(stream))
+            {
+                return JsonConvert.DeserializeObject<T>(reader.ReadToEnd());
+            }
+        }
+    }
+}
