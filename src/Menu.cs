@@ -298,6 +298,15 @@ public class Menu : Script
         }
 
 
+        // The items start from the drone's offset when the menu opens: the drone may have been
+        // made or reloaded after this menu was built.
+        QuadcopterOffsetMenu.Opening += (a, b) =>
+        {
+            var offset = JsonDatas.ZombiModDatas.Quadcopter.Offset;
+            PosX.SelectedItem = offset.X;
+            PosY.SelectedItem = offset.Y;
+            PosZ.SelectedItem = offset.Z;
+        };
 
         QuadcopterOffsetMenu.Add(mult);
         QuadcopterOffsetMenu.Add(PosX);

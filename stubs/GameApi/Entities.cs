@@ -113,7 +113,8 @@ namespace GTA
         public void ActivatePhysics() { }
         public void SetNoCollision(Entity entity, bool toggle) { }
         public bool Exists() => !deleted;
-        public void Delete() => World.Remove(this);
+        /// <summary>The game keeps the player's ped: deleting it does nothing.</summary>
+        public void Delete() { if (!(this is Ped ped && ped.IsPlayer)) World.Remove(this); }
 
         public bool Equals(Entity other) => !(other is null) && other.Handle == Handle;
         public override bool Equals(object obj) => obj is Entity e && Equals(e);
