@@ -17,6 +17,7 @@ public class AbilitiesAndDroneTests : IDisposable
     static Ped Player => DracarysModHelper.player;
     static Z_Settings.Settings Settings => JsonDatas.ZombiModDatas.Settings;
     static JObject SavedFile => JObject.Parse(File.ReadAllText(JsonDatas.jsonPath));
+    static NativeMenu ModSettings => Menu.menu.Items.OfType<NativeSubmenuItem>().Single(i => i.Title == "Mod Settings").Menu;
 
     public AbilitiesAndDroneTests()
     {
@@ -185,7 +186,7 @@ public class AbilitiesAndDroneTests : IDisposable
         Abilities.Hunger.Value = 50;
 
         OpenMainMenuRow("Mod Settings");
-        SelectRow(Menu.menu.Items.OfType<NativeSubmenuItem>().Single(i => i.Title == "Mod Settings").Menu, "Enable hunger and thirst");
+        SelectRow(ModSettings, "Enable hunger and thirst");
         TestGame.Do("FrontendAccept", "wait 50000");
 
         Assert.False(Settings.EnableHungerThirst);
@@ -202,7 +203,7 @@ public class AbilitiesAndDroneTests : IDisposable
         Assert.True(Abilities.BlockJump);
 
         OpenMainMenuRow("Mod Settings");
-        SelectRow(Menu.menu.Items.OfType<NativeSubmenuItem>().Single(i => i.Title == "Mod Settings").Menu, "Enable stamina");
+        SelectRow(ModSettings, "Enable stamina");
         TestGame.Do("FrontendAccept");
 
         Assert.False(Settings.EnableStamina);
@@ -247,6 +248,24 @@ public class AbilitiesAndDroneTests : IDisposable
             Player.Weapons.Remove(WeaponHash.Pistol);
             TestGame.Do("");
         }
+    }
+
+    [Fact]
+    public void ReloadFromJsonGivesTheSavedWeaponsBack()
+    {
+        Player.Weapons.Give(WeaponHash.Pistol, 40, true, true);
+        TestGame.Do("");
+        JObject file = SavedFile;
+        file["Weapons"]["Pistol"]["Pistol"]["Ammo"] = 77;
+        File.WriteAllText(JsonDatas.jsonPath, file.ToString());
+
+        OpenMainMenuRow("Mod Settings");
+        SelectRow(ModSettings, "Reload from json");
+        TestGame.Do("FrontendAccept");
+
+        Assert.Equal(77, Player.Weapons[WeaponHash.Pistol].Ammo);
+        Player.Weapons.Remove(WeaponHash.Pistol);
+        TestGame.Do("");
     }
 
     [Fact]
