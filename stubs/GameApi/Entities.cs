@@ -113,7 +113,11 @@ namespace GTA
         public void ActivatePhysics() { }
         public void SetNoCollision(Entity entity, bool toggle) { }
         public bool Exists() => !deleted;
-        public void Delete() => World.Remove(this);
+        /// <summary>The game does not delete the player's ped.</summary>
+        public void Delete()
+        {
+            if (this != Game.Player.Character) World.Remove(this);
+        }
 
         public bool Equals(Entity other) => !(other is null) && other.Handle == Handle;
         public override bool Equals(object obj) => obj is Entity e && Equals(e);
