@@ -89,6 +89,10 @@ public class BuildTests
             Assert.Equal(place.Position + new Vector3(0.5f, 0f, 0.9f), toolbox.Position);
             Assert.True(ItemsFunctionnality.CurrentBP.IsAttachedTo(Player));
             Assert.Equal(new Model("prop_zombimod_bp_" + JsonDatas.ZombiModDatas.Player.Backpack.Level), ItemsFunctionnality.CurrentBP.Model);
+            // When the game takes the backpack off the player, the next tick puts it back on.
+            ItemsFunctionnality.CurrentBP.Detach();
+            TestGame.Do("");
+            Assert.True(ItemsFunctionnality.CurrentBP.IsAttachedTo(Player));
 
             // Loading again replaces the props left in the world instead of adding more.
             ItemsFunctionnality.init = false;
@@ -401,7 +405,8 @@ public class BuildTests
     [InlineData("Yusuf Amir Luxury Finish", "Metal", 2, "Paint", 3)]
     public void AGunsmithComponentCostsWhatItsNameSays(string component, params object[] cost)
     {
-        SetCounts(5, "Weapon parts", "Flashlight", "Silencer", "Metal", "Paint");
+        var materials = new[] { "Weapon parts", "Flashlight", "Silencer", "Metal", "Paint" };
+        SetCounts(5, materials);
         var place = Place("GunsmithBench", CraftType.GunsmithBench);
         try
         {
@@ -411,10 +416,10 @@ public class BuildTests
 
             var hash = (WeaponComponentHash)Embeddedjsons.GunsmithDatas.Pistols["Pistol"].Components[component].Hash;
             Assert.True(Player.Weapons[WeaponHash.Pistol].Components[hash].Active);
-
-            for (int i = 0; i < cost.Length; i += 2)
-                Assert.Equal(5 - (int)cost[i + 1], Count((string)cost[i]));
-            Assert.Equal(5 * 5 - cost.Where((c, i) => i % 2 == 1).Sum(c => (int)c), new[] { "Weapon parts", "Flashlight", "Silencer", "Metal", "Paint" }.Sum(Count));
+            var spent = new Dictionary<string, int>();
+            for (int i = 0; i < cost.Length; i += 2) spent[(string)cost[i]] = (int)cost[i + 1];
+            foreach (var key in materials)
+                Assert.Equal(5 - (spent.TryGetValue(key, out int n) ? n : 0), Count(key));
         }
         finally
         {
