@@ -169,7 +169,17 @@ namespace GTA
         public bool IsGoingIntoCover { get; set; }
         public bool IsInCoverFacingLeft { get; set; }
         public bool IsPerformingMeleeAction { get; set; }
-        public bool IsExitingVehicle { get; set; }
+        /// <summary>Set (as the game does when the player presses the exit key) while the ped gets out: it is
+        /// out of its vehicle from the next frame on.</summary>
+        public bool IsExitingVehicle { get => exiting; set { exiting = value; exitFrame = Game.FrameCount; } }
+        private bool exiting;
+        private int exitFrame;
+        internal void EndVehicleExit()
+        {
+            if (!exiting || Game.FrameCount <= exitFrame + 1) return;
+            exiting = false;
+            LeaveVehicle();
+        }
 
         // Vehicle.
         public Vehicle CurrentVehicle { get; internal set; }

@@ -60,6 +60,7 @@ namespace GTA
             foreach (var held in Host.held)
                 if (held.Value > GameTime) pressed.Add(held.Key);
             disabled.Clear();
+            Player.Character.EndVehicleExit();
         }
     }
 

@@ -30,7 +30,7 @@ namespace GTA
 
         internal static void Remove(Entity entity)
         {
-            if (entity.deleted) return;
+            if (entity.deleted || entity is Ped p && p.IsPlayer) return; // the game keeps the player's ped
             entity.deleted = true;
             entities.Remove(entity.Handle);
             blips.RemoveAll(b => b.Entity == entity);
