@@ -46,7 +46,7 @@ public class PedsAndVehiclesTests : IDisposable
     static void LeaveVehicle()
     {
         if (!Player.IsInVehicle()) return;
-        Player.IsExitingVehicle = true;
+        Player.IsExitingVehicle = true; // as the game sets it when the player gets out
         TestGame.Do("", "");
     }
 
@@ -175,6 +175,26 @@ public class PedsAndVehiclesTests : IDisposable
     }
 
     [Fact]
+    public void RemoveInTheVehiclesMenuStopsTrackingTheVehicle()
+    {
+        var car = Drive("blista");
+        var veh = VehiclesJson.JsonVehicles.Single(v => v.Vehicle == car);
+        LeaveVehicle();
+
+        var lines = new List<string> { "F5", "FrontendDown", "FrontendDown", "FrontendAccept" };
+        lines.AddRange(Enumerable.Repeat("FrontendDown", VehiclesJson.JsonVehicles.IndexOf(veh)));
+        lines.AddRange(new[] { "FrontendAccept", "FrontendDown", "FrontendAccept", "" });
+        VehiclesJson.Vehicles.Menu.SelectedIndex = 0;
+        TestGame.Do(lines.ToArray());
+
+        Assert.DoesNotContain(veh, VehiclesJson.JsonVehicles);
+        Assert.DoesNotContain(SavedFile["Vehicles"], v => (string)v["Data"]["Name"] == veh.Data.Name);
+        Assert.Null(car.AttachedBlip);
+        Assert.True(car.Exists());
+        Assert.True(VehiclesJson.Vehicles.Menu.Visible);
+    }
+
+    [Fact]
     public void SavedVehiclesAreRestoredWithTheirDataAtStart()
     {
         var car = Drive("blista", v =>
@@ -184,6 +204,8 @@ public class PedsAndVehiclesTests : IDisposable
             v.Mods.CustomSecondaryColor = Color.FromArgb(200, 100, 0);
         });
         string name = VehiclesJson.JsonVehicles.Single(v => v.Vehicle == car).Data.Name;
+        Fuel.Vehicles[car] = 33;
+        TestGame.Do("wait 10100"); // a tracked vehicle is saved again every 10 s
         LeaveVehicle();
 
         // A new start: the world is empty and the save is read again.
@@ -201,9 +223,31 @@ public class PedsAndVehiclesTests : IDisposable
         Assert.Equal(700f, restored.EngineHealth);
         Assert.Equal(1, restored.Mods[VehicleModType.Hood].Index);
         Assert.Equal(Color.FromArgb(200, 100, 0).ToArgb(), restored.Mods.CustomSecondaryColor.ToArgb());
-        Assert.Equal(saved.Data.FuelLevel, Fuel.Vehicles[restored]);
+        Assert.Equal(33, Fuel.Vehicles[restored]);
         Assert.Equal(name, restored.AttachedBlip.Name);
         Assert.Contains(VehiclesJson.Vehicles.Menu.Items, i => i.Title == name);
+    }
+
+    [Fact]
+    public void ABrokenVehicleIsSavedOnlyOnceRepaired()
+    {
+        var car = World.CreateVehicle(new Model("blista"), Player.Position + new Vector3(0, 10, 0));
+        made.Add(car);
+        car.EngineHealth = 0;
+        Save.Player.Backpack.Items["Vehicle repair kit"].Count = 1;
+        Player.SetIntoVehicle(car, VehicleSeat.Driver);
+        TestGame.Do("");
+        Assert.DoesNotContain(VehiclesJson.JsonVehicles, v => v.Vehicle == car);
+
+        // At the open hood, Context repairs it with the kit.
+        LeaveVehicle();
+        Player.Position = car.Position + car.ForwardVector * 1.5f;
+        TestGame.Do("Context", "wait 6000");
+        Assert.Equal(1000f, car.EngineHealth);
+
+        Player.SetIntoVehicle(car, VehicleSeat.Driver);
+        TestGame.Do("");
+        Assert.Contains(VehiclesJson.JsonVehicles, v => v.Vehicle == car);
     }
 
     // ---- Random peds ----
@@ -307,6 +351,7 @@ public class PedsAndVehiclesTests : IDisposable
         Assert.False(ped.Exists());
         Assert.Equal(ped.Model, restored.Model);
         Assert.Equal(Player.PedGroup, restored.PedGroup);
+        Assert.Equal(bodyguard.Name, restored.AttachedBlip.Name);
     }
 
     [Fact]
@@ -362,11 +407,15 @@ public class PedsAndVehiclesTests : IDisposable
                 Assert.Same(config.LootableItems, z.LootableItems);
                 Assert.Equal("Zombie", z.ped.AttachedBlip.Name);
             });
+            Settings.EnableZombiesBlips = false;
+            TestGame.Do("");
+            Assert.All(Zombies.zombies, z => Assert.Null(z.ped.AttachedBlip));
         }
         finally
         {
             Settings.ZombieDensity = 20;
             Settings.ZombieDensityMultiplier = 1;
+            Settings.EnableZombiesBlips = true;
         }
     }
 
