@@ -34,6 +34,8 @@ public class PedsAndVehiclesTests : IDisposable
 
     public void Dispose()
     {
+        TestGame.CloseMenus();
+        Menu.menu.SelectedIndex = 0;
         LeaveVehicle();
         foreach (var entity in made) entity.Delete();
         Player.Weapons.Remove(WeaponHash.PetrolCan);
