@@ -79,6 +79,10 @@ public class PlayerJson : Script
         }
 
         player.Heading = playerDatas.Heading;
+        // The saved health and armour go on the ped too, so the first Changing tick captures them
+        // and Done writes them back.
+        player.Health = playerDatas.Health;
+        player.Armor = playerDatas.Armor;
         Function.Call((Hash)0xB4EC2312F4E5B1F1, 0f);
         // Guarantees at least one outfit. The First() call below would throw on an empty
         // dictionary, and CurrentOutfit would be null.

@@ -113,7 +113,8 @@ namespace GTA
         public void ActivatePhysics() { }
         public void SetNoCollision(Entity entity, bool toggle) { }
         public bool Exists() => !deleted;
-        public void Delete() => World.Remove(this);
+        /// <summary>The game keeps the player's ped: deleting it does nothing.</summary>
+        public void Delete() { if (this != Game.Player.Character) World.Remove(this); }
 
         public bool Equals(Entity other) => !(other is null) && other.Handle == Handle;
         public override bool Equals(object obj) => obj is Entity e && Equals(e);
@@ -426,7 +427,8 @@ namespace GTA
 
         public bool IsDead => Character.IsDead;
         public bool IsAlive => Character.IsAlive;
-        public bool IsPlaying => Character.Exists();
+        /// <summary>False while the player's ped is dead.</summary>
+        public bool IsPlaying => Character.Exists() && Character.IsAlive;
         public bool CanControlCharacter { get; set; } = true;
 
         /// <summary>Only records the state: controls keep reading as pressed (the drone flies on them).</summary>

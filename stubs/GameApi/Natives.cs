@@ -11,6 +11,8 @@ namespace GTA.Native
         private static readonly HashSet<string> ipls = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         private static readonly Dictionary<(Hash, int), int> entityValues = new Dictionary<(Hash, int), int>();
         private static readonly Dictionary<(int, uint, uint), int> componentTints = new Dictionary<(int, uint, uint), int>();
+        private static readonly Dictionary<(int, int), (int Variation, float Opacity, int MainColor, int SecondaryColor)> headOverlays = new Dictionary<(int, int), (int, float, int, int)>();
+        private static readonly Dictionary<int, List<(uint Collection, uint Name)>> decorations = new Dictionary<int, List<(uint, uint)>>();
         private static bool keyboardOpen;
         private static int keyboardStatus = -1;
         private static string keyboardText;
@@ -70,9 +72,29 @@ namespace GTA.Native
                     return DrawableCount;
                 case Hash.GET_NUMBER_OF_PED_TEXTURE_VARIATIONS:
                 case Hash.GET_NUMBER_OF_PED_PROP_TEXTURE_VARIATIONS:
-                    return TextureCount;
+                    return Int(a[2]) < 0 ? 0 : TextureCount; // drawable -1 is none: no textures
                 case (Hash)0xCF1CE768BB43480E: // number of variations of a head overlay
                     return OverlayCount;
+                case (Hash)0x48F44967FA05CC1E: // set a ped's head overlay: variation and opacity
+                {
+                    var key = (Entity(a[0]).Handle, Int(a[1]));
+                    var overlay = HeadOverlay(key.Item1, key.Item2);
+                    headOverlays[key] = (Int(a[2]), Float(a[3]), overlay.MainColor, overlay.SecondaryColor);
+                    return null;
+                }
+                case (Hash)0x497BF74A7B9CB952: // set a ped's head overlay colours
+                {
+                    var key = (Entity(a[0]).Handle, Int(a[1]));
+                    var overlay = HeadOverlay(key.Item1, key.Item2);
+                    headOverlays[key] = (overlay.Variation, overlay.Opacity, Int(a[3]), Int(a[4]));
+                    return null;
+                }
+                case (Hash)0x5F5D1665E352A839: // add a decoration (tattoo) to a ped, from collection and name hashes
+                    Decorations(Entity(a[0]).Handle).Add((UInt(a[1]), UInt(a[2])));
+                    return null;
+                case (Hash)0x0E5173C163976E38: // clear a ped's decorations
+                    Decorations(Entity(a[0]).Handle).Clear();
+                    return null;
 
                 case Hash.SET_VEHICLE_XENON_LIGHT_COLOR_INDEX:
                     entityValues[(Hash.GET_VEHICLE_XENON_LIGHT_COLOR_INDEX, Entity(a[0]).Handle)] = Int(a[1]);
@@ -155,6 +177,17 @@ namespace GTA.Native
             x.Value = sx;
             y.Value = sy;
             return sx >= 0 && sx <= 1 && sy >= 0 && sy <= 1;
+        }
+
+        /// <summary>A ped's head overlay; variation 255 is none.</summary>
+        internal static (int Variation, float Opacity, int MainColor, int SecondaryColor) HeadOverlay(int ped, int overlay) =>
+            headOverlays.TryGetValue((ped, overlay), out var o) ? o : (255, 1f, 0, 0);
+
+        /// <summary>The decorations a ped wears, as collection and name hashes.</summary>
+        internal static List<(uint Collection, uint Name)> Decorations(int ped)
+        {
+            if (!decorations.TryGetValue(ped, out var list)) decorations[ped] = list = new List<(uint, uint)>();
+            return list;
         }
 
         private static Entity Entity(object o) => o is Entity e ? e : o is Player p ? p.Character : World.GetEntity(Int(o));

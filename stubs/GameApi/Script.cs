@@ -88,6 +88,11 @@ namespace GTA
             Game.NextFrame();
         }
         public static void Press(Control control) => queued.Add(control);
+        /// <summary>The decorations (tattoos) the ped wears, as collection and name hashes.</summary>
+        public static IReadOnlyList<(uint Collection, uint Name)> DecorationsOf(Ped ped) => Native.Natives.Decorations(ped.Handle);
+        /// <summary>The ped's head overlay (0 blemishes, 1 facial hair, 2 eyebrows...); variation 255 is none.</summary>
+        public static (int Variation, float Opacity, int MainColor, int SecondaryColor) HeadOverlayOf(Ped ped, int overlay) =>
+            Native.Natives.HeadOverlay(ped.Handle, overlay);
         public static void Hold(Control control, int ms) => held[control] = Game.GameTime + Host.FrameMs + ms;
 
         /// <summary>Writes one line of what the game shows, unless the same line was shown in the last frame.</summary>

@@ -1,0 +1,276 @@
+using System;
+using System.IO;
+using System.Linq;
+using GTA;
+using GTA.Math;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using Zombimod;
+using static DracarysModHelper;
+
+public class PlayerTests : IDisposable
+{
+    const string PlayerOne = "0x9B22DBAF", FreemodeMale = "0x705E61F2";
+    static PlayerDatas Saved => PlayerJson.playerDatas;
+
+    /// <summary>The save holds "Worn" (the player's present model, current) and the given outfits.</summary>
+    static void SetOutfits(params (string Name, string Model)[] others)
+    {
+        TestGame.Do("");
+        TestGame.CloseMenus();
+        Saved.Outfits.Clear();
+        Saved.Outfits.Add("Worn", new Outfit { Model = player.Model.ToString() });
+        foreach (var (name, model) in others) Saved.Outfits.Add(name, new Outfit { Model = model });
+        Saved.CurrentOutfitName = "Worn";
+        // The menus are rebuilt on the new outfit, as after any outfit change.
+        PlayerJson.ChangeState = PlayerJson.ChangeModelState.Changing;
+        TestGame.Do("wait 300");
+    }
+
+    /// <summary>Moves down (or up) to the row with that title in the shown menu, and accepts it.</summary>
+    static void Choose(string title)
+    {
+        var menu = Menu.pool.Last(m => m.Visible);
+        int target = menu.Items.FindIndex(item => item.Title == title);
+        Assert.True(target >= 0, "no row " + title);
+        for (int i = menu.SelectedIndex; i < target; i++) TestGame.Do("FrontendDown");
+        for (int i = menu.SelectedIndex; i > target; i--) TestGame.Do("FrontendUp");
+        TestGame.Do("FrontendAccept");
+    }
+
+    /// <summary>Moves to the list row with that title and presses left/right on it.</summary>
+    static void Change(string title, string direction)
+    {
+        var menu = Menu.pool.Last(m => m.Visible);
+        int target = menu.Items.FindIndex(item => item.Title == title);
+        for (int i = menu.SelectedIndex; i < target; i++) TestGame.Do("FrontendDown");
+        for (int i = menu.SelectedIndex; i > target; i--) TestGame.Do("FrontendUp");
+        TestGame.Do(direction);
+    }
+
+    static void OpenPlayerMenu(params string[] path)
+    {
+        TestGame.CloseMenus();
+        TestGame.Do("F5");
+        Choose("Player appearance");
+        foreach (var title in path) Choose(title);
+    }
+
+    /// <summary>Wears the outfit through the Outfits menu and lets the change finish.</summary>
+    static void SwitchTo(string outfit)
+    {
+        OpenPlayerMenu("Outfits");
+        Choose(outfit);
+        TestGame.Do("wait 300");
+        TestGame.CloseMenus();
+    }
+
+    static string ShownRow(string title) => TestGame.Shown.Last(line => line.TrimStart('>', ' ').StartsWith(title));
+
+    public void Dispose()
+    {
+        // Later tests find player_one in the shipped single outfit.
+        TestGame.CloseMenus();
+        Saved.Outfits.Clear();
+        Saved.Outfits.Add("Default Outfit", new Outfit { Model = PlayerOne });
+        Saved.CurrentOutfitName = "Default Outfit";
+        PlayerJson.ChangeState = PlayerJson.ChangeModelState.Changing;
+        TestGame.Do("wait 300");
+    }
+
+    [Fact]
+    public void AtStartThePlayerIsPutBackAsSavedAndTheStateIsAutosaved()
+    {
+        SetOutfits(("Camp", FreemodeMale));
+        Saved.CurrentOutfitName = "Camp";
+        Saved.CurrentVehicle = "";
+        Saved.Position = new PlayerDatas.PlayerPos { X = 100, Y = 200, Z = 31 };
+        Saved.Heading = 90;
+        Saved.Health = 150;
+        Saved.Armor = 40;
+        JsonDatas.ZombiModDatas.Weapons.Pistol["Pistol"] = new WeaponData { Ammo = 30 };
+        player.Weapons.RemoveAll();
+
+        // The script runtime starts the PlayerJson script again.
+        int index = TestGame.Host.Scripts.FindIndex(script => script is PlayerJson);
+        TestGame.Host.Scripts[index] = new PlayerJson();
+        TestGame.Do("wait 300");
+
+        Assert.Equal(new Vector3(100, 200, 30), player.Position);
+        Assert.Equal(90, player.Heading);
+        Assert.Equal(FreemodeMale, player.Model.ToString());
+        Assert.Equal((150, 40), (player.Health, player.Armor));
+        Assert.True(player.Weapons.HasWeapon(WeaponHash.Pistol));
+
+        player.Position = new Vector3(7, 8, 0);
+        TestGame.Do("wait 30100");
+        var file = JObject.Parse(File.ReadAllText(JsonDatas.jsonPath))["Player"];
+        Assert.Equal(7f, (float)file["Position"]["X"]);
+        Assert.Equal(8f, (float)file["Position"]["Y"]);
+    }
+
+    [Fact]
+    public void SavingAnOutfitUnderATakenNameAddsACounterAndChoosingAnOutfitChangesTheModel()
+    {
+        SetOutfits(("Camp", FreemodeMale));
+        string worn = player.Model.ToString();
+
+        OpenPlayerMenu("Outfits");
+        Choose("Save current");
+        TestGame.Do("type Camp", "");
+        Choose("Save current");
+        TestGame.Do("type Camp", "");
+
+        Assert.Equal(FreemodeMale, Saved.Outfits["Camp"].Model);
+        Assert.Equal(worn, Saved.Outfits["Camp_0"].Model);
+        Assert.Equal(worn, Saved.Outfits["Camp_1"].Model);
+        Assert.NotSame(PlayerJson.CurrentOutfit, Saved.Outfits["Camp_0"]);
+        Assert.Contains("  Camp_1", TestGame.Shown);
+
+        Choose("Camp");
+        TestGame.Do("wait 300");
+        Assert.Equal("Camp", Saved.CurrentOutfitName);
+        Assert.Equal(FreemodeMale, player.Model.ToString());
+    }
+
+    [Theory]
+    [InlineData("Nowhere", "[subtitle] Please enter a valid outfit name")]
+    [InlineData("Worn", "[subtitle] You can't delete current outfit")]
+    [InlineData("Camp", null)]
+    public void DeletingAnOutfitRefusesUnknownNamesAndTheCurrentOutfit(string name, string refusal)
+    {
+        SetOutfits(("Camp", FreemodeMale));
+        TestGame.Shown.Clear();
+
+        OpenPlayerMenu("Outfits");
+        Choose("Delete Outfit");
+        TestGame.Do("type " + name, "");
+
+        if (refusal != null) Assert.Contains(refusal, TestGame.Shown);
+        Assert.Equal(refusal != null ? new[] { "Worn", "Camp" } : new[] { "Worn" }, Saved.Outfits.Keys);
+    }
+
+    [Fact]
+    public void DeletingTheOnlyOutfitIsRefused()
+    {
+        SetOutfits();
+        OpenPlayerMenu("Outfits");
+        Choose("Delete Outfit");
+
+        Assert.Contains("[subtitle] You must have at least one outfit", TestGame.Shown);
+        Assert.False(Menu.showKeyboard);
+    }
+
+    [Fact]
+    public void FaceChangesGoOnThePedAndIntoTheOutfitAndComeBackOnTheNextModel()
+    {
+        SetOutfits(("MP", FreemodeMale), ("Other", PlayerOne));
+        SwitchTo("MP");
+
+        OpenPlayerMenu("Facial (MP only)", "Overlay", "Facial Hair");
+        Change("Variation", "FrontendLeft");
+        Change("Main color", "FrontendRight");
+        TestGame.CloseMenus();
+        OpenPlayerMenu("Facial (MP only)");
+        Change("Eye color", "FrontendRight");
+
+        var face = Saved.Outfits["MP"].FacialMpProp;
+        Assert.Equal((9, 1), (face.Overlay.FacialHair.Variation, face.Overlay.FacialHair.MainColor));
+        Assert.Equal(1, face.EyeColor);
+        Assert.Equal((9, 1f, 1, 0), Host.HeadOverlayOf(player, 1));
+
+        SwitchTo("Other");
+        SwitchTo("MP");
+        Assert.Equal((9, 1f, 1, 0), Host.HeadOverlayOf(player, 1));
+        OpenPlayerMenu("Facial (MP only)");
+        Assert.Contains("  Eye color < 1 >", TestGame.Shown);
+    }
+
+    [Fact]
+    public void TogglingAHeadTattooPutsItOnAndTakesItOff()
+    {
+        SetOutfits(("MP", FreemodeMale));
+        SwitchTo("MP");
+        Saved.Outfits["MP"].decalOverlays.Tattoos.Torso.Add(new Outfit.DecalEntry { Name = "torso", Collection = "c", Caption = "T" });
+
+        OpenPlayerMenu("Decal Overlays", "Tattoos", "Head");
+        var row = Menu.pool.Last(m => m.Visible).Items[0];
+        TestGame.Do("FrontendAccept");
+
+        var head = Saved.Outfits["MP"].decalOverlays.Tattoos.Head.Single();
+        Assert.Equal(row.Title, head.Caption);
+        var worn = (Game.GenerateHash(head.Collection), Game.GenerateHash(head.Name));
+        Assert.Contains(worn, Host.DecorationsOf(player));
+        Assert.Contains((Game.GenerateHash("c"), Game.GenerateHash("torso")), Host.DecorationsOf(player));
+
+        TestGame.Do("FrontendAccept");
+        Assert.Empty(Saved.Outfits["MP"].decalOverlays.Tattoos.Head);
+        Assert.DoesNotContain(worn, Host.DecorationsOf(player));
+    }
+
+    [Fact]
+    public void AccessoryAndComponentChangesAreSavedInTheOutfit()
+    {
+        SetOutfits();
+        OpenPlayerMenu("Accessories", "Glasses");
+        Change("Type", "FrontendRight");
+        Change("Texture", "FrontendRight");
+        TestGame.CloseMenus();
+        OpenPlayerMenu("Components", "Top");
+        Change("Type", "FrontendRight");
+        Change("Texture", "FrontendRight");
+
+        var outfit = Saved.Outfits["Worn"];
+        Assert.Equal((0, 1), (outfit.AccessoriesProp.Glasses.Type, outfit.AccessoriesProp.Glasses.Texture));
+        Assert.Equal((1, 1), (outfit.Top.Type, outfit.Top.Texture));
+    }
+
+    [Fact]
+    public void ASavedAccessoryTextureComesBackWithTheOutfit()
+    {
+        SetOutfits(("Hatted", player.Model.ToString()));
+        Saved.Outfits["Hatted"].AccessoriesProp.Hat = new Outfit.AccessoryEntry { Type = 3, Texture = 2 };
+        SwitchTo("Hatted");
+
+        OpenPlayerMenu("Accessories", "Hat");
+        Assert.Contains("  Texture < 2 >", TestGame.Shown);
+        Assert.Equal(2, Saved.Outfits["Hatted"].AccessoriesProp.Hat.Texture);
+    }
+
+    [Fact]
+    public void HealthAndArmourAreKeptThroughAnOutfitChange()
+    {
+        SetOutfits(("Camp", FreemodeMale));
+        player.Health = 150;
+        player.Armor = 80;
+
+        SwitchTo("Camp");
+
+        Assert.Equal(FreemodeMale, player.Model.ToString());
+        Assert.Equal((150, 80), (player.Health, player.Armor));
+    }
+
+    [Fact]
+    public void AfterARespawnTheNeedsAreRaisedAndTheSavedWeaponsGivenBack()
+    {
+        SetOutfits();
+        JsonDatas.ZombiModDatas.Weapons.Pistol["Pistol"] = new WeaponData { Ammo = 30 };
+        TestGame.Do("");
+        Abilities.Thirst.Value = 20;
+        Abilities.Hunger.Value = 45;
+
+        player.Health = 0;
+        TestGame.Do("");
+        Assert.True(PlayerJson.RespawnAfterDeath);
+        // The game brings the player back, without the weapons.
+        player.Health = 200;
+        player.Weapons.RemoveAll();
+        TestGame.Do("wait 300");
+
+        Assert.False(PlayerJson.RespawnAfterDeath);
+        Assert.Equal(50, Abilities.Stamina.Value, 0);
+        Assert.Equal(60, Abilities.Thirst.Value, 0);
+        Assert.Equal(45, Abilities.Hunger.Value, 0);
+        Assert.True(player.Weapons.HasWeapon(WeaponHash.Pistol));
+    }
+}
