@@ -27,24 +27,26 @@ public class PlayerTests : IDisposable
         TestGame.Do("wait 300");
     }
 
-    /// <summary>Moves down (or up) to the row with that title in the shown menu, and accepts it.</summary>
-    static void Choose(string title)
+    /// <summary>Moves down (or up) to the row with that title in the shown menu.</summary>
+    static void MoveTo(string title)
     {
         var menu = Menu.pool.Last(m => m.Visible);
         int target = menu.Items.FindIndex(item => item.Title == title);
         Assert.True(target >= 0, "no row " + title);
         for (int i = menu.SelectedIndex; i < target; i++) TestGame.Do("FrontendDown");
         for (int i = menu.SelectedIndex; i > target; i--) TestGame.Do("FrontendUp");
+    }
+
+    static void Choose(string title)
+    {
+        MoveTo(title);
         TestGame.Do("FrontendAccept");
     }
 
-    /// <summary>Moves to the list row with that title and presses left/right on it.</summary>
+    /// <summary>Presses left or right on the list row with that title.</summary>
     static void Change(string title, string direction)
     {
-        var menu = Menu.pool.Last(m => m.Visible);
-        int target = menu.Items.FindIndex(item => item.Title == title);
-        for (int i = menu.SelectedIndex; i < target; i++) TestGame.Do("FrontendDown");
-        for (int i = menu.SelectedIndex; i > target; i--) TestGame.Do("FrontendUp");
+        MoveTo(title);
         TestGame.Do(direction);
     }
 
@@ -65,10 +67,10 @@ public class PlayerTests : IDisposable
         TestGame.CloseMenus();
     }
 
-    static string ShownRow(string title) => TestGame.Shown.Last(line => line.TrimStart('>', ' ').StartsWith(title));
-
     public void Dispose()
     {
+        // The pistol some tests save goes out of the hands, and so out of the save.
+        player.Weapons.Remove(WeaponHash.Pistol);
         // Later tests find player_one in the shipped single outfit.
         TestGame.CloseMenus();
         Saved.Outfits.Clear();
@@ -238,23 +240,29 @@ public class PlayerTests : IDisposable
     }
 
     [Fact]
-    public void HealthAndArmourAreKeptThroughAnOutfitChange()
+    public void AnOutfitChangeKeepsHealthArmourAndBodyguards()
     {
         SetOutfits(("Camp", FreemodeMale));
         player.Health = 150;
         player.Armor = 80;
+        Ped guard = World.CreatePed(new Model("a_m_y_stbla_01"), player.Position + new Vector3(2, 0, 0));
+        RandomPeds.ConfigureBodyguard(guard, true);
 
         SwitchTo("Camp");
 
         Assert.Equal(FreemodeMale, player.Model.ToString());
         Assert.Equal((150, 80), (player.Health, player.Armor));
+        Assert.Contains(guard, player.PedGroup);
+        Assert.Single(RandomPeds.bodyguards, bodyguard => bodyguard.ped == guard);
+        RandomPeds.bodyguards.RemoveAll(bodyguard => bodyguard.ped == guard);
+        guard.Delete();
     }
 
     [Fact]
     public void AfterARespawnTheNeedsAreRaisedAndTheSavedWeaponsGivenBack()
     {
         SetOutfits();
-        JsonDatas.ZombiModDatas.Weapons.Pistol["Pistol"] = new WeaponData { Ammo = 30 };
+        player.Weapons.Give(WeaponHash.Pistol, 30, false, true);
         TestGame.Do("");
         Abilities.Thirst.Value = 20;
         Abilities.Hunger.Value = 45;
