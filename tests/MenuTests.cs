@@ -2,17 +2,51 @@ using System.Linq;
 using LemonUI.Menus;
 using Xunit;
 
+/// <summary>Moves through the shown menus with the frontend controls, as the player does.</summary>
+public static class MenuNav
+{
+    /// <summary>
+    /// Lets the game finish starting (PlayerJson swaps the player ped for the saved outfit's model
+    /// and restores its health a few frames in), then closes every menu.
+    /// </summary>
+    public static void Ready()
+    {
+        TestGame.Do("");
+        for (int i = 0; i < 100 && PlayerJson.ChangeState != PlayerJson.ChangeModelState.None; i++) TestGame.Do("");
+        TestGame.CloseMenus();
+    }
+
+    /// <summary>Closes every menu and opens the main menu with the menu key.</summary>
+    public static void OpenMain()
+    {
+        Ready();
+        TestGame.Do("F5");
+    }
+
+    /// <summary>Moves the shown menu's selection down to the row (menus keep their selection between showings).</summary>
+    public static void MoveTo(NativeMenu shown, int row)
+    {
+        int moves = (row - shown.SelectedIndex + shown.Items.Count) % shown.Items.Count;
+        for (int i = 0; i < moves; i++) TestGame.Do("FrontendDown");
+    }
+
+    /// <summary>Selects the row of the shown menu and accepts it.</summary>
+    public static void Open(NativeMenu shown, int row)
+    {
+        MoveTo(shown, row);
+        TestGame.Do("FrontendAccept");
+    }
+}
+
 public class MenuTests
 {
-    static string[] Down(int rows) => Enumerable.Repeat("FrontendDown", rows).ToArray();
 
     [Fact]
     public void MenuKeyOpensTheMainMenuWhoseRowsOpenEachSubmenuAndCancelComesBack()
     {
-        TestGame.Do("");
-        TestGame.CloseMenus();
-        TestGame.Do("F5");
+        MenuNav.OpenMain();
         Assert.True(Menu.menu.Visible);
+        MenuNav.MoveTo(Menu.menu, 0);
 
         string[] rows = { "Player appearance", "Quadcopter", "Vehicles", "Bodyguards", "Backpack", "Edit build", "Mod Settings" };
         for (int row = 0; row < rows.Length; row++)
@@ -40,8 +74,7 @@ public class MenuTests
     [InlineData("F55", "F5", false)]
     public void MenuKeySettingDecidesWhichKeyOpensTheMenu(string menuKey, string pressed, bool opens)
     {
-        TestGame.Do("");
-        TestGame.CloseMenus();
+        MenuNav.Ready();
         var settings = JsonDatas.ZombiModDatas.Settings;
         string saved = settings.MenuKey;
         try
