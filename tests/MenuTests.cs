@@ -1,4 +1,5 @@
 using System.Linq;
+using Zombimod;
 using LemonUI.Menus;
 using Xunit;
 
@@ -35,6 +36,47 @@ public static class MenuNav
     {
         MoveTo(shown, row);
         TestGame.Do("FrontendAccept");
+    }
+
+    /// <summary>Opens main menu > Backpack > the given row (0 Ressources, 1 Items, 2 Craft, 3 Offset).</summary>
+    public static void OpenBackpack(int row)
+    {
+        OpenMain();
+        Open(Menu.menu, 4);
+        Open(Menu._backpack, row);
+    }
+
+    /// <summary>The build's row in Backpack > Craft: the SourceType-2 items in save order.</summary>
+    public static int CraftRow(string build) =>
+        JsonDatas.ZombiModDatas.Player.Backpack.Items.Where(i => i.Value.SourceType == 2).Select(i => i.Key).ToList().IndexOf(build);
+
+    /// <summary>Places one build as the player does: Backpack > Craft, select it (a preview follows the camera), Context.</summary>
+    public static PlacedCraftData PlaceBuild(string build)
+    {
+        JsonDatas.ZombiModDatas.Player.Backpack.Items[build].Count = 1;
+        OpenBackpack(2);
+        MoveTo(Menu.CraftMenu, CraftRow(build));
+        TestGame.Do("", "Context");
+        TestGame.CloseMenus();
+        return JsonDatas.ZombiModDatas.PlacedCrafts.Last();
+    }
+
+    /// <summary>Opens main menu > Edit build > the last placed build.</summary>
+    public static NativeMenu OpenLastPlacedBuild()
+    {
+        OpenMain();
+        Open(Menu.menu, 5);
+        Open(Menu.PlacedCraftMenu, Menu.PlacedCraftMenu.Items.Count - 1);
+        return ((NativeSubmenuItem)Menu.PlacedCraftMenu.SelectedItem).Menu;
+    }
+
+    /// <summary>Removes a placed build left by a test: its props and its saved entry.</summary>
+    public static void RemoveBuild(PlacedCraftData placed)
+    {
+        placed.Data.Parent.Prop?.Delete();
+        foreach (var child in placed.Data.Children) child.Prop?.Delete();
+        JsonDatas.ZombiModDatas.PlacedCrafts.Remove(placed);
+        JsonDatas.SaveJson();
     }
 }
 
