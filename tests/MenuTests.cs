@@ -131,4 +131,55 @@ public class MenuTests
             TestGame.CloseMenus();
         }
     }
+
+    [Fact]
+    public void EditBuildMovesAndRotatesAPlacedBuildWithItsChildren()
+    {
+        var placed = MenuNav.PlaceBuild("Door");
+        try
+        {
+            var door = placed.Data.Children.Single(); // not KeepAttach: it stands free of the fence
+            var start = placed.Data.Parent.Prop.Position;
+            var editMenu = MenuNav.OpenLastPlacedBuild();
+
+            // Position X and Rotation Z, one step right each with the first multiplier (10).
+            MenuNav.MoveTo(editMenu, 1);
+            TestGame.Do("FrontendRight");
+            MenuNav.MoveTo(editMenu, 6);
+            TestGame.Do("FrontendRight");
+
+            var fence = placed.Data.Parent.Prop;
+            Assert.Equal(start.X + 10, fence.Position.X, 3);
+            Assert.Equal(placed.Position, fence.Position);
+            Assert.Equal(placed.Rotation, fence.Rotation);
+            Assert.Equal(fence.GetOffsetPosition(door.Position), door.Prop.Position);
+            Assert.False(door.Prop.IsAttachedTo(fence));
+        }
+        finally
+        {
+            TestGame.CloseMenus();
+            MenuNav.RemoveBuild(placed);
+        }
+    }
+
+    [Theory]
+    [InlineData("Workbench", true)]
+    [InlineData("Campfire", false)]
+    public void DismantleDeletesTheBuildAndRefundsItsRecipeExceptACampfire(string build, bool refunded)
+    {
+        var placed = MenuNav.PlaceBuild(build);
+        var props = placed.Data.Children.Select(c => c.Prop).Append(placed.Data.Parent.Prop).ToList();
+        var items = JsonDatas.ZombiModDatas.Player.Backpack.Items;
+        foreach (var ingredient in placed.Data.Recipe) items[ingredient.Key].Count = 0;
+        var editMenu = MenuNav.OpenLastPlacedBuild();
+
+        MenuNav.Open(editMenu, 7);
+
+        Assert.All(props, prop => Assert.False(prop.Exists()));
+        Assert.All(placed.Data.Recipe, ingredient => Assert.Equal(refunded ? ingredient.Value : 0, items[ingredient.Key].Count));
+        Assert.DoesNotContain(placed, JsonDatas.ZombiModDatas.PlacedCrafts);
+        Assert.False(editMenu.Visible);
+        Assert.True(Menu.PlacedCraftMenu.Visible);
+        Assert.DoesNotContain(Menu.PlacedCraftMenu.Items, row => ((NativeSubmenuItem)row).Menu == editMenu);
+    }
 }
