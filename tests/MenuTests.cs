@@ -1,4 +1,6 @@
 using System.Linq;
+using GTA;
+using Resurrection;
 using Zombimod;
 using LemonUI.Menus;
 using Xunit;
@@ -181,5 +183,103 @@ public class MenuTests
         Assert.False(editMenu.Visible);
         Assert.True(Menu.PlacedCraftMenu.Visible);
         Assert.DoesNotContain(Menu.PlacedCraftMenu.Items, row => ((NativeSubmenuItem)row).Menu == editMenu);
+    }
+
+    /// <summary>
+    /// A survivor turned bodyguard through RandomPeds' own method (recruiting a survivor in the
+    /// world is RandomPeds' path); RandomPeds' next tick tracks it and gives it its blip.
+    /// </summary>
+    static BodyguardConfig NewBodyguard()
+    {
+        MenuNav.Ready();
+        var player = Game.Player.Character;
+        RandomPeds.ConfigureBodyguard(World.CreateRandomPed(player.Position + player.ForwardVector * 3), true);
+        TestGame.Do("");
+        return RandomPeds.bodyguards.Last();
+    }
+
+    /// <summary>Opens main menu > Bodyguards > the bodyguard.</summary>
+    static NativeMenu OpenBodyguard(BodyguardConfig bodyguard)
+    {
+        MenuNav.OpenMain();
+        MenuNav.Open(Menu.menu, 3);
+        MenuNav.Open(Menu._bodyguards, RandomPeds.bodyguards.IndexOf(bodyguard));
+        return Menu.BGMenus.Single(bg => bg.Item1 == bodyguard).Item2;
+    }
+
+    static void Dismiss(BodyguardConfig bodyguard)
+    {
+        TestGame.CloseMenus();
+        RandomPeds.RemoveFromRandomPeds(bodyguard.ped);
+        RandomPeds.bodyguards.Remove(bodyguard);
+        bodyguard.ped.Delete();
+        JsonDatas.SaveJson();
+    }
+
+    [Fact]
+    public void BodyguardMenuTogglesFollowingAndFighting()
+    {
+        var bodyguard = NewBodyguard();
+        try
+        {
+            var bgMenu = OpenBodyguard(bodyguard);
+            Assert.Contains("> Bodyguard >>", TestGame.Shown);
+
+            MenuNav.Open(bgMenu, 1); // Following State
+            Assert.False(bodyguard.FollowState);
+            Assert.Equal(ScriptTaskStatus.Performing, bodyguard.ped.GetScriptTaskStatus(ScriptTaskNameHash.StandStill));
+
+            MenuNav.Open(bgMenu, 2); // Allow Fight
+            Assert.False(bodyguard.AllowFight);
+            Assert.True(bodyguard.ped.BlockPermanentEvents);
+            Assert.Contains("  Following State (Follow Off)", TestGame.Shown);
+            Assert.Contains("> Allow Fight (Weapon Off)", TestGame.Shown);
+            var saved = Newtonsoft.Json.JsonConvert.DeserializeObject<JsonDatas>(System.IO.File.ReadAllText(JsonDatas.jsonPath));
+            Assert.False(saved.Bodyguards.Last().FollowState);
+            Assert.False(saved.Bodyguards.Last().AllowFight);
+        }
+        finally
+        {
+            Dismiss(bodyguard);
+        }
+    }
+
+    [Fact]
+    public void RenamingABodyguardTakesTheOnScreenKeyboardText()
+    {
+        var bodyguard = NewBodyguard();
+        try
+        {
+            var bgMenu = OpenBodyguard(bodyguard);
+
+            MenuNav.MoveTo(bgMenu, 0);
+            TestGame.Do("type Alice", "FrontendAccept", "");
+
+            Assert.Equal("Alice", bodyguard.Name);
+            Assert.Equal("Alice", bodyguard.ped.AttachedBlip.Name);
+            Assert.Equal("Alice", Menu._bodyguards.SelectedItem.Title);
+        }
+        finally
+        {
+            Dismiss(bodyguard);
+        }
+    }
+
+    [Fact]
+    public void ReleasingABodyguardDropsItAndGoesBackToTheList()
+    {
+        var bodyguard = NewBodyguard();
+        var bgMenu = OpenBodyguard(bodyguard);
+
+        MenuNav.Open(bgMenu, 3);
+
+        Assert.DoesNotContain(bodyguard, RandomPeds.bodyguards);
+        Assert.Equal(RelationShips.SurvivorGroup, bodyguard.ped.RelationshipGroup);
+        Assert.False(bodyguard.ped.IsInGroup);
+        // Only the list is shown: the released bodyguard's own menu is closed.
+        Assert.Equal(new[] { Menu._bodyguards }, Menu.pool.Where(m => m.Visible));
+        Assert.DoesNotContain(Menu._bodyguards.Items, row => ((NativeSubmenuItem)row).Menu == bgMenu);
+        TestGame.CloseMenus();
+        bodyguard.ped.Delete();
     }
 }
