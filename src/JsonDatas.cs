@@ -120,9 +120,7 @@ public class JsonDatas
             var backupPlacedCrafts = ZombiModDatas.PlacedCrafts.ToList();
             // Capture live in-game references before deserializing, because a fresh object from
             // disk would replace them with copies that have no link to spawned entities.
-            // Dereferences Quadcopter, so the whole reload fails into the catch when no drone is
-            // stored.
-            var backupQuadcopterProp = ZombiModDatas.Quadcopter.Prop;
+            var backupQuadcopterProp = ZombiModDatas.Quadcopter?.Prop;
             var originalRandomPeds = RandomPeds.randomPeds;
 
             ZombiModDatas = JsonConvert.DeserializeObject<JsonDatas>(
@@ -133,7 +131,7 @@ public class JsonDatas
             // settings, player data and weapons come from disk.
             ZombiModDatas.Vehicles = backupVehicles;
             ZombiModDatas.PlacedCrafts = backupPlacedCrafts;
-            ZombiModDatas.Quadcopter.Prop = backupQuadcopterProp;
+            if (ZombiModDatas.Quadcopter != null) ZombiModDatas.Quadcopter.Prop = backupQuadcopterProp;
             RandomPeds.randomPeds = originalRandomPeds;
             ZombiModDatas.Bodyguards = backupBodyguards;
         }

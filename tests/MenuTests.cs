@@ -282,4 +282,94 @@ public class MenuTests
         TestGame.CloseMenus();
         bodyguard.ped.Delete();
     }
+
+    static JsonDatas SavedFile() => Newtonsoft.Json.JsonConvert.DeserializeObject<JsonDatas>(System.IO.File.ReadAllText(JsonDatas.jsonPath));
+
+    /// <summary>Opens main menu > Mod Settings and selects the row.</summary>
+    static void OpenModSettingsAt(int row)
+    {
+        MenuNav.OpenMain();
+        MenuNav.Open(Menu.menu, 6);
+        MenuNav.MoveTo(Menu._misc, row);
+    }
+
+    [Theory]
+    [InlineData(1, "EnableZombiesBlips", "FrontendAccept", "FrontendAccept")]
+    [InlineData(2, "ZombieDensity", "FrontendRight", "FrontendLeft")]
+    [InlineData(3, "ZombieDensityMultiplier", "FrontendLeft", "FrontendRight")]
+    [InlineData(4, "EnableRandomSurvivors", "FrontendAccept", "FrontendAccept")]
+    [InlineData(5, "EnableRandomAnimals", "FrontendAccept", "FrontendAccept")]
+    [InlineData(6, "EnableHungerThirst", "FrontendAccept", "FrontendAccept")]
+    [InlineData(7, "EnableStamina", "FrontendAccept", "FrontendAccept")]
+    [InlineData(8, "EnableFuelSystem", "FrontendAccept", "FrontendAccept")]
+    [InlineData(9, "ConsumptionMultiplier", "FrontendRight", "FrontendLeft")]
+    [InlineData(10, "RefuelSpeed", "FrontendRight", "FrontendLeft")]
+    [InlineData(11, "EnableWeaponsDurabilities", "FrontendAccept", "FrontendAccept")]
+    [InlineData(12, "HelpMessageOffsetX", "FrontendRight", "FrontendLeft")]
+    [InlineData(13, "HelpMessageOffsetY", "FrontendRight", "FrontendLeft")]
+    public void EachModSettingsRowSavesItsSetting(int row, string setting, string change, string undo)
+    {
+        var property = typeof(Z_Settings.Settings).GetProperty(setting);
+        object Saved() => property.GetValue(SavedFile().Settings);
+        object before = property.GetValue(JsonDatas.ZombiModDatas.Settings);
+        OpenModSettingsAt(row);
+
+        TestGame.Do(change);
+        Assert.NotEqual(before, Saved());
+        Assert.Equal(property.GetValue(JsonDatas.ZombiModDatas.Settings), Saved());
+
+        TestGame.Do(undo);
+        Assert.Equal(before, Saved());
+        TestGame.CloseMenus();
+    }
+
+    [Fact]
+    public void EnableModOffRemovesTheZombies()
+    {
+        MenuNav.Ready();
+        TestGame.Do("wait 500");
+        var zombies = Zombies.zombies.Select(z => z.ped).ToList();
+        Assert.NotEmpty(zombies);
+        OpenModSettingsAt(0);
+
+        TestGame.Do("FrontendAccept");
+        try
+        {
+            Assert.False(SavedFile().Settings.EnableZombies);
+            Assert.False(Zombies.IsZombiesEnabled);
+            Assert.Empty(Zombies.zombies);
+            Assert.All(zombies, ped => Assert.False(ped.Exists()));
+        }
+        finally
+        {
+            TestGame.Do("FrontendAccept");
+            TestGame.CloseMenus();
+        }
+        Assert.True(Zombies.IsZombiesEnabled);
+    }
+
+    [Fact]
+    public void ReloadFromJsonTakesTheSavedBackpackBack()
+    {
+        MenuNav.Ready();
+        JsonDatas.SaveJson();
+        var loaded = JsonDatas.ZombiModDatas;
+        int saved = loaded.Player.Backpack.Items["Wood"].Count;
+        loaded.Player.Backpack.Items["Wood"].Count = saved == 0 ? 1 : 0;
+        OpenModSettingsAt(14);
+
+        TestGame.Do("FrontendAccept");
+        try
+        {
+            Assert.Equal(saved, JsonDatas.ZombiModDatas.Player.Backpack.Items["Wood"].Count);
+        }
+        finally
+        {
+            // Other scripts keep references into the data loaded at start (the current outfit...).
+            TestGame.CloseMenus();
+            loaded.Player.Backpack.Items["Wood"].Count = saved;
+            JsonDatas.ZombiModDatas = loaded;
+            JsonDatas.SaveJson();
+        }
+    }
 }
