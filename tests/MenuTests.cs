@@ -1,3 +1,5 @@
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using GTA;
 using Resurrection;
@@ -371,5 +373,38 @@ public class MenuTests
             JsonDatas.ZombiModDatas = loaded;
             JsonDatas.SaveJson();
         }
+    }
+
+    [Fact]
+    public void HelpTextOffsetsShowTheirSavedValueAfterARestart()
+    {
+        // A restart: the runner starts the game again, in a folder whose save holds offsets 0.15 and 0.35.
+        string bin = System.AppDomain.CurrentDomain.BaseDirectory;
+        string dir = Path.Combine(Path.GetTempPath(), "zombimod-restart-" + System.Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Path.Combine(dir, "scripts"));
+        var save = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(bin, "scripts", "Zombimod.json")));
+        save["Settings"]["HelpMessageOffsetX"] = 0.15;
+        save["Settings"]["HelpMessageOffsetY"] = 0.35;
+        File.WriteAllText(Path.Combine(dir, "scripts", "Zombimod.json"), save.ToString());
+        var start = new ProcessStartInfo("mono", Path.Combine(bin, "Runner.exe"))
+        {
+            WorkingDirectory = dir,
+            UseShellExecute = false,
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+        };
+
+        string shown;
+        using (var runner = Process.Start(start))
+        {
+            // Main menu, up to its last row (Mod Settings), open it.
+            runner.StandardInput.Write("F5\nFrontendUp\nFrontendAccept\n");
+            runner.StandardInput.Close();
+            shown = runner.StandardOutput.ReadToEnd();
+            runner.WaitForExit();
+        }
+
+        Assert.Contains("  Help Text Offset X < 0.15 >", shown);
+        Assert.Contains("  Help Text Offset Y < 0.35 >", shown);
     }
 }
