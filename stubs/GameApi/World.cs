@@ -30,14 +30,15 @@ namespace GTA
 
         internal static void Remove(Entity entity)
         {
-            if (entity.deleted) return;
+            // The game keeps the player's ped: deleting it does nothing.
+            if (entity.deleted || entity is Ped ped && ped.IsPlayer) return;
             entity.deleted = true;
             entities.Remove(entity.Handle);
             blips.RemoveAll(b => b.Entity == entity);
-            if (entity is Ped ped)
+            if (entity is Ped removed)
             {
-                ped.LeaveVehicle();
-                ped.LeaveGroup();
+                removed.LeaveVehicle();
+                removed.LeaveGroup();
             }
             foreach (Entity e in entities.Values.Where(e => e.IsAttachedTo(entity)).ToList()) e.Detach();
         }
