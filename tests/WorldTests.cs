@@ -65,4 +65,92 @@ public class WorldTests
         Assert.Contains("[notification] Metal : 4\n", TestGame.Shown.Skip(shown));
         Assert.Equal(Events.LootState.None, Script<Events>().lootState);
     }
+
+    [Fact]
+    public void ADealerTradesOnlyWhenThePlayerHasEverythingHeWants()
+    {
+        Start();
+        var dealer = Script<Events>().events.Where(e => e.eventType == Events.EventType.Dealer).OrderBy(e => e.SpawnedTime + e.Interval).First();
+        using (new RiggedRandom((min, max) => min == 0 && max == 101 ? 0 : (int?)null))
+            WaitUntilDue(dealer);
+        Assert.True(dealer.isActive);
+        Assert.Contains("[notification] A new dealer has appeared", TestGame.Shown);
+
+        // Coming near the place brings the dealer, who asks for three items.
+        Player.Position = dealer.Position;
+        TestGame.Do("");
+        var ped = dealer.Peds[0];
+        Assert.NotNull(ped.Ped);
+        Assert.Equal(3, ped.WantedSources.Select(w => w.SourceType).Distinct().Count());
+        foreach (var w in ped.WantedSources) Items[w.SourceType].Count = w.Count - 1;
+        Player.Position = ped.Ped.Position + new Vector3(1, 0, 0);
+        Player.Weapons.Remove(WeaponHash.Pistol);
+        int shown = TestGame.Shown.Count;
+
+        using (new RiggedRandom((min, max) => max == Events.DealerWeapons.Count ? Events.DealerWeapons.IndexOf(WeaponHash.Pistol) : (int?)null))
+        {
+            TestGame.Do("Context");
+            Assert.Contains("[subtitle] You don't have all the required elements", TestGame.Shown.Skip(shown));
+            Assert.All(ped.WantedSources, w => Assert.Equal(w.Count - 1, Items[w.SourceType].Count));
+
+            foreach (var w in ped.WantedSources) Items[w.SourceType].Count = w.Count + 1;
+            TestGame.Do("Context");
+        }
+        Assert.Contains("[help] Press ~INPUT_CONTEXT~ to Accept the deal", TestGame.Shown.Skip(shown));
+        Assert.All(ped.WantedSources, w => Assert.Equal(1, Items[w.SourceType].Count));
+        Assert.True(ped.isDealDone);
+        Assert.Equal(WeaponHash.Pistol, Player.Weapons.Current.Hash);
+        Assert.Equal(5, Player.Weapons[WeaponHash.Pistol].Ammo);
+        Assert.Contains("[notification] Pistol", TestGame.Shown.Skip(shown));
+    }
+
+    [Fact]
+    public void AFailedEventRollWaitsAWholeIntervalBeforeTheNextRoll()
+    {
+        Start();
+        var crash = Script<Events>().events.Where(e => e.eventType == Events.EventType.CrashedCargo).OrderBy(e => e.SpawnedTime + e.Interval).First();
+        using (new RiggedRandom((min, max) => min == 0 && max == 101 ? crash.spawnChance + 1 : (int?)null))
+            WaitUntilDue(crash);
+        Assert.False(crash.isActive);
+
+        // From now on the rolls pass, but only while this event is due, so no other crash gets in first.
+        using (new RiggedRandom((min, max) => min == 0 && max == 101 ? (Game.GameTime - crash.SpawnedTime > crash.Interval ? crash.spawnChance : 100) : (int?)null))
+        {
+            TestGame.Do("wait " + (crash.Interval - 500));
+            Assert.False(crash.isActive);
+            TestGame.Do("wait 1000");
+        }
+        Assert.True(crash.isActive);
+    }
+
+    [Fact]
+    public void AFlareCallsACargobobThatDropsACrateToLoot()
+    {
+        Start();
+        var drops = Script<Drops>();
+        // Away from the last drop, so no cooldown holds the helicopter back.
+        Vector3 flare = drops.drop.AreaToNotCheck + new Vector3(200, 100, 0);
+        flare.Z = 0;
+        Player.Position = flare + new Vector3(5, 0, 0);
+        World.AddExplosion(flare, ExplosionType.Flare, 1, 0);
+        TestGame.Do("wait 1000");
+
+        Assert.Equal(Drops.DropPhase.None, drops.drop.phase);
+        Assert.Equal(new Model(VehicleHash.Cargobob), drops.drop.vehicle.Model);
+        Assert.False(drops.drop.vehicle.Exists());
+        Prop crate = drops.drop.prop;
+        Assert.True(crate.Position.DistanceTo(flare) < 2);
+
+        Player.Position = crate.Position + new Vector3(1, 0, 0);
+        Player.Weapons.Remove(WeaponHash.Pistol);
+        Items["Water"].Count = 0;
+        int shown = TestGame.Shown.Count;
+        using (new RiggedRandom((min, max) => max == Events.DealerWeapons.Count ? Events.DealerWeapons.IndexOf(WeaponHash.Pistol) : min == 0 && max == 101 ? 0 : min == 1 && max == 4 ? 1 : (int?)null))
+            TestGame.Do("", "Context");
+
+        Assert.Contains("[help] Press  ~INPUT_CONTEXT~to loot drop", TestGame.Shown.Skip(shown));
+        Assert.Equal(15, Player.Weapons[WeaponHash.Pistol].Ammo);
+        Assert.Equal(1, Items["Water"].Count);
+        Assert.Contains(TestGame.Shown.Skip(shown), line => line.StartsWith("[notification] Pistol\n") && line.Contains("Water : 1\n"));
+    }
 }
