@@ -153,4 +153,102 @@ public class WorldTests
         Assert.Equal(1, Items["Water"].Count);
         Assert.Contains(TestGame.Shown.Skip(shown), line => line.StartsWith("[notification] Pistol\n") && line.Contains("Water : 1\n"));
     }
+
+    [Fact]
+    public void AFlareWhereTheLastCrateFellCallsNoHelicopterForFiveMinutes()
+    {
+        Start();
+        var drops = Script<Drops>();
+        Vector3 flare = drops.drop.AreaToNotCheck + new Vector3(-200, 100, 0);
+        flare.Z = 0;
+        Player.Position = flare + new Vector3(5, 0, 0);
+        World.AddExplosion(flare, ExplosionType.Flare, 1, 0);
+        TestGame.Do("wait 1000");
+        Vehicle first = drops.drop.vehicle;
+
+        TestGame.Do("wait 10000");
+        World.AddExplosion(flare, ExplosionType.Flare, 1, 0);
+        TestGame.Do("wait 1000");
+        Assert.Equal(first, drops.drop.vehicle);
+
+        TestGame.Do("wait 300000");
+        World.AddExplosion(flare, ExplosionType.Flare, 1, 0);
+        TestGame.Do("wait 1000");
+        Assert.NotEqual(first, drops.drop.vehicle);
+    }
+
+    [Fact]
+    public void ALootSpotIsTakenWithContextAndComesBackTwentyMinutesLater()
+    {
+        Start();
+        var spot = Script<Environment>().LootList.First(l => l.LootType == "Metal");
+        Items["Metal"].Count = 0;
+        int shown = TestGame.Shown.Count;
+        Player.Position = spot.SpawnPosition + new Vector3(1, 0, 0);
+        TestGame.Do("");
+        Prop prop = spot.LootObj;
+        Assert.True(prop.Exists());
+
+        TestGame.Do("Context");
+        Assert.Contains("[help] Press  ~INPUT_CONTEXT~to loot", TestGame.Shown.Skip(shown));
+        Assert.Contains("[notification] Metal : 1", TestGame.Shown.Skip(shown));
+        Assert.Equal(1, Items["Metal"].Count);
+        Assert.False(prop.Exists());
+
+        TestGame.Do("wait 1190000");
+        Assert.Empty(World.GetNearbyProps(spot.SpawnPosition, 0.1f));
+        TestGame.Do("wait 20000");
+        Assert.Equal(new Model(spot.PropName), World.GetNearbyProps(spot.SpawnPosition, 0.1f).Single().Model);
+    }
+
+    [Fact]
+    public void AShopAisleIsSearchedWithContextOnceEveryTwentyMinutes()
+    {
+        Start();
+        // A shop shelf of the map.
+        Prop shelf = World.CreateProp(new Model(0x0B18AA09), new Vector3(500, 500, 0), false, false);
+        string[] found = { "Alcohol", "Raw food", "Clean water", "Junk food", "Matches", "Water" };
+        foreach (var item in found) Items[item].Count = 0;
+        Player.Weapons.Give(WeaponHash.Bat, 1, true, false);
+        Player.Position = shelf.Position + new Vector3(1, 0, 0);
+        int shown = TestGame.Shown.Count;
+
+        TestGame.Do("", "Context", "wait 5000");
+        Assert.Contains("[help] Press  ~INPUT_CONTEXT~to loot aisle", TestGame.Shown.Skip(shown));
+        int total = found.Sum(item => Items[item].Count);
+        Assert.InRange(total, 1, 5);
+        Assert.Contains(TestGame.Shown.Skip(shown), line => line.StartsWith("[notification] ") && found.Any(item => line.Contains(item + " : ")));
+        Assert.Equal(new Vector3(500, 500, 0), shelf.Position);
+        Assert.False(Player.IsPositionFrozen);
+        Assert.Equal(WeaponHash.Bat, Player.Weapons.Current.Hash);
+
+        shown = TestGame.Shown.Count;
+        TestGame.Do("wait 1000000");
+        Assert.DoesNotContain("[help] Press  ~INPUT_CONTEXT~to loot aisle", TestGame.Shown.Skip(shown));
+        TestGame.Do("wait 200000");
+        Assert.Contains("[help] Press  ~INPUT_CONTEXT~to loot aisle", TestGame.Shown.Skip(shown));
+        shelf.Delete();
+    }
+
+    [Fact]
+    public void ALootAppearsAroundThePlayerEveryNinetySecondsAndIsPickedUp()
+    {
+        Start();
+        TestGame.Do("wait 90000");
+        var loot = Environment.TemporalLoots.OrderBy(t => t.SpawnedTime).Last();
+        Assert.InRange(Game.GameTime - loot.SpawnedTime, 0, 90000);
+        Assert.InRange(loot.Prop.Position.DistanceTo2D(Vector3.Zero), 50, 90);
+        Assert.Equal("Loot", loot.Prop.AttachedBlip.Name);
+
+        Items[loot.LootType].Count = 0;
+        Player.Position = loot.Prop.Position + new Vector3(1, 0, 0);
+        int shown = TestGame.Shown.Count;
+        TestGame.Do("", "Context", "wait 1000");
+
+        Assert.Contains("[help] Press  ~INPUT_CONTEXT~to loot", TestGame.Shown.Skip(shown));
+        Assert.Contains("[notification] " + loot.LootType + " : " + loot.Count, TestGame.Shown.Skip(shown));
+        Assert.Equal(loot.Count, Items[loot.LootType].Count);
+        Assert.False(loot.Prop.Exists());
+        Assert.DoesNotContain(loot, Environment.TemporalLoots);
+    }
 }
