@@ -251,4 +251,60 @@ public class WorldTests
         Assert.False(loot.Prop.Exists());
         Assert.DoesNotContain(loot, Environment.TemporalLoots);
     }
+
+    /// <summary>
+    /// Clears the broken cars left elsewhere (the game would have removed them far away), waits for
+    /// a new one around the player and walks the player to its open hood.
+    /// </summary>
+    static Vehicle WalkToANewBrokenVehicle()
+    {
+        foreach (var v in RandomVehicles.RandomBrokenVehicles.ToList()) v.Delete();
+        TestGame.Do("wait 181000", "");
+        Vehicle car = RandomVehicles.RandomBrokenVehicles.Last();
+        Assert.InRange(car.Position.DistanceTo2D(Player.Position), 80, 90);
+        Assert.Equal("Broken vehicle", car.AttachedBlip.Name);
+        Player.Position = car.Position + car.ForwardVector * 1.5f;
+        return car;
+    }
+
+    [Fact]
+    public void ABrokenVehicleAppearsAroundThePlayerAndIsDismantledForItsParts()
+    {
+        Start();
+        Vehicle car = WalkToANewBrokenVehicle();
+        var parts = Items.Where(i => i.Value.Description.Contains("broken vehicles")).Select(i => i.Key).ToList();
+        Assert.Contains("Vehicle parts", parts);
+        foreach (var part in parts) Items[part].Count = 0;
+        int shown = TestGame.Shown.Count;
+
+        TestGame.Do("", "SpecialAbilitySecondary", "wait 1000");
+        Assert.Contains(TestGame.Shown.Skip(shown), line => line.StartsWith("[help] ") && line.Contains("to dismantle the vehicle"));
+        Assert.All(parts, part => Assert.InRange(Items[part].Count, 0, 1));
+        string found = string.Concat(parts.Where(part => Items[part].Count == 1).Select(part => part + " : 1\n"));
+        if (found != "") Assert.Contains("[notification] " + found, TestGame.Shown.Skip(shown));
+        Assert.DoesNotContain(car, RandomVehicles.RandomBrokenVehicles);
+        Assert.Null(car.AttachedBlip);
+    }
+
+    [Fact]
+    public void RepairingABrokenVehicleTakesAKitUnlessThePlayerMovesAway()
+    {
+        Start();
+        Vehicle car = WalkToANewBrokenVehicle();
+        Items["Vehicle repair kit"].Count = 1;
+
+        TestGame.Do("", "Context", "wait 1000");
+        Assert.True(Player.IsPositionFrozen);
+        TestGame.Do("hold MoveUpOnly 100");
+        Assert.Equal(1, Items["Vehicle repair kit"].Count);
+        Assert.False(Player.IsPositionFrozen);
+        Assert.Equal(0, car.EngineHealth);
+
+        Player.Position = car.Position + car.ForwardVector * 1.5f;
+        TestGame.Do("", "Context", "wait 6000");
+        Assert.Equal(0, Items["Vehicle repair kit"].Count);
+        Assert.Equal(1000, car.EngineHealth);
+        Assert.False(Player.IsPositionFrozen);
+        Assert.DoesNotContain(car, RandomVehicles.RandomBrokenVehicles);
+    }
 }
