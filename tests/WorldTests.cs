@@ -307,4 +307,25 @@ public class WorldTests
         Assert.False(Player.IsPositionFrozen);
         Assert.DoesNotContain(car, RandomVehicles.RandomBrokenVehicles);
     }
+
+    [Fact]
+    public void AnActiveEventEndsAtItsNextRollOnlyOnceThePlayerIsAway()
+    {
+        Start();
+        var crash = Script<Events>().events.Where(e => e.eventType == Events.EventType.CrashedCargo).OrderBy(e => e.SpawnedTime + e.Interval).First();
+        using (new RiggedRandom((min, max) => min == 0 && max == 101 ? 0 : (int?)null))
+            WaitUntilDue(crash);
+        Player.Position = crash.Position;
+        WaitUntilDue(crash);
+        Assert.True(crash.isActive);
+
+        Player.Position = crash.Position + new Vector3(500, 0, 0);
+        Prop crate = crash.Lootables[0].Prop;
+        TestGame.Do("wait " + (crash.Interval - 1000));
+        Assert.True(crash.isActive);
+        WaitUntilDue(crash);
+        Assert.False(crash.isActive);
+        Assert.Null(crash.EventBlip);
+        Assert.False(crate.Exists());
+    }
 }
