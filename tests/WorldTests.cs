@@ -328,4 +328,29 @@ public class WorldTests
         Assert.Null(crash.EventBlip);
         Assert.False(crate.Exists());
     }
+
+    [Fact]
+    public void OnGrassTheLootThatAppearsIsATreeGivingThreeWood()
+    {
+        Start();
+        World.GroundMaterial = (MaterialHash)1333033863;
+        try
+        {
+            using (new RiggedRandom((min, max) => min == 0 && max == 101 ? 70 : (int?)null))
+                TestGame.Do("wait 90000");
+        }
+        finally { World.GroundMaterial = default(MaterialHash); }
+        var tree = Environment.TemporalLoots.OrderBy(t => t.SpawnedTime).Last();
+        Assert.InRange(Game.GameTime - tree.SpawnedTime, 0, 90000);
+        Assert.Equal(DracarysModHelper.CurrentSeason == DracarysModHelper.SeasonType.Xmas ? Environment.SpawnType.XmasTree : Environment.SpawnType.Tree, tree.SpawnType);
+        Assert.Equal("Wood", tree.LootType);
+        Assert.Equal(3, tree.Count);
+        Assert.True(tree.Prop.IsPositionFrozen);
+    }
+
+    [Fact]
+    public void EveryWeaponADealerOrACrateGivesHasADisplayName()
+    {
+        Assert.All(Events.DealerWeapons, weapon => Assert.True(Events.ConvertedToDisplay.ContainsKey(weapon.ToString()), weapon.ToString()));
+    }
 }

@@ -22,6 +22,8 @@ namespace GTA
         /// <summary>How long an explosion (a burning flare too) can be found by the explosion natives.</summary>
         public const int ExplosionLifeMs = 5000;
         public const float GroundHeight = 0;
+        /// <summary>What the ground is made of, as probes of the map report it.</summary>
+        public static MaterialHash GroundMaterial { get; set; }
 
         internal static int NextHandle() => ++lastHandle;
         internal static Blip AddBlip(Blip blip) { blips.Add(blip); return blip; }
@@ -228,9 +230,10 @@ namespace GTA
         private readonly RaycastResult result;
         internal ShapeTestHandle(RaycastResult result) { this.result = result; }
 
-        /// <summary>The map has no materials: the material is always the default one.</summary>
+        /// <summary>The ground's material when the probe hit the ground; entities have the default one.</summary>
         public (ShapeTestStatus, ShapeTestResult, MaterialHash) GetResultIncludingMaterial() =>
-            (ShapeTestStatus.Ready, new ShapeTestResult(result), default(MaterialHash));
+            (ShapeTestStatus.Ready, new ShapeTestResult(result),
+                result.DidHit && result.HitEntity == null ? World.GroundMaterial : default(MaterialHash));
     }
 
     public struct ShapeTestResult
