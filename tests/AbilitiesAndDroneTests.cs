@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using GTA;
 using GTA.Math;
-using LemonUI.Menus;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -12,43 +11,13 @@ using Xunit;
 /// Hunger, thirst and stamina (Abilities), the player's saved weapons (WeaponManager) and the drone
 /// (Quadcopter: following, battery, light, weapon, its menu and its camera control).
 /// </summary>
-public class AbilitiesAndDroneTests : IDisposable
+public class AbilitiesAndDroneTests
 {
     static Ped Player => DracarysModHelper.player;
     static Z_Settings.Settings Settings => JsonDatas.ZombiModDatas.Settings;
     static JObject SavedFile => JObject.Parse(File.ReadAllText(JsonDatas.jsonPath));
-    static NativeMenu ModSettings => Menu.menu.Items.OfType<NativeSubmenuItem>().Single(i => i.Title == "Mod Settings").Menu;
 
-    public AbilitiesAndDroneTests()
-    {
-        TestGame.Do("");
-        TestGame.CloseMenus();
-        Settings.EnableZombies = true;
-        Settings.EnableHungerThirst = true;
-        Settings.EnableStamina = true;
-        Abilities.ReplaceBars();
-    }
-
-    /// <summary>Leaves no drone, no drone control and full bars behind.</summary>
-    public void Dispose()
-    {
-        TestGame.CloseMenus();
-        Player.IsJumping = Player.IsSprinting = false;
-        Player.Velocity = Vector3.Zero;
-        if (JsonDatas.ZombiModDatas.Quadcopter != null)
-        {
-            Menu.ControlQuadcopter.Checked = false;
-            Menu.EquipedQuadcopter.Checked = false;
-            JsonDatas.ZombiModDatas.Quadcopter.Prop?.Delete();
-            JsonDatas.ZombiModDatas.Quadcopter = null;
-        }
-        if (DroneCameraPhysics.droneActive) DroneCameraPhysics.DeactivateDrone();
-        Abilities.Hunger.Value = Abilities.Thirst.Value = Abilities.Stamina.Value = 100;
-        Settings.EnableHungerThirst = Settings.EnableStamina = true;
-        Abilities.ReplaceBars();
-        TestGame.Do("");
-        JsonDatas.SaveJson();
-    }
+    public AbilitiesAndDroneTests() => TestGame.Reset();
 
     /// <summary>A drone put in the save as the quadcopter table makes it, with full battery unless said.</summary>
     static Quadcopter PutDroneInSave(float battery = 100)
@@ -57,21 +26,6 @@ public class AbilitiesAndDroneTests : IDisposable
         JsonDatas.ZombiModDatas.Quadcopter = drone;
         JsonDatas.SaveJson();
         return drone;
-    }
-
-    /// <summary>Opens the main menu and enters the submenu on that row.</summary>
-    static void OpenMainMenuRow(string title)
-    {
-        TestGame.Do("F5");
-        SelectRow(Menu.menu, title);
-        TestGame.Do("FrontendAccept");
-    }
-
-    /// <summary>Moves down the shown menu until the row with that title is selected.</summary>
-    static void SelectRow(NativeMenu menu, string title)
-    {
-        for (int i = 0; i < menu.Items.Count && menu.SelectedItem?.Title != title; i++) TestGame.Do("FrontendDown");
-        Assert.Equal(title, menu.SelectedItem?.Title);
     }
 
     /// <summary>Removes every ped but the player near it, so only the test's peds are around.</summary>
@@ -176,7 +130,6 @@ public class AbilitiesAndDroneTests : IDisposable
         TestGame.Do("wait 3100");
         Player.IsInvincible = false;
         Assert.Equal(148, Player.Health);
-        Player.Health = 200;
     }
 
     [Fact]
@@ -185,9 +138,8 @@ public class AbilitiesAndDroneTests : IDisposable
         PointF bottomSlot = Abilities.Hunger.BackgroundRec.Position;
         Abilities.Hunger.Value = 50;
 
-        OpenMainMenuRow("Mod Settings");
-        SelectRow(ModSettings, "Enable hunger and thirst");
-        TestGame.Do("FrontendAccept", "wait 50000");
+        TestGame.OpenMenu("Mod Settings", "Enable hunger and thirst");
+        TestGame.Do("wait 50000");
 
         Assert.False(Settings.EnableHungerThirst);
         Assert.False((bool)SavedFile["Settings"]["EnableHungerThirst"]);
@@ -202,9 +154,7 @@ public class AbilitiesAndDroneTests : IDisposable
         TestGame.Do("");
         Assert.True(Abilities.BlockJump);
 
-        OpenMainMenuRow("Mod Settings");
-        SelectRow(ModSettings, "Enable stamina");
-        TestGame.Do("FrontendAccept");
+        TestGame.OpenMenu("Mod Settings", "Enable stamina");
 
         Assert.False(Settings.EnableStamina);
         Assert.False(Abilities.BlockJump);
@@ -217,7 +167,6 @@ public class AbilitiesAndDroneTests : IDisposable
     [Fact]
     public void WeaponsAreSavedByCategoryAndGivenBackAfterAModelChange()
     {
-        string outfitBefore = PlayerJson.playerDatas.CurrentOutfitName;
         Player.Weapons.Give(WeaponHash.Pistol, 40, true, true);
         TestGame.Do("");
 
@@ -226,28 +175,12 @@ public class AbilitiesAndDroneTests : IDisposable
 
         // Player appearance > Outfits > another outfit with another model.
         PlayerJson.playerDatas.Outfits["Weapons test"] = new DracarysModHelper.Outfit { Model = new Model("player_two").ToString() };
-        try
-        {
-            OpenMainMenuRow("Player appearance");
-            TestGame.Do("FrontendAccept");
-            SelectRow(PlayerJson.Outfits.Menu, "Weapons test");
-            TestGame.Do("FrontendAccept", "wait 500");
+        TestGame.OpenMenu("Player appearance", "Outfits", "Weapons test");
+        TestGame.Do("wait 500");
 
-            Assert.Equal(new Model("player_two"), Player.Model);
-            Assert.True(Player.Weapons.HasWeapon(WeaponHash.Pistol));
-            Assert.Equal(40, Player.Weapons[WeaponHash.Pistol].Ammo);
-        }
-        finally
-        {
-            TestGame.CloseMenus();
-            OpenMainMenuRow("Player appearance");
-            TestGame.Do("FrontendAccept");
-            SelectRow(PlayerJson.Outfits.Menu, outfitBefore);
-            TestGame.Do("FrontendAccept", "wait 500");
-            PlayerJson.playerDatas.Outfits.Remove("Weapons test");
-            Player.Weapons.Remove(WeaponHash.Pistol);
-            TestGame.Do("");
-        }
+        Assert.Equal(new Model("player_two"), Player.Model);
+        Assert.True(Player.Weapons.HasWeapon(WeaponHash.Pistol));
+        Assert.Equal(40, Player.Weapons[WeaponHash.Pistol].Ammo);
     }
 
     [Fact]
@@ -259,13 +192,9 @@ public class AbilitiesAndDroneTests : IDisposable
         file["Weapons"]["Pistol"]["Pistol"]["Ammo"] = 77;
         File.WriteAllText(JsonDatas.jsonPath, file.ToString());
 
-        OpenMainMenuRow("Mod Settings");
-        SelectRow(ModSettings, "Reload from json");
-        TestGame.Do("FrontendAccept");
+        TestGame.OpenMenu("Mod Settings", "Reload from json");
 
         Assert.Equal(77, Player.Weapons[WeaponHash.Pistol].Ammo);
-        Player.Weapons.Remove(WeaponHash.Pistol);
-        TestGame.Do("");
     }
 
     [Fact]
@@ -286,8 +215,6 @@ public class AbilitiesAndDroneTests : IDisposable
         Assert.Equal(70, pistol.Durability);
         Assert.False(WeaponManager.durabilityAdd.CanAdd);
         Assert.Equal(70, (float)SavedFile["Weapons"]["Pistol"]["Pistol"]["Durability"]);
-        Player.Weapons.Remove(WeaponHash.Pistol);
-        TestGame.Do("");
     }
 
     // ---- Drone ----
@@ -342,8 +269,6 @@ public class AbilitiesAndDroneTests : IDisposable
         Assert.Equal(shot ? 180 : 200, ped.Health);
         Assert.Equal(200, farZombie.Health);
         Assert.Equal(shot ? 99.9f : 100f, drone.Weapon.Durability, 3);
-        ped.Delete();
-        farZombie.Delete();
     }
 
     [Fact]
@@ -371,9 +296,7 @@ public class AbilitiesAndDroneTests : IDisposable
         var batteries = JsonDatas.ZombiModDatas.Player.Backpack.Items["Battery"];
         batteries.Count = 2;
 
-        OpenMainMenuRow("Quadcopter");
-        SelectRow(Menu.QuadcopterMenu, "Recharge");
-        TestGame.Do("FrontendAccept");
+        TestGame.OpenMenu("Quadcopter", "Recharge");
 
         Assert.Equal(100, drone.Battery);
         Assert.Equal(1, batteries.Count);
@@ -392,9 +315,8 @@ public class AbilitiesAndDroneTests : IDisposable
         TestGame.Do("wait 500");
         Assert.NotNull(drone.Prop);
 
-        OpenMainMenuRow("Quadcopter");
-        SelectRow(Menu.QuadcopterMenu, "Equip");
-        TestGame.Do("FrontendAccept", "");
+        TestGame.OpenMenu("Quadcopter", "Equip");
+        TestGame.Do("");
 
         Assert.False(drone.Equiped);
         Assert.False((bool)SavedFile["Quadcopter"]["Equiped"]);
@@ -407,9 +329,8 @@ public class AbilitiesAndDroneTests : IDisposable
         var drone = PutDroneInSave(0);
         drone.Equiped = false;
 
-        OpenMainMenuRow("Quadcopter");
-        SelectRow(Menu.QuadcopterMenu, "Equip");
-        TestGame.Do("FrontendAccept", "");
+        TestGame.OpenMenu("Quadcopter", "Equip");
+        TestGame.Do("");
 
         Assert.False(Menu.EquipedQuadcopter.Checked);
         Assert.False(drone.Equiped);
@@ -426,11 +347,8 @@ public class AbilitiesAndDroneTests : IDisposable
         drone.Light = new Quadcopter.QT_Light { Brightness = 1, Radius = 15 };
         drone.Weapon = new Quadcopter.QT_Weapon { ShootingRange = 7 };
 
-        OpenMainMenuRow("Quadcopter");
-        SelectRow(Menu.QuadcopterMenu, submenu);
-        TestGame.Do("FrontendAccept");
-        var shown = Menu.pool.OfType<NativeMenu>().Single(m => m.Visible);
-        SelectRow(shown, row);
+        TestGame.OpenMenu("Quadcopter", submenu);
+        TestGame.Select(row);
         TestGame.Do("FrontendRight");
 
         Assert.Equal(expected, (float)SavedFile["Quadcopter"][part][key]);
@@ -444,9 +362,7 @@ public class AbilitiesAndDroneTests : IDisposable
         var drone = PutDroneInSave();
         TestGame.Do("wait 500");
 
-        OpenMainMenuRow("Quadcopter");
-        SelectRow(Menu.QuadcopterMenu, "Control");
-        TestGame.Do("FrontendAccept");
+        TestGame.OpenMenu("Quadcopter", "Control");
         Assert.True(DroneCameraPhysics.droneActive);
         Assert.Equal(DroneCameraPhysics.droneCam, World.RenderingCamera);
         Assert.False(Game.Player.CanControlCharacter);
@@ -461,9 +377,7 @@ public class AbilitiesAndDroneTests : IDisposable
         Assert.Equal(playerAt, Player.Position);
         Assert.True(DroneCameraPhysics.droneCam.Position.DistanceTo(drone.Prop.Position) < 0.2f);
 
-        OpenMainMenuRow("Quadcopter");
-        SelectRow(Menu.QuadcopterMenu, "Control");
-        TestGame.Do("FrontendAccept");
+        TestGame.OpenMenu("Quadcopter", "Control");
         Assert.False(DroneCameraPhysics.droneActive);
         Assert.Null(World.RenderingCamera);
         Assert.True(Game.Player.CanControlCharacter);

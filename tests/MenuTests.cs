@@ -7,92 +7,15 @@ using Zombimod;
 using LemonUI.Menus;
 using Xunit;
 
-/// <summary>Moves through the shown menus with the frontend controls, as the player does.</summary>
-public static class MenuNav
-{
-    /// <summary>
-    /// Lets the game finish starting (PlayerJson swaps the player ped for the saved outfit's model
-    /// and restores its health a few frames in), then closes every menu.
-    /// </summary>
-    public static void Ready()
-    {
-        TestGame.Do("");
-        for (int i = 0; i < 100 && PlayerJson.ChangeState != PlayerJson.ChangeModelState.None; i++) TestGame.Do("");
-        TestGame.CloseMenus();
-    }
-
-    /// <summary>Closes every menu and opens the main menu with the menu key.</summary>
-    public static void OpenMain()
-    {
-        Ready();
-        TestGame.Do("F5");
-    }
-
-    /// <summary>Moves the shown menu's selection down to the row (menus keep their selection between showings).</summary>
-    public static void MoveTo(NativeMenu shown, int row)
-    {
-        int moves = (row - shown.SelectedIndex + shown.Items.Count) % shown.Items.Count;
-        for (int i = 0; i < moves; i++) TestGame.Do("FrontendDown");
-    }
-
-    /// <summary>Selects the row of the shown menu and accepts it.</summary>
-    public static void Open(NativeMenu shown, int row)
-    {
-        MoveTo(shown, row);
-        TestGame.Do("FrontendAccept");
-    }
-
-    /// <summary>Opens main menu > Backpack > the given row (0 Ressources, 1 Items, 2 Craft, 3 Offset).</summary>
-    public static void OpenBackpack(int row)
-    {
-        OpenMain();
-        Open(Menu.menu, 4);
-        Open(Menu._backpack, row);
-    }
-
-    /// <summary>The build's row in Backpack > Craft: the SourceType-2 items in save order.</summary>
-    public static int CraftRow(string build) =>
-        JsonDatas.ZombiModDatas.Player.Backpack.Items.Where(i => i.Value.SourceType == 2).Select(i => i.Key).ToList().IndexOf(build);
-
-    /// <summary>Places one build as the player does: Backpack > Craft, select it (a preview follows the camera), Context.</summary>
-    public static PlacedCraftData PlaceBuild(string build)
-    {
-        JsonDatas.ZombiModDatas.Player.Backpack.Items[build].Count = 1;
-        OpenBackpack(2);
-        MoveTo(Menu.CraftMenu, CraftRow(build));
-        TestGame.Do("", "Context");
-        TestGame.CloseMenus();
-        return JsonDatas.ZombiModDatas.PlacedCrafts.Last();
-    }
-
-    /// <summary>Opens main menu > Edit build > the last placed build.</summary>
-    public static NativeMenu OpenLastPlacedBuild()
-    {
-        OpenMain();
-        Open(Menu.menu, 5);
-        Open(Menu.PlacedCraftMenu, Menu.PlacedCraftMenu.Items.Count - 1);
-        return ((NativeSubmenuItem)Menu.PlacedCraftMenu.SelectedItem).Menu;
-    }
-
-    /// <summary>Removes a placed build left by a test: its props and its saved entry.</summary>
-    public static void RemoveBuild(PlacedCraftData placed)
-    {
-        placed.Data.Parent.Prop?.Delete();
-        foreach (var child in placed.Data.Children) child.Prop?.Delete();
-        JsonDatas.ZombiModDatas.PlacedCrafts.Remove(placed);
-        JsonDatas.SaveJson();
-    }
-}
-
 public class MenuTests
 {
-
+    public MenuTests() => TestGame.Reset();
     [Fact]
     public void MenuKeyOpensTheMainMenuWhoseRowsOpenEachSubmenuAndCancelComesBack()
     {
-        MenuNav.OpenMain();
+        TestGame.OpenMenu();
         Assert.True(Menu.menu.Visible);
-        MenuNav.MoveTo(Menu.menu, 0);
+        TestGame.Select("Player appearance");
 
         string[] rows = { "Player appearance", "Quadcopter", "Vehicles", "Bodyguards", "Backpack", "Edit build", "Mod Settings" };
         for (int row = 0; row < rows.Length; row++)
@@ -120,50 +43,31 @@ public class MenuTests
     [InlineData("F55", "F5", false)]
     public void MenuKeySettingDecidesWhichKeyOpensTheMenu(string menuKey, string pressed, bool opens)
     {
-        MenuNav.Ready();
-        var settings = JsonDatas.ZombiModDatas.Settings;
-        string saved = settings.MenuKey;
-        try
-        {
-            settings.MenuKey = menuKey;
-            TestGame.Do(pressed);
-            Assert.Equal(opens, Menu.menu.Visible);
-        }
-        finally
-        {
-            settings.MenuKey = saved;
-            TestGame.CloseMenus();
-        }
+        JsonDatas.ZombiModDatas.Settings.MenuKey = menuKey;
+        TestGame.Do(pressed);
+        Assert.Equal(opens, Menu.menu.Visible);
     }
 
     [Fact]
     public void EditBuildMovesAndRotatesAPlacedBuildWithItsChildren()
     {
-        var placed = MenuNav.PlaceBuild("Door");
-        try
-        {
-            var door = placed.Data.Children.Single(); // not KeepAttach: it stands free of the fence
-            var start = placed.Data.Parent.Prop.Position;
-            var editMenu = MenuNav.OpenLastPlacedBuild();
+        var placed = TestGame.PlaceBuild("Door");
+        var door = placed.Data.Children.Single(); // not KeepAttach: it stands free of the fence
+        var start = placed.Data.Parent.Prop.Position;
+        TestGame.OpenLastPlacedBuild();
 
-            // Position X and Rotation Z, one step right each with the first multiplier (10).
-            MenuNav.MoveTo(editMenu, 1);
-            TestGame.Do("FrontendRight");
-            MenuNav.MoveTo(editMenu, 6);
-            TestGame.Do("FrontendRight");
+        // Position X and Rotation Z, one step right each with the first multiplier (10).
+        TestGame.Select("Position X");
+        TestGame.Do("FrontendRight");
+        TestGame.Select("Rotation Z");
+        TestGame.Do("FrontendRight");
 
-            var fence = placed.Data.Parent.Prop;
-            Assert.Equal(start.X + 10, fence.Position.X, 3);
-            Assert.Equal(placed.Position, fence.Position);
-            Assert.Equal(placed.Rotation, fence.Rotation);
-            Assert.Equal(fence.GetOffsetPosition(door.Position), door.Prop.Position);
-            Assert.False(door.Prop.IsAttachedTo(fence));
-        }
-        finally
-        {
-            TestGame.CloseMenus();
-            MenuNav.RemoveBuild(placed);
-        }
+        var fence = placed.Data.Parent.Prop;
+        Assert.Equal(start.X + 10, fence.Position.X, 3);
+        Assert.Equal(placed.Position, fence.Position);
+        Assert.Equal(placed.Rotation, fence.Rotation);
+        Assert.Equal(fence.GetOffsetPosition(door.Position), door.Prop.Position);
+        Assert.False(door.Prop.IsAttachedTo(fence));
     }
 
     [Theory]
@@ -171,13 +75,13 @@ public class MenuTests
     [InlineData("Campfire", false)]
     public void DismantleDeletesTheBuildAndRefundsItsRecipeExceptACampfire(string build, bool refunded)
     {
-        var placed = MenuNav.PlaceBuild(build);
+        var placed = TestGame.PlaceBuild(build);
         var props = placed.Data.Children.Select(c => c.Prop).Append(placed.Data.Parent.Prop).ToList();
         var items = JsonDatas.ZombiModDatas.Player.Backpack.Items;
         foreach (var ingredient in placed.Data.Recipe) items[ingredient.Key].Count = 0;
-        var editMenu = MenuNav.OpenLastPlacedBuild();
+        var editMenu = TestGame.OpenLastPlacedBuild();
 
-        MenuNav.Open(editMenu, 7);
+        TestGame.Choose("Dismantle");
 
         Assert.All(props, prop => Assert.False(prop.Exists()));
         Assert.All(placed.Data.Recipe, ingredient => Assert.Equal(refunded ? ingredient.Value : 0, items[ingredient.Key].Count));
@@ -193,7 +97,6 @@ public class MenuTests
     /// </summary>
     static BodyguardConfig NewBodyguard()
     {
-        MenuNav.Ready();
         var player = Game.Player.Character;
         RandomPeds.ConfigureBodyguard(World.CreateRandomPed(player.Position + player.ForwardVector * 3), true);
         TestGame.Do("");
@@ -203,68 +106,42 @@ public class MenuTests
     /// <summary>Opens main menu > Bodyguards > the bodyguard.</summary>
     static NativeMenu OpenBodyguard(BodyguardConfig bodyguard)
     {
-        MenuNav.OpenMain();
-        MenuNav.Open(Menu.menu, 3);
-        MenuNav.Open(Menu._bodyguards, RandomPeds.bodyguards.IndexOf(bodyguard));
+        TestGame.OpenMenu("Bodyguards", bodyguard.Name);
         return Menu.BGMenus.Single(bg => bg.Item1 == bodyguard).Item2;
-    }
-
-    static void Dismiss(BodyguardConfig bodyguard)
-    {
-        TestGame.CloseMenus();
-        RandomPeds.RemoveFromRandomPeds(bodyguard.ped);
-        RandomPeds.bodyguards.Remove(bodyguard);
-        bodyguard.ped.Delete();
-        JsonDatas.SaveJson();
     }
 
     [Fact]
     public void BodyguardMenuTogglesFollowingAndFighting()
     {
         var bodyguard = NewBodyguard();
-        try
-        {
-            var bgMenu = OpenBodyguard(bodyguard);
-            Assert.Contains("> Bodyguard >>", TestGame.Shown);
+        OpenBodyguard(bodyguard);
+        Assert.Contains("> Bodyguard >>", TestGame.Shown);
 
-            MenuNav.Open(bgMenu, 1); // Following State
-            Assert.False(bodyguard.FollowState);
-            Assert.Equal(ScriptTaskStatus.Performing, bodyguard.ped.GetScriptTaskStatus(ScriptTaskNameHash.StandStill));
+        TestGame.Choose("Following State");
+        Assert.False(bodyguard.FollowState);
+        Assert.Equal(ScriptTaskStatus.Performing, bodyguard.ped.GetScriptTaskStatus(ScriptTaskNameHash.StandStill));
 
-            MenuNav.Open(bgMenu, 2); // Allow Fight
-            Assert.False(bodyguard.AllowFight);
-            Assert.True(bodyguard.ped.BlockPermanentEvents);
-            Assert.Contains("  Following State (Follow Off)", TestGame.Shown);
-            Assert.Contains("> Allow Fight (Weapon Off)", TestGame.Shown);
-            var saved = Newtonsoft.Json.JsonConvert.DeserializeObject<JsonDatas>(System.IO.File.ReadAllText(JsonDatas.jsonPath));
-            Assert.False(saved.Bodyguards.Last().FollowState);
-            Assert.False(saved.Bodyguards.Last().AllowFight);
-        }
-        finally
-        {
-            Dismiss(bodyguard);
-        }
+        TestGame.Choose("Allow Fight");
+        Assert.False(bodyguard.AllowFight);
+        Assert.True(bodyguard.ped.BlockPermanentEvents);
+        Assert.Contains("  Following State (Follow Off)", TestGame.Shown);
+        Assert.Contains("> Allow Fight (Weapon Off)", TestGame.Shown);
+        Assert.False(SavedFile().Bodyguards.Last().FollowState);
+        Assert.False(SavedFile().Bodyguards.Last().AllowFight);
     }
 
     [Fact]
     public void RenamingABodyguardTakesTheOnScreenKeyboardText()
     {
         var bodyguard = NewBodyguard();
-        try
-        {
-            var bgMenu = OpenBodyguard(bodyguard);
+        OpenBodyguard(bodyguard);
 
-            MenuNav.MoveTo(bgMenu, 0);
-            TestGame.Do("type Alice", "FrontendAccept", "");
+        TestGame.Select("Rename");
+        TestGame.Do("type Alice", "FrontendAccept", "");
 
-            Assert.Equal("Alice", bodyguard.Name);
-            Assert.Equal("Alice", bodyguard.ped.AttachedBlip.Name);
-            Assert.Equal("Alice", Menu._bodyguards.SelectedItem.Title);
-        }
-        finally
-        {
-            Dismiss(bodyguard);
-        }
+        Assert.Equal("Alice", bodyguard.Name);
+        Assert.Equal("Alice", bodyguard.ped.AttachedBlip.Name);
+        Assert.Equal("Alice", Menu._bodyguards.SelectedItem.Title);
     }
 
     [Fact]
@@ -273,7 +150,7 @@ public class MenuTests
         var bodyguard = NewBodyguard();
         var bgMenu = OpenBodyguard(bodyguard);
 
-        MenuNav.Open(bgMenu, 3);
+        TestGame.Choose("Release");
 
         Assert.DoesNotContain(bodyguard, RandomPeds.bodyguards);
         Assert.Equal(RelationShips.SurvivorGroup, bodyguard.ped.RelationshipGroup);
@@ -281,8 +158,6 @@ public class MenuTests
         // Only the list is shown: the released bodyguard's own menu is closed.
         Assert.Equal(new[] { Menu._bodyguards }, Menu.pool.Where(m => m.Visible));
         Assert.DoesNotContain(Menu._bodyguards.Items, row => ((NativeSubmenuItem)row).Menu == bgMenu);
-        TestGame.CloseMenus();
-        bodyguard.ped.Delete();
     }
 
     static JsonDatas SavedFile() => Newtonsoft.Json.JsonConvert.DeserializeObject<JsonDatas>(System.IO.File.ReadAllText(JsonDatas.jsonPath));
@@ -290,9 +165,8 @@ public class MenuTests
     /// <summary>Opens main menu > Mod Settings and selects the row.</summary>
     static void OpenModSettingsAt(int row)
     {
-        MenuNav.OpenMain();
-        MenuNav.Open(Menu.menu, 6);
-        MenuNav.MoveTo(Menu._misc, row);
+        TestGame.OpenMenu("Mod Settings");
+        TestGame.Select(Menu._misc.Items[row].Title);
     }
 
     [Theory]
@@ -322,57 +196,35 @@ public class MenuTests
 
         TestGame.Do(undo);
         Assert.Equal(before, Saved());
-        TestGame.CloseMenus();
     }
 
     [Fact]
     public void EnableModOffRemovesTheZombies()
     {
-        MenuNav.Ready();
         TestGame.Do("wait 500");
         var zombies = Zombies.zombies.Select(z => z.ped).ToList();
         Assert.NotEmpty(zombies);
         OpenModSettingsAt(0);
 
         TestGame.Do("FrontendAccept");
-        try
-        {
-            Assert.False(SavedFile().Settings.EnableZombies);
-            Assert.False(Zombies.IsZombiesEnabled);
-            Assert.Empty(Zombies.zombies);
-            Assert.All(zombies, ped => Assert.False(ped.Exists()));
-        }
-        finally
-        {
-            TestGame.Do("FrontendAccept");
-            TestGame.CloseMenus();
-        }
+        Assert.False(SavedFile().Settings.EnableZombies);
+        Assert.False(Zombies.IsZombiesEnabled);
+        Assert.Empty(Zombies.zombies);
+        Assert.All(zombies, ped => Assert.False(ped.Exists()));
+        TestGame.Do("FrontendAccept");
         Assert.True(Zombies.IsZombiesEnabled);
     }
 
     [Fact]
     public void ReloadFromJsonTakesTheSavedBackpackBack()
     {
-        MenuNav.Ready();
-        JsonDatas.SaveJson();
-        var loaded = JsonDatas.ZombiModDatas;
-        int saved = loaded.Player.Backpack.Items["Wood"].Count;
-        loaded.Player.Backpack.Items["Wood"].Count = saved == 0 ? 1 : 0;
+        var wood = JsonDatas.ZombiModDatas.Player.Backpack.Items["Wood"];
+        int saved = wood.Count;
+        wood.Count = saved == 0 ? 1 : 0;
         OpenModSettingsAt(14);
 
         TestGame.Do("FrontendAccept");
-        try
-        {
-            Assert.Equal(saved, JsonDatas.ZombiModDatas.Player.Backpack.Items["Wood"].Count);
-        }
-        finally
-        {
-            // Other scripts keep references into the data loaded at start (the current outfit...).
-            TestGame.CloseMenus();
-            loaded.Player.Backpack.Items["Wood"].Count = saved;
-            JsonDatas.ZombiModDatas = loaded;
-            JsonDatas.SaveJson();
-        }
+        Assert.Equal(saved, JsonDatas.ZombiModDatas.Player.Backpack.Items["Wood"].Count);
     }
 
     [Fact]

@@ -13,7 +13,7 @@ using PedConfig = Z_Settings.PedConfig;
 using Z_type = Z_Settings.Z_type;
 
 /// <summary>Fuel, the player's vehicles, random peds (survivors, animals, bodyguards) and zombies.</summary>
-public class PedsAndVehiclesTests : IDisposable
+public class PedsAndVehiclesTests
 {
     static Ped Player => Game.Player.Character;
     static JsonDatas Save => JsonDatas.ZombiModDatas;
@@ -21,29 +21,7 @@ public class PedsAndVehiclesTests : IDisposable
     static int Count(string key) => Save.Player.Backpack.Items[key].Count;
     static Vector3 Home = new Vector3(-1153.5f, -2006f, 13.2f);
 
-    readonly List<Entity> made = new List<Entity>();
-
-    public PedsAndVehiclesTests()
-    {
-        TestGame.Do("");
-        TestGame.CloseMenus();
-        Menu.menu.SelectedIndex = 0;
-        LeaveVehicle();
-        Player.Position = Home;
-    }
-
-    public void Dispose()
-    {
-        TestGame.CloseMenus();
-        Menu.menu.SelectedIndex = 0;
-        LeaveVehicle();
-        foreach (var entity in made) entity.Delete();
-        Player.Weapons.Remove(WeaponHash.PetrolCan);
-        Player.Weapons.Remove(WeaponHash.Knife);
-        Player.Position = Home;
-        Save.Player.Backpack.Level = 0;
-        TestGame.Do("wait 500");
-    }
+    public PedsAndVehiclesTests() => TestGame.Reset();
 
     static void LeaveVehicle()
     {
@@ -56,7 +34,6 @@ public class PedsAndVehiclesTests : IDisposable
     Vehicle Drive(string model, Action<Vehicle> setUp = null)
     {
         var vehicle = World.CreateVehicle(new Model(model), Player.Position + new Vector3(3, 0, 0));
-        made.Add(vehicle);
         setUp?.Invoke(vehicle);
         Player.SetIntoVehicle(vehicle, VehicleSeat.Driver);
         TestGame.Do("");
@@ -72,7 +49,6 @@ public class PedsAndVehiclesTests : IDisposable
     Ped PedNear(string model, string relationshipGroup, float distance = 1)
     {
         var ped = World.CreatePed(new Model(model), Player.Position + new Vector3(distance, 0, 0));
-        made.Add(ped);
         if (relationshipGroup != null) ped.RelationshipGroup = relationshipGroup;
         TestGame.Do("");
         return ped;
@@ -90,23 +66,19 @@ public class PedsAndVehiclesTests : IDisposable
         var car = Drive("blista");
         Fuel.Vehicles[car] = 50;
         Settings.ConsumptionMultiplier = 0.5f;
-        try
-        {
-            car.IsEngineRunning = true;
-            // 144 km/h of a 150 km/h car: one percent every 880 ms × 2 × 0.5.
-            car.Velocity = new Vector3(0, 40, 0);
-            TestGame.Do("wait 4400");
-            Assert.InRange(Fuel.Vehicles[car], 44, 46);
-            var fuelScript = TestGame.Host.Scripts.OfType<Fuel>().Single();
-            var bar = (LemonUI.Elements.ScaledRectangle)typeof(Fuel).GetField("bar", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(fuelScript);
-            Assert.Equal(252 * Fuel.Vehicles[car] / 100f, bar.Size.Width, 1);
+        car.IsEngineRunning = true;
+        // 144 km/h of a 150 km/h car: one percent every 880 ms × 2 × 0.5.
+        car.Velocity = new Vector3(0, 40, 0);
+        TestGame.Do("wait 4400");
+        Assert.InRange(Fuel.Vehicles[car], 44, 46);
+        var fuelScript = TestGame.Host.Scripts.OfType<Fuel>().Single();
+        var bar = (LemonUI.Elements.ScaledRectangle)typeof(Fuel).GetField("bar", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(fuelScript);
+        Assert.Equal(252 * Fuel.Vehicles[car] / 100f, bar.Size.Width, 1);
 
-            Fuel.Vehicles[car] = 1;
-            TestGame.Do("wait 1000");
-            Assert.Equal(0, Fuel.Vehicles[car]);
-            Assert.False(car.IsEngineRunning);
-        }
-        finally { Settings.ConsumptionMultiplier = 1; }
+        Fuel.Vehicles[car] = 1;
+        TestGame.Do("wait 1000");
+        Assert.Equal(0, Fuel.Vehicles[car]);
+        Assert.False(car.IsEngineRunning);
     }
 
     [Fact]
@@ -117,15 +89,11 @@ public class PedsAndVehiclesTests : IDisposable
         StandAtRearLeftWheel(car);
         Player.Weapons.Give(WeaponHash.PetrolCan, 4500, true, true);
         Settings.RefuelSpeed = 0.5f;
-        try
-        {
-            // One percent every 1000 ms × 0.5, each costing 45 of the can's 4500.
-            TestGame.Do("", "hold Context 2000");
-            Assert.InRange(Fuel.Vehicles[car], 53, 55);
-            Assert.Equal(4500 - (Fuel.Vehicles[car] - 50) * 45, Player.Weapons[WeaponHash.PetrolCan].Ammo);
-            Assert.Contains("[help] Hold ~INPUT_CONTEXT~ to refuel", TestGame.Shown);
-        }
-        finally { Settings.RefuelSpeed = 1; }
+        // One percent every 1000 ms × 0.5, each costing 45 of the can's 4500.
+        TestGame.Do("", "hold Context 2000");
+        Assert.InRange(Fuel.Vehicles[car], 53, 55);
+        Assert.Equal(4500 - (Fuel.Vehicles[car] - 50) * 45, Player.Weapons[WeaponHash.PetrolCan].Ammo);
+        Assert.Contains("[help] Hold ~INPUT_CONTEXT~ to refuel", TestGame.Shown);
     }
 
     [Fact]
@@ -164,11 +132,8 @@ public class PedsAndVehiclesTests : IDisposable
         Assert.Equal("10, 20, 30", (string)data["Primary RGB"]);
 
         // Vehicles > this vehicle > Rename, then the on-screen keyboard.
-        var lines = new List<string> { "F5", "FrontendDown", "FrontendDown", "FrontendAccept" };
-        lines.AddRange(Enumerable.Repeat("FrontendDown", VehiclesJson.JsonVehicles.IndexOf(veh)));
-        lines.AddRange(new[] { "FrontendAccept", "FrontendAccept", "type My car", "FrontendCancel" });
-        VehiclesJson.Vehicles.Menu.SelectedIndex = 0;
-        TestGame.Do(lines.ToArray());
+        TestGame.OpenMenu("Vehicles", veh.Data.Name, "Rename");
+        TestGame.Do("type My car", "FrontendCancel");
 
         Assert.Equal("My car", veh.Data.Name);
         Assert.Equal("My car", car.AttachedBlip.Name);
@@ -183,11 +148,8 @@ public class PedsAndVehiclesTests : IDisposable
         var veh = VehiclesJson.JsonVehicles.Single(v => v.Vehicle == car);
         LeaveVehicle();
 
-        var lines = new List<string> { "F5", "FrontendDown", "FrontendDown", "FrontendAccept" };
-        lines.AddRange(Enumerable.Repeat("FrontendDown", VehiclesJson.JsonVehicles.IndexOf(veh)));
-        lines.AddRange(new[] { "FrontendAccept", "FrontendDown", "FrontendAccept", "" });
-        VehiclesJson.Vehicles.Menu.SelectedIndex = 0;
-        TestGame.Do(lines.ToArray());
+        TestGame.OpenMenu("Vehicles", veh.Data.Name, "Remove");
+        TestGame.Do("");
 
         Assert.DoesNotContain(veh, VehiclesJson.JsonVehicles);
         Assert.DoesNotContain(SavedFile["Vehicles"], v => (string)v["Data"]["Name"] == veh.Data.Name);
@@ -219,7 +181,6 @@ public class PedsAndVehiclesTests : IDisposable
         TestGame.Do("wait 300");
 
         Vehicle restored = saved.Vehicle;
-        made.Add(restored);
         Assert.True(restored.Exists());
         Assert.Equal(car.Model, restored.Model);
         Assert.Equal(700f, restored.EngineHealth);
@@ -234,7 +195,6 @@ public class PedsAndVehiclesTests : IDisposable
     public void ABrokenVehicleIsSavedOnlyOnceRepaired()
     {
         var car = World.CreateVehicle(new Model("blista"), Player.Position + new Vector3(0, 10, 0));
-        made.Add(car);
         car.EngineHealth = 0;
         Save.Player.Backpack.Items["Vehicle repair kit"].Count = 1;
         Player.SetIntoVehicle(car, VehicleSeat.Driver);
@@ -261,7 +221,6 @@ public class PedsAndVehiclesTests : IDisposable
         TestGame.Do("wait 301000");
 
         var survivors = RandomPeds.randomPeds.Where(p => p.pedType == Z_type.Survivor).ToList();
-        made.AddRange(RandomPeds.randomPeds.Select(p => p.ped));
         Assert.Equal(8, survivors.Count);
         Assert.All(survivors, s => Assert.InRange(s.ped.Position.DistanceTo2D(Player.Position), 250, 300));
         Assert.All(survivors, s => Assert.Contains(s.ped.RelationshipGroup, new[] { RelationShips.SurvivorGroup, RelationShips.EnemySurvivorGroup }));
@@ -349,7 +308,6 @@ public class PedsAndVehiclesTests : IDisposable
         TestGame.Do("wait 300");
 
         Ped restored = RandomPeds.bodyguards.Single(b => b.ModelName == ped.Model.ToString()).ped;
-        made.Add(restored);
         Assert.False(ped.Exists());
         Assert.Equal(ped.Model, restored.Model);
         Assert.Equal(Player.PedGroup, restored.PedGroup);
@@ -388,37 +346,28 @@ public class PedsAndVehiclesTests : IDisposable
     {
         Settings.ZombieDensity = 6;
         Settings.ZombieDensityMultiplier = 0.5f;
-        try
-        {
-            foreach (var zombie in Zombies.zombies) zombie.ped.Delete();
-            TestGame.Do("wait 300");
-            Assert.Equal(3, Zombies.zombies.Count);
+        foreach (var zombie in Zombies.zombies) zombie.ped.Delete();
+        TestGame.Do("wait 300");
+        Assert.Equal(3, Zombies.zombies.Count);
 
-            // Moving far away leaves them behind: they are dropped and new ones come.
-            Player.Position = Home + new Vector3(1000, 0, 0);
-            TestGame.Do("wait 300");
+        // Moving far away leaves them behind: they are dropped and new ones come.
+        Player.Position = Home + new Vector3(1000, 0, 0);
+        TestGame.Do("wait 300");
 
-            var config = Settings.PedsConfig.First(c => c.pedType == Z_type.Zombie);
-            Assert.Equal(3, Zombies.zombies.Count);
-            Assert.All(Zombies.zombies, z =>
-            {
-                Assert.True(z.ped.Exists());
-                Assert.InRange(z.ped.Position.DistanceTo2D(Player.Position), 50, 100);
-                Assert.Equal(RelationShips.ZombieGroup, z.ped.RelationshipGroup);
-                Assert.Equal(config.Health, z.ped.Health);
-                Assert.Same(config.LootableItems, z.LootableItems);
-                Assert.Equal("Zombie", z.ped.AttachedBlip.Name);
-            });
-            Settings.EnableZombiesBlips = false;
-            TestGame.Do("");
-            Assert.All(Zombies.zombies, z => Assert.Null(z.ped.AttachedBlip));
-        }
-        finally
+        var config = Settings.PedsConfig.First(c => c.pedType == Z_type.Zombie);
+        Assert.Equal(3, Zombies.zombies.Count);
+        Assert.All(Zombies.zombies, z =>
         {
-            Settings.ZombieDensity = 20;
-            Settings.ZombieDensityMultiplier = 1;
-            Settings.EnableZombiesBlips = true;
-        }
+            Assert.True(z.ped.Exists());
+            Assert.InRange(z.ped.Position.DistanceTo2D(Player.Position), 50, 100);
+            Assert.Equal(RelationShips.ZombieGroup, z.ped.RelationshipGroup);
+            Assert.Equal(config.Health, z.ped.Health);
+            Assert.Same(config.LootableItems, z.LootableItems);
+            Assert.Equal("Zombie", z.ped.AttachedBlip.Name);
+        });
+        Settings.EnableZombiesBlips = false;
+        TestGame.Do("");
+        Assert.All(Zombies.zombies, z => Assert.Null(z.ped.AttachedBlip));
     }
 
     [Fact]
@@ -437,20 +386,14 @@ public class PedsAndVehiclesTests : IDisposable
         TestGame.Do("wait 300");
         var before = Zombies.zombies.Select(z => z.ped).ToList();
         Assert.NotEmpty(before);
-        try
-        {
-            // Mod Settings > Enable Mod.
-            TestGame.Do("F5", "FrontendUp", "FrontendAccept", "FrontendAccept", "wait 300");
+        TestGame.OpenMenu("Mod Settings", "Enable Mod");
+        TestGame.Do("wait 300");
 
-            Assert.False(Settings.EnableZombies);
-            Assert.Empty(Zombies.zombies);
-            Assert.All(before, p => Assert.False(p.Exists()));
-        }
-        finally
-        {
-            TestGame.Do("FrontendAccept");
-            Assert.True(Settings.EnableZombies);
-        }
+        Assert.False(Settings.EnableZombies);
+        Assert.Empty(Zombies.zombies);
+        Assert.All(before, p => Assert.False(p.Exists()));
+        TestGame.Do("FrontendAccept");
+        Assert.True(Settings.EnableZombies);
     }
 
     [Fact]

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using GTA;
@@ -8,16 +7,16 @@ using Xunit;
 using Zombimod;
 using static DracarysModHelper;
 
-public class PlayerTests : IDisposable
+public class PlayerTests
 {
     const string PlayerOne = "0x9B22DBAF", FreemodeMale = "0x705E61F2";
     static PlayerDatas Saved => PlayerJson.playerDatas;
 
+    public PlayerTests() => TestGame.Reset();
+
     /// <summary>The save holds "Worn" (the player's present model, current) and the given outfits.</summary>
     static void SetOutfits(params (string Name, string Model)[] others)
     {
-        TestGame.Do("");
-        TestGame.CloseMenus();
         Saved.Outfits.Clear();
         Saved.Outfits.Add("Worn", new Outfit { Model = player.Model.ToString() });
         foreach (var (name, model) in others) Saved.Outfits.Add(name, new Outfit { Model = model });
@@ -27,57 +26,21 @@ public class PlayerTests : IDisposable
         TestGame.Do("wait 300");
     }
 
-    /// <summary>Moves down (or up) to the row with that title in the shown menu.</summary>
-    static void MoveTo(string title)
-    {
-        var menu = Menu.pool.Last(m => m.Visible);
-        int target = menu.Items.FindIndex(item => item.Title == title);
-        Assert.True(target >= 0, "no row " + title);
-        for (int i = menu.SelectedIndex; i < target; i++) TestGame.Do("FrontendDown");
-        for (int i = menu.SelectedIndex; i > target; i--) TestGame.Do("FrontendUp");
-    }
-
-    static void Choose(string title)
-    {
-        MoveTo(title);
-        TestGame.Do("FrontendAccept");
-    }
-
     /// <summary>Presses left or right on the list row with that title.</summary>
     static void Change(string title, string direction)
     {
-        MoveTo(title);
+        TestGame.Select(title);
         TestGame.Do(direction);
     }
 
-    static void OpenPlayerMenu(params string[] path)
-    {
-        TestGame.CloseMenus();
-        TestGame.Do("F5");
-        Choose("Player appearance");
-        foreach (var title in path) Choose(title);
-    }
+    static void OpenPlayerMenu(params string[] path) => TestGame.OpenMenu(path.Prepend("Player appearance").ToArray());
 
     /// <summary>Wears the outfit through the Outfits menu and lets the change finish.</summary>
     static void SwitchTo(string outfit)
     {
-        OpenPlayerMenu("Outfits");
-        Choose(outfit);
+        OpenPlayerMenu("Outfits", outfit);
         TestGame.Do("wait 300");
         TestGame.CloseMenus();
-    }
-
-    public void Dispose()
-    {
-        // The pistol some tests save goes out of the hands, and so out of the save.
-        player.Weapons.Remove(WeaponHash.Pistol);
-        // Later tests find player_one in the shipped single outfit.
-        TestGame.CloseMenus();
-        Saved.Outfits.Clear();
-        Saved.Outfits.Add("Default Outfit", new Outfit { Model = PlayerOne });
-        Saved.CurrentOutfitName = "Default Outfit";
-        PlayerJson.ChangeState = PlayerJson.ChangeModelState.Changing;
-        TestGame.Do("wait 300");
     }
 
     [Fact]
@@ -118,9 +81,9 @@ public class PlayerTests : IDisposable
         string worn = player.Model.ToString();
 
         OpenPlayerMenu("Outfits");
-        Choose("Save current");
+        TestGame.Choose("Save current");
         TestGame.Do("type Camp", "");
-        Choose("Save current");
+        TestGame.Choose("Save current");
         TestGame.Do("type Camp", "");
 
         Assert.Equal(FreemodeMale, Saved.Outfits["Camp"].Model);
@@ -129,7 +92,7 @@ public class PlayerTests : IDisposable
         Assert.NotSame(PlayerJson.CurrentOutfit, Saved.Outfits["Camp_0"]);
         Assert.Contains("  Camp_1", TestGame.Shown);
 
-        Choose("Camp");
+        TestGame.Choose("Camp");
         TestGame.Do("wait 300");
         Assert.Equal("Camp", Saved.CurrentOutfitName);
         Assert.Equal(FreemodeMale, player.Model.ToString());
@@ -145,7 +108,7 @@ public class PlayerTests : IDisposable
         TestGame.Shown.Clear();
 
         OpenPlayerMenu("Outfits");
-        Choose("Delete Outfit");
+        TestGame.Choose("Delete Outfit");
         TestGame.Do("type " + name, "");
 
         if (refusal != null) Assert.Contains(refusal, TestGame.Shown);
@@ -157,7 +120,7 @@ public class PlayerTests : IDisposable
     {
         SetOutfits();
         OpenPlayerMenu("Outfits");
-        Choose("Delete Outfit");
+        TestGame.Choose("Delete Outfit");
 
         Assert.Contains("[subtitle] You must have at least one outfit", TestGame.Shown);
         Assert.False(Menu.showKeyboard);
@@ -254,8 +217,6 @@ public class PlayerTests : IDisposable
         Assert.Equal((150, 80), (player.Health, player.Armor));
         Assert.Contains(guard, player.PedGroup);
         Assert.Single(RandomPeds.bodyguards, bodyguard => bodyguard.ped == guard);
-        RandomPeds.bodyguards.RemoveAll(bodyguard => bodyguard.ped == guard);
-        guard.Delete();
     }
 
     [Fact]

@@ -25,12 +25,10 @@ public class WorldTests
         public void Dispose() => DracarysModHelper.rand = saved;
     }
 
-    /// <summary>No menu, the mod on, no world event active, and the player on foot at the origin.</summary>
-    static void Start()
+    /// <summary>The start state, no world event's place loaded, and the player at the origin.</summary>
+    public WorldTests()
     {
-        TestGame.Do("");
-        TestGame.CloseMenus();
-        JsonDatas.ZombiModDatas.Settings.EnableZombies = true;
+        TestGame.Reset();
         foreach (var ev in Script<Events>().events) Function.Call(Hash.REMOVE_IPL, ev.Name);
         Player.Position = Vector3.Zero;
         TestGame.Do("");
@@ -42,7 +40,6 @@ public class WorldTests
     [Fact]
     public void ACrashedCargoAppearsOnItsIntervalAndItsCrateIsLootedWithContext()
     {
-        Start();
         var crash = Script<Events>().events.Where(e => e.eventType == Events.EventType.CrashedCargo).OrderBy(e => e.SpawnedTime + e.Interval).First();
         using (new RiggedRandom((min, max) => min == 0 && max == 101 ? 0 : (int?)null))
             WaitUntilDue(crash);
@@ -69,7 +66,6 @@ public class WorldTests
     [Fact]
     public void ADealerTradesOnlyWhenThePlayerHasEverythingHeWants()
     {
-        Start();
         var dealer = Script<Events>().events.Where(e => e.eventType == Events.EventType.Dealer).OrderBy(e => e.SpawnedTime + e.Interval).First();
         using (new RiggedRandom((min, max) => min == 0 && max == 101 ? 0 : (int?)null))
             WaitUntilDue(dealer);
@@ -107,7 +103,6 @@ public class WorldTests
     [Fact]
     public void AFailedEventRollWaitsAWholeIntervalBeforeTheNextRoll()
     {
-        Start();
         var crash = Script<Events>().events.Where(e => e.eventType == Events.EventType.CrashedCargo).OrderBy(e => e.SpawnedTime + e.Interval).First();
         using (new RiggedRandom((min, max) => min == 0 && max == 101 ? crash.spawnChance + 1 : (int?)null))
             WaitUntilDue(crash);
@@ -126,7 +121,6 @@ public class WorldTests
     [Fact]
     public void AFlareCallsACargobobThatDropsACrateToLoot()
     {
-        Start();
         var drops = Script<Drops>();
         // Away from the last drop, so no cooldown holds the helicopter back.
         Vector3 flare = drops.drop.AreaToNotCheck + new Vector3(200, 100, 0);
@@ -157,7 +151,6 @@ public class WorldTests
     [Fact]
     public void AFlareWhereTheLastCrateFellCallsNoHelicopterForFiveMinutes()
     {
-        Start();
         var drops = Script<Drops>();
         Vector3 flare = drops.drop.AreaToNotCheck + new Vector3(-200, 100, 0);
         flare.Z = 0;
@@ -180,7 +173,6 @@ public class WorldTests
     [Fact]
     public void ALootSpotIsTakenWithContextAndComesBackTwentyMinutesLater()
     {
-        Start();
         var spot = Script<Environment>().LootList.First(l => l.LootType == "Metal");
         Items["Metal"].Count = 0;
         int shown = TestGame.Shown.Count;
@@ -204,7 +196,6 @@ public class WorldTests
     [Fact]
     public void AShopAisleIsSearchedWithContextOnceEveryTwentyMinutes()
     {
-        Start();
         // A shop shelf of the map.
         Prop shelf = World.CreateProp(new Model(0x0B18AA09), new Vector3(500, 500, 0), false, false);
         string[] found = { "Alcohol", "Raw food", "Clean water", "Junk food", "Matches", "Water" };
@@ -233,7 +224,6 @@ public class WorldTests
     [Fact]
     public void ALootAppearsAroundThePlayerEveryNinetySecondsAndIsPickedUp()
     {
-        Start();
         TestGame.Do("wait 90000");
         var loot = Environment.TemporalLoots.OrderBy(t => t.SpawnedTime).Last();
         Assert.InRange(Game.GameTime - loot.SpawnedTime, 0, 90000);
@@ -270,7 +260,6 @@ public class WorldTests
     [Fact]
     public void ABrokenVehicleAppearsAroundThePlayerAndIsDismantledForItsParts()
     {
-        Start();
         Vehicle car = WalkToANewBrokenVehicle();
         var parts = Items.Where(i => i.Value.Description.Contains("broken vehicles")).Select(i => i.Key).ToList();
         Assert.Contains("Vehicle parts", parts);
@@ -289,7 +278,6 @@ public class WorldTests
     [Fact]
     public void RepairingABrokenVehicleTakesAKitUnlessThePlayerMovesAway()
     {
-        Start();
         Vehicle car = WalkToANewBrokenVehicle();
         Items["Vehicle repair kit"].Count = 1;
 
@@ -311,7 +299,6 @@ public class WorldTests
     [Fact]
     public void AnActiveEventEndsAtItsNextRollOnlyOnceThePlayerIsAway()
     {
-        Start();
         var crash = Script<Events>().events.Where(e => e.eventType == Events.EventType.CrashedCargo).OrderBy(e => e.SpawnedTime + e.Interval).First();
         using (new RiggedRandom((min, max) => min == 0 && max == 101 ? 0 : (int?)null))
             WaitUntilDue(crash);
@@ -332,7 +319,6 @@ public class WorldTests
     [Fact]
     public void OnGrassTheLootThatAppearsIsATreeGivingThreeWood()
     {
-        Start();
         World.GroundMaterial = (MaterialHash)1333033863;
         try
         {
