@@ -225,6 +225,8 @@ public class PlayerTests
         SetOutfits();
         player.Weapons.Give(WeaponHash.Pistol, 30, false, true);
         TestGame.Do("");
+        // The needs stay still while their settings are off: only the respawn changes them.
+        JsonDatas.ZombiModDatas.Settings.EnableStamina = JsonDatas.ZombiModDatas.Settings.EnableHungerThirst = false;
         Abilities.Thirst.Value = 20;
         Abilities.Hunger.Value = 45;
 

@@ -134,6 +134,10 @@ public static class TestGame
         foreach (var item in shipped.Player.Backpack.Items) backpack.Items[item.Key].Count = item.Value.Count;
         Abilities.Hunger.Value = Abilities.Thirst.Value = Abilities.Stamina.Value = 100;
         Abilities.ReplaceBars();
+        // The needs' clocks (drain, regain, damage, autosave) all due, whatever tests ran before.
+        var abilities = Host.Scripts.OfType<Abilities>().Single();
+        foreach (var clock in typeof(Abilities).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).Where(f => f.Name.StartsWith("Last")))
+            clock.SetValue(abilities, Game.GameTime - 100000);
         if (Loaded.Quadcopter != null)
         {
             Menu.ControlQuadcopter.Checked = Menu.EquipedQuadcopter.Checked = false;
@@ -149,7 +153,6 @@ public static class TestGame
         }
         player.IsPositionFrozen = player.IsInvincible = player.IsJumping = player.IsSprinting = false;
         player.Velocity = Vector3.Zero;
-        player.Weapons.RemoveAll();
         // The one outfit of a first start, worn again as after an outfit change.
         Loaded.Player.Outfits.Clear();
         Loaded.Player.Outfits.Add("Default Outfit", new DracarysModHelper.Outfit { Model = "0x9B22DBAF" });
@@ -162,6 +165,8 @@ public static class TestGame
         player.Heading = shipped.Player.Heading;
         player.Health = player.MaxHealth;
         player.Armor = 0;
+        player.Weapons.RemoveAll();
+        Loaded.Weapons = shipped.Weapons;
 
         foreach (var ped in World.GetAllPeds().Where(p => p != player)) ped.Delete();
         foreach (var vehicle in World.GetAllVehicles()) vehicle.Delete();
