@@ -23,13 +23,6 @@ public class PedsAndVehiclesTests
 
     public PedsAndVehiclesTests() => TestGame.Reset();
 
-    static void LeaveVehicle()
-    {
-        if (!Player.IsInVehicle()) return;
-        Player.IsExitingVehicle = true; // as the game sets it when the player gets out
-        TestGame.Do("", "");
-    }
-
     /// <summary>The player gets into a new vehicle of that model (as the game does when stealing one).</summary>
     Vehicle Drive(string model, Action<Vehicle> setUp = null)
     {
@@ -42,7 +35,7 @@ public class PedsAndVehiclesTests
 
     static void StandAtRearLeftWheel(Vehicle vehicle)
     {
-        LeaveVehicle();
+        TestGame.LeaveVehicle();
         Player.Position = vehicle.Bones.First(b => b.Name == "wheel_lr").Position;
     }
 
@@ -146,7 +139,7 @@ public class PedsAndVehiclesTests
     {
         var car = Drive("blista");
         var veh = VehiclesJson.JsonVehicles.Single(v => v.Vehicle == car);
-        LeaveVehicle();
+        TestGame.LeaveVehicle();
 
         TestGame.OpenMenu("Vehicles", veh.Data.Name, "Remove");
         TestGame.Do("");
@@ -170,7 +163,7 @@ public class PedsAndVehiclesTests
         string name = VehiclesJson.JsonVehicles.Single(v => v.Vehicle == car).Data.Name;
         Fuel.Vehicles[car] = 33;
         TestGame.Do("wait 10100"); // a tracked vehicle is saved again every 10 s
-        LeaveVehicle();
+        TestGame.LeaveVehicle();
 
         // A new start: the world is empty and the save is read again.
         var saved = JsonConvert.DeserializeObject<JsonDatas>(File.ReadAllText(JsonDatas.jsonPath)).Vehicles.Single(v => v.Data.Name == name);
@@ -202,7 +195,7 @@ public class PedsAndVehiclesTests
         Assert.DoesNotContain(VehiclesJson.JsonVehicles, v => v.Vehicle == car);
 
         // At the open hood, Context repairs it with the kit.
-        LeaveVehicle();
+        TestGame.LeaveVehicle();
         Player.Position = car.Position + car.ForwardVector * 1.5f;
         TestGame.Do("Context", "wait 6000");
         Assert.Equal(1000f, car.EngineHealth);

@@ -146,11 +146,7 @@ public static class TestGame
         }
 
         var player = Game.Player.Character;
-        if (player.IsInVehicle())
-        {
-            player.IsExitingVehicle = true; // as the game sets it when the player gets out
-            Do("", "");
-        }
+        LeaveVehicle();
         player.IsPositionFrozen = player.IsInvincible = player.IsJumping = player.IsSprinting = false;
         player.Velocity = Vector3.Zero;
         // The one outfit of a first start, worn again as after an outfit change.
@@ -180,6 +176,14 @@ public static class TestGame
         Loaded.PlacedCrafts.Clear();
         JsonDatas.SaveJson();
         Do("");
+    }
+
+    /// <summary>The player gets out of the vehicle, if in one.</summary>
+    public static void LeaveVehicle()
+    {
+        if (!Game.Player.Character.IsInVehicle()) return;
+        Game.Player.Character.IsExitingVehicle = true; // as the game sets it when the player gets out
+        Do("", "");
     }
 
     /// <summary>Lets PlayerJson finish swapping the player ped for the outfit's model (a few frames).</summary>
