@@ -138,6 +138,8 @@ public static class TestGame
         var abilities = Host.Scripts.OfType<Abilities>().Single();
         foreach (var clock in typeof(Abilities).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).Where(f => f.Name.StartsWith("Last")))
             clock.SetValue(abilities, Game.GameTime - 100000);
+        // and PlayerJson's 30 s autosave starts again, so no save comes between a test's changes and its reads.
+        Host.Scripts.OfType<PlayerJson>().Single().LastSaveTime = Game.GameTime;
         if (Loaded.Quadcopter != null)
         {
             Menu.ControlQuadcopter.Checked = Menu.EquipedQuadcopter.Checked = false;
