@@ -237,7 +237,7 @@ public class RandomVehicles : Script
                     // the facing vector slightly shorter than 1, which makes the angle read a
                     // little wider.
                     float cosAngle = Vector2.Dot((Vector2)forwardDirection, directionToCapot);
-                    float angle = (float)(Math.Acos(cosAngle) * (180.0 / Math.PI));
+                    float angle = (float)(Math.Acos(Math.Min(1f, cosAngle)) * (180.0 / Math.PI));
 
                     // Facing counts as done within 8 degrees. The position is frozen so the
                     // animation stays lined up with the hood.
