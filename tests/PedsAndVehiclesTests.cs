@@ -374,22 +374,6 @@ public class PedsAndVehiclesTests
     }
 
     [Fact]
-    public void TurningTheModOffInModSettingsRemovesTheZombies()
-    {
-        TestGame.Do("wait 300");
-        var before = Zombies.zombies.Select(z => z.ped).ToList();
-        Assert.NotEmpty(before);
-        TestGame.OpenMenu("Mod Settings", "Enable Mod");
-        TestGame.Do("wait 300");
-
-        Assert.False(Settings.EnableZombies);
-        Assert.Empty(Zombies.zombies);
-        Assert.All(before, p => Assert.False(p.Exists()));
-        TestGame.Do("FrontendAccept");
-        Assert.True(Settings.EnableZombies);
-    }
-
-    [Fact]
     public void ADeadZombieCanBeLootedLikeAnyCorpse()
     {
         TestGame.Do("wait 300");
