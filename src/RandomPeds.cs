@@ -33,6 +33,7 @@ public class RandomPeds : Script
         DracarysModHelper.player.PedGroup.SeparationRange = 100;
         DeleteModBlips();
         Tick += OnTick;
+        Aborted += OnAborted;
 
     }
 

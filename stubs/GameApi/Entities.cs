@@ -499,21 +499,16 @@ namespace GTA
         public static bool operator !=(PedGroup a, PedGroup b) => !(a == b);
     }
 
-    /// <summary>A relationship group, equal by hash; relationships between groups are remembered.</summary>
+    /// <summary>A relationship group, equal by hash. The stand-in has no AI, so relations between groups change nothing.</summary>
     public struct RelationshipGroup : IEquatable<RelationshipGroup>
     {
-        private static readonly Dictionary<(int, int), Relationship> relationships = new Dictionary<(int, int), Relationship>();
 
         public RelationshipGroup(int hash) { Hash = hash; }
         public int Hash { get; }
 
         public void SetRelationshipBetweenGroups(RelationshipGroup other, Relationship relationship, bool bidirectionally = false)
         {
-            relationships[(Hash, other.Hash)] = relationship;
-            if (bidirectionally) relationships[(other.Hash, Hash)] = relationship;
         }
-        public Relationship GetRelationshipBetweenGroups(RelationshipGroup other) =>
-            relationships.TryGetValue((Hash, other.Hash), out var r) ? r : Relationship.Neutral;
 
         public static implicit operator RelationshipGroup(string name) => new RelationshipGroup(name == null ? 0 : (int)Game.GenerateHash(name));
         public static implicit operator RelationshipGroup(int hash) => new RelationshipGroup(hash);

@@ -11,7 +11,6 @@ namespace GTA
     {
         public event EventHandler Tick;
         public event KeyEventHandler KeyDown;
-        public event KeyEventHandler KeyUp;
         public event EventHandler Aborted;
 
         /// <summary>Milliseconds between two ticks of this script; 0 ticks every frame.</summary>
@@ -20,7 +19,6 @@ namespace GTA
 
         /// <summary>Blocks the script: here the game clock moves on by that time.</summary>
         public static void Wait(int ms) => Game.GameTime += System.Math.Max(0, ms);
-        public static void Yield() { }
 
         public void HostTick()
         {
@@ -29,7 +27,6 @@ namespace GTA
             Tick?.Invoke(this, EventArgs.Empty);
         }
         public void HostKeyDown(KeyEventArgs e) => KeyDown?.Invoke(this, e);
-        public void HostKeyUp(KeyEventArgs e) => KeyUp?.Invoke(this, e);
         public void HostAbort() => Aborted?.Invoke(this, EventArgs.Empty);
     }
 
@@ -46,7 +43,6 @@ namespace GTA
 
         public static bool IsControlPressed(Control control) => pressed.Contains(control) && !disabled.Contains(control);
         public static bool IsControlJustPressed(Control control) => IsControlPressed(control) && !pressedBefore.Contains(control);
-        public static bool IsControlJustReleased(Control control) => !pressed.Contains(control) && pressedBefore.Contains(control);
         public static void DisableControlThisFrame(Control control) => disabled.Add(control);
 
         internal static void NextFrame()

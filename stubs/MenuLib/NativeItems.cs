@@ -28,12 +28,10 @@ namespace LemonUI.Menus
         {
             Dictionary = dictionary;
             Normal = normal;
-            Hovered = hovered;
         }
 
         public string Dictionary { get; set; }
         public string Normal { get; set; }
-        public string Hovered { get; set; }
     }
 
     public class NativeItem
