@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.IO;
-using System.Reflection;
 using GTA;
 using GTA.Math;
 using GTA.Native;
-using Newtonsoft.Json;
 
 /// <summary>
 /// Shared helpers of the mod: the player ped, the shared random generator, small maths, on-screen
@@ -376,21 +373,12 @@ public static partial class DracarysModHelper
     /// <summary>
     /// The animal catalogue from the embedded Animals.json, read on first use.
     /// </summary>
-    public static List<AnimalData> Animals => animals ?? (animals = LoadEmbeddedJson<List<AnimalData>>("Animals.json"));
+    public static List<AnimalData> Animals => animals ?? (animals = Zombimod.Embeddedjsons.Load<List<AnimalData>>("Animals.json"));
 
     /// <summary>
     /// The tattoo catalogue from the embedded Tattoos.json, read on first use.
     /// </summary>
-    internal static Zombimod.TattooRoot tattooDatas => tattoos ?? (tattoos = LoadEmbeddedJson<Zombimod.TattooRoot>("Tattoos.json"));
-
-    private static T LoadEmbeddedJson<T>(string name)
-    {
-        using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(name))
-        using (StreamReader reader = new StreamReader(stream))
-        {
-            return JsonConvert.DeserializeObject<T>(reader.ReadToEnd());
-        }
-    }
+    internal static Zombimod.TattooRoot tattooDatas => tattoos ?? (tattoos = Zombimod.Embeddedjsons.Load<Zombimod.TattooRoot>("Tattoos.json"));
     #endregion
 }
 

@@ -15,7 +15,11 @@ namespace Zombimod
         /// </summary>
         public static GunsmithDatas GunsmithDatas { get; } = Load<GunsmithDatas>("Gunsmith.json");
 
-        private static T Load<T>(string name)
+        /// <summary>
+        /// Reads one of the embedded JSON files; the helper's animal and tattoo catalogues come
+        /// from here too.
+        /// </summary>
+        internal static T Load<T>(string name)
         {
             using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(name))
             using (StreamReader reader = new StreamReader(stream))
