@@ -138,8 +138,12 @@ public static class TestGame
         var abilities = Host.Scripts.OfType<Abilities>().Single();
         foreach (var clock in typeof(Abilities).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).Where(f => f.Name.StartsWith("Last")))
             clock.SetValue(abilities, Game.GameTime - 100000);
-        // and PlayerJson's 30 s autosave starts again, so no save comes between a test's changes and its reads.
+        // and PlayerJson's 30 s autosave and RandomPeds' spawn clocks start again, as at a start, so
+        // no save comes between a test's changes and its reads and no spawn comes before its time.
         Host.Scripts.OfType<PlayerJson>().Single().LastSaveTime = Game.GameTime;
+        var randomPeds = Host.Scripts.OfType<RandomPeds>().Single();
+        foreach (var clock in typeof(RandomPeds).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).Where(f => f.Name.EndsWith("SpawnTime")))
+            clock.SetValue(randomPeds, Game.GameTime);
         if (Loaded.Quadcopter != null)
         {
             Menu.ControlQuadcopter.Checked = Menu.EquipedQuadcopter.Checked = false;
