@@ -812,12 +812,12 @@ public class ItemsFunctionnality : Script
                 // loop.
                 foreach (var item in JsonDatas.ZombiModDatas.PlacedCrafts.ToList())
                 {
-                    // A placed craft whose parent prop was never created (for example, its model
-                    // was missing) is dropped from the save. Only one is removed per tick; the
-                    // break leaves the rest to later ticks.
+                    // Placed crafts whose parent prop was never created (for example, its model
+                    // was missing) are dropped from the save together, before the Edit build menu
+                    // is rebuilt from the entries left.
                     if (item.Data.Parent.Prop == null)
                     {
-                        JsonDatas.ZombiModDatas.PlacedCrafts.Remove(item);
+                        JsonDatas.ZombiModDatas.PlacedCrafts.RemoveAll(placed => placed.Data.Parent.Prop == null);
                         JsonDatas.SaveJson();
                         Menu.UpdatePlacedMenu();
                         break;
@@ -985,6 +985,7 @@ public class ItemsFunctionnality : Script
                         // Only the campfire's own menu is checked, because it has no submenus.
                         if (DracarysModHelper.AnyMovePressed() || !CampfireMenu.Menu.Visible)
                         {
+                            CampfireMenu.Menu.Visible = false;
                             CampfireMenu.Menu.MouseBehavior = MenuMouseBehavior.Disabled;
                             interactionState = CraftInteractionState.None;
                             player.IsPositionFrozen = false;
@@ -1039,7 +1040,7 @@ public class ItemsFunctionnality : Script
                     case CraftInteractionState.WorkbenchMenu:
                         if (DracarysModHelper.AnyMovePressed() || !Menu.pool.AreAnyVisible)
                         {
-                            WorkbenchMenu.Menu.Visible = false;
+                            Menu.pool.HideAll();
                             WorkbenchMenu.Menu.MouseBehavior = MenuMouseBehavior.Disabled;
                             interactionState = CraftInteractionState.None;
                             player.IsPositionFrozen = false;

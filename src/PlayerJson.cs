@@ -446,6 +446,21 @@ public class PlayerJson : Script
                 JsonDatas.SaveJson();
             };
 
+            // The two mixes are joined as the four rows above.
+            EventHandler<ItemChangedEventArgs<float>> mixChanged = (a, b) =>
+            {
+                Function.Call(Hash._SET_PED_HEAD_BLEND_DATA, player, ShapeFather.SelectedItem, ShapeMother.SelectedItem, 0, ToneFather.SelectedItem, ToneMother.SelectedItem, 0, ShapeMix.SelectedItem, ToneMix.SelectedItem, 0f, 0);
+                CurrentOutfit.FacialMpProp.blendData.ShapeFather = ShapeFather.SelectedItem;
+                CurrentOutfit.FacialMpProp.blendData.ShapeMother = ShapeMother.SelectedItem;
+                CurrentOutfit.FacialMpProp.blendData.ToneFather = ToneFather.SelectedItem;
+                CurrentOutfit.FacialMpProp.blendData.ToneMother = ToneMother.SelectedItem;
+                CurrentOutfit.FacialMpProp.blendData.ShapeMix = ShapeMix.SelectedItem;
+                CurrentOutfit.FacialMpProp.blendData.ToneMix = ToneMix.SelectedItem;
+                JsonDatas.SaveJson();
+            };
+            ShapeMix.ItemChanged += mixChanged;
+            ToneMix.ItemChanged += mixChanged;
+
             // 41 entries from -1.00 to 1.00 in steps of 0.05. i = 0 gives -1.00, i = 20 gives 0.00
             // and i = 40 gives 1.00.
             var floatFaceRange = Enumerable.Range(0, 41).Select(i => (float)Math.Round(-1.0f + i * (1f / 20.0f), 2)).ToArray();

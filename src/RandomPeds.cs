@@ -462,10 +462,10 @@ public class RandomPeds : Script
             }
             JsonDatas.SaveJson();
         }
-        else
+        if (customConfig != null)
         {
-            // Restoring a saved bodyguard applies its stored behaviour: a non-following one stands
-            // still indefinitely, and AllowFight decides whether it reacts to events.
+            // Restoring or re-adding a saved bodyguard applies its stored behaviour: a non-following
+            // one stands still indefinitely, and AllowFight decides whether it reacts to events.
             if (!customConfig.FollowState)
             {
                 ped.Task.StandStill(-1);

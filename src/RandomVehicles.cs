@@ -159,7 +159,7 @@ public class RandomVehicles : Script
                                 {
                                     // The list is changed while the foreach is walking it. The
                                     // break right after keeps the enumerator from moving on.
-                                    vehicle.AttachedBlip.Delete();
+                                    vehicle.AttachedBlip?.Delete();
                                     RandomBrokenVehicles.Remove(vehicle);
                                     // -4000 falls below the -3999 bound, so the next scan treats
                                     // this car as no longer broken.

@@ -162,6 +162,8 @@ public class JsonVehicle
     /// </summary>
     public void UpdateVehicle()
     {
+        // Fuel drops a wrecked car from its levels; once repaired it goes on with its saved level.
+        if (!Fuel.Vehicles.ContainsKey(Vehicle)) Fuel.Vehicles.Add(Vehicle, Data.FuelLevel);
         Data.FuelLevel = Fuel.Vehicles[Vehicle];
         Data.Position = Data.V3_ToVehPos(Vehicle.Position);
         Data.Heading = Vehicle.Heading;

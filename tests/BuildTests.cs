@@ -225,6 +225,37 @@ public class BuildTests
         Assert.Contains("[help] Press  ~INPUT_CONTEXT~to use the workbench", TestGame.Shown.Skip(from));
     }
 
+    [Theory]
+    [InlineData("Campfire", CraftType.Campfire, 1.5f, null)]
+    [InlineData("Workbench", CraftType.Workbench, 1f, "Crafts")]
+    public void AMoveKeyEndsTheSessionWithNoMenuLeftShown(string name, CraftType type, float offset, string submenu)
+    {
+        var place = Place(name, type);
+        Use(place, new Vector3(offset, 0f, 0f));
+        if (submenu != null) TestGame.Choose(submenu);
+        TestGame.Do("MoveUpOnly", "");
+
+        Assert.Equal(ItemsFunctionnality.CraftInteractionState.None, Builds.interactionState);
+        Assert.False(Menu.pool.AreAnyVisible);
+    }
+
+    [Fact]
+    public void SavedBuildsWhosePropsCannotBeMadeAllLeaveTheSave()
+    {
+        for (int i = 0; i < 2; i++)
+        {
+            var place = new PlacedCraftData { Name = "Barrier", Type = CraftType.Barrier, Data = JsonConvert.DeserializeObject<BackpackItemData>(JsonConvert.SerializeObject(Items["Barrier"])) };
+            place.Data.Parent.PropName = "";
+            JsonDatas.ZombiModDatas.PlacedCrafts.Add(place);
+        }
+        ItemsFunctionnality.init = false;
+        TestGame.Do("", "");
+        TestGame.OpenMenu("Edit build");
+
+        var saved = JsonConvert.DeserializeObject<JsonDatas>(System.IO.File.ReadAllText(JsonDatas.jsonPath)).PlacedCrafts;
+        Assert.DoesNotContain(saved, placed => placed.Data.Parent.PropName == "");
+    }
+
     [Fact]
     public void TheQuadcopterTableBuildsTheDroneAndItsParts()
     {

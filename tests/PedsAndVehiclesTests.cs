@@ -152,6 +152,40 @@ public class PedsAndVehiclesTests
     }
 
     [Fact]
+    public void ABrokenCarRemovedInTheVehiclesMenuCanStillBeDismantled()
+    {
+        var car = Drive("blista");
+        TestGame.LeaveVehicle();
+        car.EngineHealth = 0;
+        TestGame.OpenMenu("Vehicles", VehiclesJson.JsonVehicles.Single(v => v.Vehicle == car).Data.Name, "Remove");
+        TestGame.CloseMenus();
+
+        Player.Position = car.Position + car.ForwardVector * 1.5f;
+        TestGame.Do("", "SpecialAbilitySecondary", "wait 1000");
+        Assert.DoesNotContain(car, RandomVehicles.RandomBrokenVehicles);
+    }
+
+    [Fact]
+    public void ASavedCarWreckedThenRepairedIsStillSavedWithItsFuel()
+    {
+        var car = Drive("blista");
+        string name = VehiclesJson.JsonVehicles.Single(v => v.Vehicle == car).Data.Name;
+        TestGame.LeaveVehicle();
+        car.EngineHealth = -100;
+        TestGame.Do("");
+        Assert.False(Fuel.Vehicles.ContainsKey(car));
+
+        Save.Player.Backpack.Items["Vehicle repair kit"].Count = 1;
+        Player.Position = car.Position + car.ForwardVector * 1.5f;
+        TestGame.Do("Context", "wait 6000");
+        Player.SetIntoVehicle(car, VehicleSeat.Driver);
+        TestGame.Do("wait 20100");
+
+        Assert.True(Fuel.Vehicles.ContainsKey(car));
+        Assert.Contains(SavedFile["Vehicles"], v => (string)v["Data"]["Name"] == name && (int)v["Data"]["Fuel/Battery Level"] == Fuel.Vehicles[car]);
+    }
+
+    [Fact]
     public void SavedVehiclesAreRestoredWithTheirDataAtStart()
     {
         var car = Drive("blista", v =>

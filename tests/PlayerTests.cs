@@ -138,15 +138,23 @@ public class PlayerTests
         TestGame.CloseMenus();
         OpenPlayerMenu("Facial (MP only)");
         Change("Eye color", "FrontendRight");
+        TestGame.CloseMenus();
+        OpenPlayerMenu("Facial (MP only)", "Blend data");
+        Change("Shape mix", "FrontendRight");
+        Change("Tone mix", "FrontendLeft");
 
         var face = Saved.Outfits["MP"].FacialMpProp;
         Assert.Equal((9, 1), (face.Overlay.FacialHair.Variation, face.Overlay.FacialHair.MainColor));
         Assert.Equal(1, face.EyeColor);
+        Assert.Equal((0.51f, 0.49f), (face.blendData.ShapeMix, face.blendData.ToneMix));
         Assert.Equal((9, 1f, 1, 0), Host.HeadOverlayOf(player, 1));
 
         SwitchTo("Other");
         SwitchTo("MP");
         Assert.Equal((9, 1f, 1, 0), Host.HeadOverlayOf(player, 1));
+        OpenPlayerMenu("Facial (MP only)", "Blend data");
+        Assert.Contains("  Shape mix < 0.51 >", TestGame.Shown);
+        TestGame.CloseMenus();
         OpenPlayerMenu("Facial (MP only)");
         Assert.Contains("  Eye color < 1 >", TestGame.Shown);
     }
@@ -210,13 +218,18 @@ public class PlayerTests
         player.Armor = 80;
         Ped guard = World.CreatePed(new Model("a_m_y_stbla_01"), player.Position + new Vector3(2, 0, 0));
         RandomPeds.ConfigureBodyguard(guard, true);
+        RandomPeds.bodyguards.Last().FollowState = RandomPeds.bodyguards.Last().AllowFight = false;
 
         SwitchTo("Camp");
+        TestGame.Do("wait 3000");
 
         Assert.Equal(FreemodeMale, player.Model.ToString());
         Assert.Equal((150, 80), (player.Health, player.Armor));
         Assert.Contains(guard, player.PedGroup);
         Assert.Single(RandomPeds.bodyguards, bodyguard => bodyguard.ped == guard);
+        // A bodyguard saved with Follow Off and Allow Fight off keeps both.
+        Assert.Equal(ScriptTaskStatus.Performing, guard.GetScriptTaskStatus(ScriptTaskNameHash.StandStill));
+        Assert.True(guard.BlockPermanentEvents);
     }
 
     [Fact]
