@@ -366,12 +366,10 @@ namespace GTA
 
     public sealed class Camera
     {
-        internal Camera(int handle) { Handle = handle; }
-        public int Handle { get; }
+        internal Camera() { }
         public Vector3 Position { get; set; }
         public Vector3 Rotation { get; set; }
         public Vector3 ForwardVector => Quaternion.Euler(Rotation) * new Vector3(0, 1, 0);
-        public Vector3 RightVector => Quaternion.Euler(Rotation) * new Vector3(1, 0, 0);
         public Vector3 UpVector => Quaternion.Euler(Rotation) * new Vector3(0, 0, 1);
         public Vector3 Direction
         {
@@ -383,14 +381,12 @@ namespace GTA
                     (float)(System.Math.Atan2(-d.X, d.Y) * 180 / System.Math.PI));
             }
         }
-        public bool Exists() => World.cameras.Contains(this);
-        public void Delete() => World.cameras.Remove(this);
+        public void Delete() { }
     }
 
     public sealed class Pickup
     {
-        internal Pickup(int handle, Prop prop) { Handle = handle; Object = prop; }
-        public int Handle { get; }
+        internal Pickup(Prop prop) { Object = prop; }
         public Prop Object { get; }
         public Vector3 Position => Object.Position;
         public bool IsCollected => !Object.Exists();
@@ -402,8 +398,6 @@ namespace GTA
     public sealed class Player
     {
         private Ped character;
-
-        public int Handle => 0;
 
         /// <summary>The player's ped, created at the origin with model player_one on first read.</summary>
         public Ped Character
@@ -435,8 +429,6 @@ namespace GTA
             return true;
         }
 
-        public bool IsDead => Character.IsDead;
-        public bool IsAlive => Character.IsAlive;
         /// <summary>False while the player's ped is dead.</summary>
         public bool IsPlaying => Character.Exists() && Character.IsAlive;
         public bool CanControlCharacter { get; set; } = true;
@@ -511,8 +503,6 @@ namespace GTA
         }
 
         public static implicit operator RelationshipGroup(string name) => new RelationshipGroup(name == null ? 0 : (int)Game.GenerateHash(name));
-        public static implicit operator RelationshipGroup(int hash) => new RelationshipGroup(hash);
-        public static implicit operator RelationshipGroup(uint hash) => new RelationshipGroup((int)hash);
 
         public bool Equals(RelationshipGroup other) => other.Hash == Hash;
         public override bool Equals(object obj) => obj is RelationshipGroup g && Equals(g);

@@ -1,5 +1,8 @@
-// Stand-in of the game's script API (not the game): enumerations, with only the members the mod uses.
-// Hash-valued members are the game's name hash of their lower-cased name (weapons: of "weapon_" + name).
+// Stand-in of the game's script API (not the game): enumerations, with only the members that the mod, the menu
+// replacement, the tests or these stand-ins name; WeaponHash and VehicleModType hold more, as the mod goes through
+// all their values and saves them by name.
+// WeaponHash, VehicleHash and PedHash members are the game's name hash of their lower-cased name (weapons: of
+// "weapon_" + name) unless noted; ScriptTaskNameHash's values are the stand-in's own but for LookAt and Wander.
 namespace GTA
 {
     public enum Control
@@ -265,9 +268,9 @@ namespace GTA
 
     public enum Relationship { Respect, Like, Neutral, Dislike, Hate }
     public enum Formation { Default }
-    public enum CombatAbility { Poor, Average, Professional }
-    public enum CombatMovement { Stationary, Defensive, WillAdvance, WillRetreat }
-    public enum CombatRange { Near, Medium, Far, VeryFar }
+    public enum CombatAbility { Professional = 2 }
+    public enum CombatMovement { WillAdvance = 2 }
+    public enum CombatRange { Medium = 1, VeryFar = 3 }
     public enum CombatAttributes { }
     public enum FleeAttributes { }
     public enum PedConfigFlagToggles { }
@@ -288,7 +291,6 @@ namespace GTA
 
     public enum ScriptTaskStatus
     {
-        WaitingToStart = 0,
         Performing = 1,
         InProgress = Performing,
         Finished = 7,
@@ -319,15 +321,15 @@ namespace GTA
     }
     [System.Flags]
     public enum ShapeTestOptions { IgnoreGlass = 1, IgnoreSeeThrough = 2, IgnoreNoCollision = 4 }
-    public enum ShapeTestStatus { NonExistent, NotReady, Ready }
+    public enum ShapeTestStatus { Ready = 2 }
 
     public enum ExplosionType { Rocket = 4, Flare = 22 }
     public enum ForceType { MaxForceRot = 3 }
 
     public enum VehicleSeat { Driver = -1 }
-    public enum VehicleType { Automobile, Bike, QuadBike, Heli, Plane }
-    public enum VehicleClass { Compacts, Sports = 6, Super = 7 }
-    public enum VehicleLockStatus { None, Unlocked, Locked }
+    public enum VehicleType { Bike = 1, QuadBike, Heli, Plane }
+    public enum VehicleClass { Sports = 6, Super = 7 }
+    public enum VehicleLockStatus { Unlocked = 1, Locked }
     public enum VehicleDoorIndex { Hood = 4, BackRightDoor = 3 }
     public enum CargobobHook { Hook }
     public enum VehicleModType
@@ -345,6 +347,6 @@ namespace GTA
 
 namespace GTA.UI
 {
-    public enum Alignment { Center, Left, Right }
-    public enum Font { ChaletLondon, HouseScript, Monospace, ChaletComprimeCologne = 4, Pricedown = 7 }
+    public enum Alignment { Center, Left }
+    public enum Font { ChaletComprimeCologne = 4 }
 }

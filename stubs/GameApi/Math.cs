@@ -52,7 +52,7 @@ namespace GTA.Math
         public override string ToString() => $"X:{X} Y:{Y} Z:{Z}";
     }
 
-    public struct Vector2 : IEquatable<Vector2>
+    public struct Vector2
     {
         public float X;
         public float Y;
@@ -66,13 +66,6 @@ namespace GTA.Math
             if (l != 0) { X /= l; Y /= l; }
         }
         public static float Dot(Vector2 a, Vector2 b) => a.X * b.X + a.Y * b.Y;
-        public static bool operator ==(Vector2 a, Vector2 b) => a.Equals(b);
-        public static bool operator !=(Vector2 a, Vector2 b) => !a.Equals(b);
-
-        public bool Equals(Vector2 o) => X == o.X && Y == o.Y;
-        public override bool Equals(object o) => o is Vector2 v && Equals(v);
-        public override int GetHashCode() => X.GetHashCode() ^ (Y.GetHashCode() * 397);
-        public override string ToString() => $"X:{X} Y:{Y}";
     }
 
     public struct Quaternion
@@ -183,7 +176,5 @@ namespace GTA.Math
             Vector3 t = Vector3.Cross(u, v) * 2;
             return v + t * q.W + Vector3.Cross(u, t);
         }
-
-        public override string ToString() => $"X:{X} Y:{Y} Z:{Z} W:{W}";
     }
 }

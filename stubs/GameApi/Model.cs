@@ -11,13 +11,11 @@ namespace GTA
     {
         private static readonly HashSet<int> animals = new HashSet<int>(new[]
         {
-            "a_c_boar", "a_c_cat_01", "a_c_chickenhawk", "a_c_chimp", "a_c_chop", "a_c_cormorant", "a_c_cow", "a_c_coyote",
-            "a_c_crow", "a_c_deer", "a_c_hen", "a_c_husky", "a_c_mtlion", "a_c_pig", "a_c_pigeon", "a_c_poodle", "a_c_pug",
-            "a_c_rabbit_01", "a_c_rat", "a_c_retriever", "a_c_rhesus", "a_c_rottweiler", "a_c_seagull", "a_c_shepherd", "a_c_westy",
+            "a_c_cat_01", "a_c_chickenhawk", "a_c_deer", "a_c_husky", "a_c_mtlion", "a_c_rabbit_01",
         }.Select(n => (int)Game.GenerateHash(n)));
         private static readonly HashSet<int> electric = new HashSet<int>(new[]
         {
-            "voltic", "surge", "khamelion", "raiden", "neon", "cyclone", "tezeract", "imorgon", "dilettante",
+            "voltic", "surge", "dilettante",
         }.Select(n => (int)Game.GenerateHash(n)));
 
         public Model(int hash) { Hash = hash; }
@@ -44,12 +42,10 @@ namespace GTA
         }
 
         public static implicit operator Model(int hash) => new Model(hash);
-        public static implicit operator Model(uint hash) => new Model((int)hash);
         public static implicit operator Model(string name) => new Model(name);
         public static implicit operator Model(PedHash hash) => new Model(hash);
         public static implicit operator Model(VehicleHash hash) => new Model(hash);
         public static explicit operator PedHash(Model model) => (PedHash)model.Hash;
-        public static explicit operator VehicleHash(Model model) => (VehicleHash)model.Hash;
 
         public bool Equals(Model other) => other.Hash == Hash;
         public override bool Equals(object obj) => obj is Model m && Equals(m);

@@ -13,19 +13,10 @@ namespace GTA
         public event KeyEventHandler KeyDown;
         public event EventHandler Aborted;
 
-        /// <summary>Milliseconds between two ticks of this script; 0 ticks every frame.</summary>
-        public int Interval { get; set; }
-        private int lastTick = int.MinValue;
-
         /// <summary>Blocks the script: here the game clock moves on by that time.</summary>
         public static void Wait(int ms) => Game.GameTime += System.Math.Max(0, ms);
 
-        public void HostTick()
-        {
-            if (Interval > 0 && lastTick != int.MinValue && Game.GameTime - lastTick < Interval) return;
-            lastTick = Game.GameTime;
-            Tick?.Invoke(this, EventArgs.Empty);
-        }
+        public void HostTick() => Tick?.Invoke(this, EventArgs.Empty);
         public void HostKeyDown(KeyEventArgs e) => KeyDown?.Invoke(this, e);
         public void HostAbort() => Aborted?.Invoke(this, EventArgs.Empty);
     }

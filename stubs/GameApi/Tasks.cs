@@ -37,7 +37,6 @@ namespace GTA
         }
         public void TurnTo(Entity target, int duration = -1) => TurnTo(target.Position, duration);
         public void LookAt(Entity target, int duration = -1) => ped.SetTask(ScriptTaskNameHash.LookAt, duration);
-        public void LookAt(Vector3 position, int duration = -1) => ped.SetTask(ScriptTaskNameHash.LookAt, duration);
         public void StandStill(int duration) => ped.SetTask(ScriptTaskNameHash.StandStill, duration);
         public void Wander() => ped.SetTask(ScriptTaskNameHash.Wander);
 

@@ -12,7 +12,6 @@ namespace GTA.UI
         public static void FadeIn(int time) { }
         public static void ShowSubtitle(string message, int duration = 2500) => Host.Show("subtitle", message);
         public static void ShowHelpTextThisFrame(string helpText) => Host.Show("help", helpText);
-        public static void ShowHelpTextThisFrame(string helpText, bool beep) => Host.Show("help", helpText);
     }
 
     public static class Notification
@@ -39,16 +38,10 @@ namespace GTA.UI
         public Sprite(string textureDict, string textureName, SizeF size, PointF position, Color color, float rotation, bool centered)
         {
             Size = size;
-            Position = position;
-            Color = color;
-            Rotation = rotation;
             Centered = centered;
         }
 
         public SizeF Size { get; set; }
-        public PointF Position { get; set; }
-        public Color Color { get; set; }
-        public float Rotation { get; set; }
         public bool Centered { get; set; }
         public void Draw() { }
     }

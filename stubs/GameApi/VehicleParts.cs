@@ -1,4 +1,4 @@
-// Stand-in of the game's script API (not the game): a vehicle's mods and doors, which keep what is set.
+// Stand-in of the game's script API (not the game): a vehicle's mods, which keep what is set, and its doors.
 using System.Collections.Generic;
 using System.Drawing;
 
@@ -74,8 +74,7 @@ namespace GTA
 
     public sealed class VehicleDoor
     {
-        public bool IsOpen { get; private set; }
-        public void Open(bool loose = false, bool instantly = false) => IsOpen = true;
-        public void Close(bool instantly = false) => IsOpen = false;
+        public void Open(bool loose = false, bool instantly = false) { }
+        public void Close(bool instantly = false) { }
     }
 }

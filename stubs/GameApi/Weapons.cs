@@ -45,14 +45,12 @@ namespace GTA
             current = hash;
             return true;
         }
-        public bool Select(Weapon weapon) => Select(weapon.Hash);
 
         public void Remove(WeaponHash hash)
         {
             weapons.Remove(hash);
             if (current == hash) current = WeaponHash.Unarmed;
         }
-        public void Remove(Weapon weapon) => Remove(weapon.Hash);
         public void RemoveAll()
         {
             weapons.Clear();
@@ -83,7 +81,6 @@ namespace GTA
         public bool InfiniteAmmoClip { get; set; }
         public WeaponTint Tint { get; set; }
         public WeaponComponentCollection Components { get; }
-        public string DisplayName => Hash.ToString();
         public static explicit operator WeaponHash(Weapon weapon) => weapon.Hash;
     }
 
@@ -99,7 +96,6 @@ namespace GTA
                 return c;
             }
         }
-        public int Count => components.Count;
         public IEnumerator<WeaponComponent> GetEnumerator() => components.Values.ToList().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -113,13 +109,7 @@ namespace GTA
 
     public struct WeaponAsset
     {
-        public WeaponAsset(uint hash) { Hash = (int)hash; }
-        public WeaponAsset(WeaponHash hash) : this((uint)hash) { }
-        public int Hash { get; }
-        public bool IsLoaded => true;
-        public void Request() { }
-        public static implicit operator WeaponAsset(WeaponHash hash) => new WeaponAsset(hash);
-        public static explicit operator WeaponAsset(uint hash) => new WeaponAsset(hash);
+        public static implicit operator WeaponAsset(WeaponHash hash) => new WeaponAsset();
     }
 
     /// <summary>The group of each weapon, told from its name.</summary>

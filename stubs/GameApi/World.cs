@@ -1,5 +1,5 @@
 // Stand-in of the game's script API (not the game): the world, which holds every entity, blip,
-// camera, group and explosion it was asked to create and answers its queries from them. The map is
+// group and explosion it was asked to create and answers its queries from them. The map is
 // a flat ground at Z = 0.
 using System;
 using System.Collections.Generic;
@@ -14,7 +14,6 @@ namespace GTA
         private static int lastHandle;
         private static readonly Dictionary<int, Entity> entities = new Dictionary<int, Entity>();
         internal static readonly List<Blip> blips = new List<Blip>();
-        internal static readonly List<Camera> cameras = new List<Camera>();
         internal static readonly List<PedGroup> groups = new List<PedGroup>();
         internal static readonly List<Pickup> pickups = new List<Pickup>();
         private static readonly List<(Vector3 Position, ExplosionType Type, int Time)> explosions = new List<(Vector3, ExplosionType, int)>();
@@ -79,19 +78,15 @@ namespace GTA
             int value, EulerRotationOrder rotationOrder, Model model)
         {
             Prop prop = CreateProp(model.IsValid ? model : new Model((int)type), position, rotation, false, false);
-            var pickup = new Pickup(NextHandle(), prop);
+            var pickup = new Pickup(prop);
             pickups.Add(pickup);
             return pickup;
         }
 
         public static Blip CreateBlip(Vector3 position) => AddBlip(new Blip(NextHandle(), null, position));
 
-        public static Camera CreateCamera(Vector3 position, Vector3 rotation, float fieldOfView)
-        {
-            var camera = new Camera(NextHandle()) { Position = position, Rotation = rotation };
-            cameras.Add(camera);
-            return camera;
-        }
+        public static Camera CreateCamera(Vector3 position, Vector3 rotation, float fieldOfView) =>
+            new Camera { Position = position, Rotation = rotation };
         public static Camera RenderingCamera { get; set; }
 
         /// <summary>The group named so: groups of different names are different.</summary>
@@ -162,8 +157,6 @@ namespace GTA
             }
             return result;
         }
-        public static RaycastResult Raycast(Vector3 source, Vector3 direction, float maxDistance, IntersectFlags options, Entity ignoreEntity = null) =>
-            Raycast(source, source + direction.Normalized * maxDistance, options, ignoreEntity);
 
         /// <summary>Records the explosion for the explosion natives; it hurts nobody.</summary>
         public static void AddExplosion(Vector3 position, ExplosionType type, float radius, float cameraShake, Ped owner = null,
@@ -231,20 +224,9 @@ namespace GTA
 
         /// <summary>The ground's material when the probe hit the ground; entities have the default one.</summary>
         public (ShapeTestStatus, ShapeTestResult, MaterialHash) GetResultIncludingMaterial() =>
-            (ShapeTestStatus.Ready, new ShapeTestResult(result),
+            (ShapeTestStatus.Ready, new ShapeTestResult(),
                 result.DidHit && result.HitEntity == null ? World.GroundMaterial : default(MaterialHash));
     }
 
-    public struct ShapeTestResult
-    {
-        internal ShapeTestResult(RaycastResult r)
-        {
-            DidHit = r.DidHit;
-            HitPosition = r.HitPosition;
-            SurfaceNormal = r.SurfaceNormal;
-        }
-        public bool DidHit { get; }
-        public Vector3 HitPosition { get; }
-        public Vector3 SurfaceNormal { get; }
-    }
+    public struct ShapeTestResult { }
 }
