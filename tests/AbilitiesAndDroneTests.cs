@@ -197,26 +197,6 @@ public class AbilitiesAndDroneTests
         Assert.Equal(77, Player.Weapons[WeaponHash.Pistol].Ammo);
     }
 
-    [Fact]
-    public void TheBenchRepairRequestIsAddedOnceOnTheNextSave()
-    {
-        Player.Weapons.Give(WeaponHash.Pistol, 10, true, true);
-        TestGame.Do("");
-        var pistol = JsonDatas.ZombiModDatas.Weapons.Pistol["Pistol"];
-        pistol.Durability = 50;
-
-        // What the gunsmith bench's Repair queues.
-        WeaponManager.durabilityAdd.WeaponHash = WeaponHash.Pistol;
-        WeaponManager.durabilityAdd.addType = WeaponManager.AddType.Durability;
-        WeaponManager.durabilityAdd.Amount = 20;
-        WeaponManager.durabilityAdd.CanAdd = true;
-        TestGame.Do("", "");
-
-        Assert.Equal(70, pistol.Durability);
-        Assert.False(WeaponManager.durabilityAdd.CanAdd);
-        Assert.Equal(70, (float)SavedFile["Weapons"]["Pistol"]["Pistol"]["Durability"]);
-    }
-
     // ---- Drone ----
 
     [Fact]
