@@ -4,6 +4,8 @@ using System.Linq;
 using GTA;
 using GTA.Native;
 using Newtonsoft.Json;
+using Resurrection;
+using Zombimod;
 
 /// <summary>
 /// Keeps the player's weapons in JsonDatas.ZombiModDatas.Weapons, one entry per weapon name in
@@ -35,6 +37,21 @@ public static class WeaponManager
     public static bool WeaponsDurabilitiesEnabled => JsonDatas.ZombiModDatas.Settings.EnableWeaponsDurabilities;
 
     private static readonly WeaponHash[] AllWeapons = (WeaponHash[])Enum.GetValues(typeof(WeaponHash));
+
+    /// <summary>
+    /// Wear per round fired (weapon and suppressor) and per second of flashlight: the rates of the
+    /// drone's pistol and light.
+    /// </summary>
+    private const float ShotWear = 5f, LightWear = .05f;
+
+    /// <summary>
+    /// Bench class of each component of the gunsmith catalogue by hash, so a fitted suppressor or
+    /// flashlight is told as the bench tells it.
+    /// </summary>
+    private static readonly Dictionary<uint, GunsmithType> ComponentTypes = typeof(GunsmithDatas).GetProperties()
+        .SelectMany(p => ((Dictionary<string, GunsmithWeaponDatas>)p.GetValue(Embeddedjsons.GunsmithDatas)).Values)
+        .SelectMany(w => w.Components).GroupBy(c => c.Value.Hash)
+        .ToDictionary(g => g.Key, g => GunsmithMenu.Get_GB_Type(GB_Types.Component, g.First().Key));
 
     /// <summary>
     /// False until the saved weapons were given back once. A fresh ped holds none of them, so
@@ -86,9 +103,10 @@ public static class WeaponManager
 
     /// <summary>
     /// Runs every tick. Weapons still held keep their saved wear; new ones get a fresh entry and
-    /// dropped ones lose theirs. The file is written only when the weapon list, a component, a
-    /// tint or a wear value changed: ammo is updated in memory and reaches the file with the next
-    /// save.
+    /// dropped ones lose theirs. With durabilities on, use wears the weapon in hand: a weapon at 0
+    /// breaks and is taken away, a worn-out suppressor or flashlight comes off. The file is written
+    /// only when the weapon list, a component, a tint or a bench refill changed: ammo and wear from
+    /// use are updated in memory and reach the file with the next save.
     /// </summary>
     public static void SaveJsonWeapons()
     {
@@ -114,7 +132,32 @@ public static class WeaponManager
                 changed = true;
             }
 
+            // Rounds fired by the weapon in hand since the last tick. Weapons sharing its ammo lose
+            // the same count without firing, and more ammo (a pickup) is no shot.
+            bool inHand = hash == player.Weapons.Current.Hash;
+            int fired = inHand ? Math.Max(data.Ammo - weapon.Ammo, 0) : 0;
             data.Ammo = weapon.Ammo;
+
+            // Thrown weapons and cans are spent rather than worn.
+            if (WeaponsDurabilitiesEnabled && category != JsonDatas.ZombiModDatas.Weapons.Thrown)
+            {
+                data.Durability -= fired * ShotWear;
+                foreach (var component in weapon.Components)
+                {
+                    if (!component.Active || !ComponentTypes.TryGetValue((uint)component.ComponentHash, out GunsmithType type)) continue;
+                    if (type == GunsmithType.Suppressor && fired > 0)
+                        component.Active = (data.Silencer -= fired * ShotWear) > 0;
+                    else if (type == GunsmithType.Flashlight && inHand && Function.Call<bool>(Hash.IS_FLASH_LIGHT_ON, player))
+                        component.Active = (data.Flashlight -= LightWear * Game.LastFrameTime) > 0;
+                }
+                if (data.Durability <= 0)
+                {
+                    // Broken: its entry goes below with those of the weapons no longer held.
+                    player.Weapons.Remove(weapon);
+                    held.Remove(name);
+                    continue;
+                }
+            }
 
             int tint = (int)weapon.Tint;
             if (data.Tint != tint)

@@ -217,6 +217,59 @@ public class AbilitiesAndDroneTests
         Assert.Equal(70, (float)SavedFile["Weapons"]["Pistol"]["Pistol"]["Durability"]);
     }
 
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void RoundsFiredWearTheWeaponInHandUntilItBreaksOnlyWithDurabilitiesOn(bool on)
+    {
+        Settings.EnableWeaponsDurabilities = on;
+        Player.Weapons.Give(WeaponHash.Pistol, 40, true, true);
+        Player.Weapons.Give(WeaponHash.CombatPistol, 40, false, true);
+        TestGame.Do("");
+        var pistol = JsonDatas.ZombiModDatas.Weapons.Pistol["Pistol"];
+        pistol.Durability = 50;
+
+        // Three rounds fired, 5 each; the combat pistol shares the ammo. Then a pickup.
+        Player.Weapons[WeaponHash.Pistol].Ammo -= 3;
+        Player.Weapons[WeaponHash.CombatPistol].Ammo -= 3;
+        TestGame.Do("");
+        Player.Weapons[WeaponHash.Pistol].Ammo += 20;
+        TestGame.Do("");
+        Assert.Equal(on ? 35 : 50, pistol.Durability);
+        Assert.Equal(100, JsonDatas.ZombiModDatas.Weapons.Pistol["CombatPistol"].Durability);
+
+        pistol.Durability = 3;
+        Player.Weapons[WeaponHash.Pistol].Ammo -= 2;
+        TestGame.Do("");
+        Assert.Equal(!on, Player.Weapons.HasWeapon(WeaponHash.Pistol));
+        Assert.Equal(!on, SavedFile.SelectToken("Weapons.Pistol.Pistol") != null);
+    }
+
+    [Fact]
+    public void AWornOutSuppressorOrFlashlightComesOffTheWeapon()
+    {
+        Player.Weapons.Give(WeaponHash.Pistol, 40, true, true);
+        var components = Player.Weapons[WeaponHash.Pistol].Components;
+        // The pistol's suppressor and flashlight in the gunsmith catalogue.
+        components[(WeaponComponentHash)1709866683].Active = components[(WeaponComponentHash)899381934].Active = true;
+        TestGame.Do("");
+        var pistol = JsonDatas.ZombiModDatas.Weapons.Pistol["Pistol"];
+        pistol.Silencer = 7;
+        pistol.Flashlight = 0.06f;
+
+        // 5 per round, the lit flashlight 0.05 per second.
+        GTA.Host.FlashLightOn = true;
+        Player.Weapons[WeaponHash.Pistol].Ammo -= 1;
+        TestGame.Do("wait 1000");
+        Assert.Equal(2, components.Count(c => c.Active));
+        Player.Weapons[WeaponHash.Pistol].Ammo -= 1;
+        TestGame.Do("wait 500");
+        GTA.Host.FlashLightOn = false;
+
+        Assert.Equal(0, components.Count(c => c.Active));
+        Assert.Empty(SavedFile["Weapons"]["Pistol"]["Pistol"]["Components"]);
+    }
+
     // ---- Drone ----
 
     [Fact]

@@ -30,6 +30,7 @@ namespace GTA.Native
         GET_VEHICLE_XENON_LIGHT_COLOR_INDEX,
         IS_EXPLOSION_IN_AREA,
         IS_EXPLOSION_IN_SPHERE,
+        IS_FLASH_LIGHT_ON,
         IS_IPL_ACTIVE,
         REMOVE_IPL,
         REQUEST_ANIM_DICT,

@@ -118,6 +118,8 @@ namespace GTA.Native
                     return null;
                 case Hash.GET_PED_WEAPON_COMPONENT_TINT_INDEX:
                     return componentTints.TryGetValue((Entity(a[0]).Handle, UInt(a[1]), UInt(a[2])), out int tint) ? tint : 0;
+                case Hash.IS_FLASH_LIGHT_ON:
+                    return ((Ped)Entity(a[0])).IsPlayer && Host.FlashLightOn;
 
                 // The helicopter flies to its target at once and hovers at least that high above the ground.
                 case Hash.TASK_HELI_MISSION:

@@ -73,6 +73,8 @@ namespace GTA
         public static readonly Queue<string> KeyboardAnswers = new Queue<string>();
         /// <summary>Where the shown text goes; standard output unless a test sets it.</summary>
         public static Action<string> Output = Console.WriteLine;
+        /// <summary>Whether the player switched on the flashlight of the weapon in hand.</summary>
+        public static bool FlashLightOn;
 
         private static HashSet<string> shownThisFrame = new HashSet<string>();
         private static HashSet<string> shownLastFrame = new HashSet<string>();
