@@ -244,6 +244,9 @@ public class BuildTests
         Assert.Equal(15 - 2 - 2, Count("Battery"));
         Assert.Equal(15 - 1, Count("Flashlight"));
         Assert.Equal(15 - 2, Count("Weapon parts"));
+        // The drone is out, and the table keeps its props.
+        Assert.NotNull(JsonDatas.ZombiModDatas.Quadcopter.Prop);
+        Assert.True(place.Data.Children.Single().Prop.Exists());
     }
 
     [Fact]

@@ -279,6 +279,7 @@ public class WorldTests
     public void RepairingABrokenVehicleTakesAKitUnlessThePlayerMovesAway()
     {
         Vehicle car = WalkToANewBrokenVehicle();
+        World.CreateVehicle(car.Model, car.Position + car.ForwardVector * 60); // another car on the hood's line
         Items["Vehicle repair kit"].Count = 1;
 
         TestGame.Do("", "Context", "wait 1000");

@@ -76,7 +76,9 @@ namespace GTA
         public WeaponHash Hash { get; }
         internal bool IsPresent { get; set; }
         public WeaponGroup Group => WeaponGroups.Of(Hash);
-        public int Ammo { get; set; }
+        private int ammo;
+        /// <summary>Setting it on a weapon the ped does not hold gives the ped that weapon.</summary>
+        public int Ammo { get => ammo; set { ammo = value; IsPresent = true; } }
         public int MaxAmmo => Group == WeaponGroup.Melee || Group == WeaponGroup.Unarmed ? 1
             : Group == WeaponGroup.Thrown ? 25 : 9999;
         public bool InfiniteAmmo { get; set; }

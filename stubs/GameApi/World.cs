@@ -127,7 +127,7 @@ namespace GTA
         /// <summary>
         /// Hits the ground (Map), vehicles (MissionEntities), peds and props (Objects): an entity is hit
         /// where the ray enters the 1 m sphere around its position, unless the ray starts within 0.5 m of
-        /// it; the nearest hit wins.
+        /// it or the sphere lies wholly behind the start; the nearest hit wins.
         /// </summary>
         public static RaycastResult Raycast(Vector3 source, Vector3 target, IntersectFlags options, Entity ignoreEntity = null)
         {
@@ -154,7 +154,9 @@ namespace GTA
                 float along = Vector3.Dot(toEntity, dir);
                 float missSquared = toEntity.LengthSquared() - along * along;
                 if (missSquared > 1) continue;
-                float t = System.Math.Max(0, along - (float)System.Math.Sqrt(1 - missSquared));
+                float half = (float)System.Math.Sqrt(1 - missSquared);
+                if (along + half < 0) continue; // the sphere lies wholly behind the start
+                float t = System.Math.Max(0, along - half);
                 if (t > length || t >= best) continue;
                 best = t;
                 Vector3 hit = source + dir * t;

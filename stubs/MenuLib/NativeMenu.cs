@@ -57,8 +57,9 @@ namespace LemonUI.Menus
 
         /// <summary>
         /// -1 while nothing is selected: an empty menu, or one whose items were added since it was
-        /// last emptied and that was not shown yet. Setting a new valid index raises
-        /// SelectedIndexChanged and the item's Selected; other values change nothing.
+        /// last emptied and that was not shown yet. Setting a new valid index on a shown menu raises
+        /// SelectedIndexChanged and the item's Selected (a hidden menu raises them when shown);
+        /// other values change nothing.
         /// </summary>
         public int SelectedIndex
         {
@@ -68,10 +69,16 @@ namespace LemonUI.Menus
                 if (value < 0 || value >= Items.Count || value == selectedIndex)
                     return;
                 selectedIndex = value;
-                selectionRaised = true;
-                SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
-                Items[value].OnSelected();
+                if (visible)
+                    RaiseSelection();
             }
+        }
+
+        private void RaiseSelection()
+        {
+            selectionRaised = true;
+            SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
+            SelectedItem.OnSelected();
         }
 
         /// <summary>Setting true shows the menu (Opening fires); setting false on a shown menu closes it.</summary>
@@ -91,7 +98,7 @@ namespace LemonUI.Menus
             }
         }
 
-        /// <summary>Opening fires (even on a shown menu), then the current item's Selected fires once.</summary>
+        /// <summary>Opening fires (even on a shown menu), then SelectedIndexChanged and the current item's Selected fire once.</summary>
         private void Show()
         {
             selectionRaised = false;
@@ -99,8 +106,8 @@ namespace LemonUI.Menus
             visible = true;
             ShownOrder = ++shownCount;
             EnsureSelection();
-            if (!selectionRaised)
-                SelectedItem?.OnSelected();
+            if (!selectionRaised && SelectedItem != null)
+                RaiseSelection();
         }
 
         /// <summary>Selects a valid row when the menu has items but none is selected.</summary>
