@@ -48,6 +48,9 @@ namespace GTA
                 if (held.Value > GameTime) pressed.Add(held.Key);
             disabled.Clear();
             Player.Character.EndVehicleExit();
+            // The player on foot fires one round a frame of the weapon in hand while Attack is down.
+            Weapon inHand = Player.Character.Weapons.Current;
+            if (pressed.Contains(Control.Attack) && !Player.Character.IsInVehicle() && inHand.Group != WeaponGroup.Melee && inHand.Ammo > 0) inHand.Ammo--;
         }
     }
 

@@ -78,6 +78,7 @@ public class ScriptHost
                 return;
             case "type": Host.KeyboardAnswers.Enqueue(rest); break;
             case "cancel": Host.KeyboardAnswers.Enqueue(null); break;
+            case "weapon": Game.Player.Character.Weapons.Select((WeaponHash)Enum.Parse(typeof(WeaponHash), rest, true)); break;
             default:
                 if (TryParseKey(words[0], out Keys key)) KeyDown(key);
                 else Host.Press(ParseControl(words[0]));
