@@ -396,9 +396,9 @@ public class PlayerJson : Script
             ShapeMix.SelectedItem = CurrentOutfit.FacialMpProp.blendData.ShapeMix;
             ToneMix.SelectedItem = CurrentOutfit.FacialMpProp.blendData.ToneMix;
             Function.Call(Hash._SET_PED_HEAD_BLEND_DATA, player, ShapeFather.SelectedItem, ShapeMother.SelectedItem, 0, ToneFather.SelectedItem, ToneMother.SelectedItem, 0, ShapeMix.SelectedItem, ToneMix.SelectedItem, 0f, 0);
-            // Each handler writes all six blend fields from the current list selections, so the
-            // saved block always matches what was just applied.
-            ShapeFather.ItemChanged += (a, b) =>
+            // A change of any of the six rows applies the blend and writes all six fields from the
+            // current list selections, so the saved block always matches what was just applied.
+            void BlendChanged()
             {
                 Function.Call(Hash._SET_PED_HEAD_BLEND_DATA, player, ShapeFather.SelectedItem, ShapeMother.SelectedItem, 0, ToneFather.SelectedItem, ToneMother.SelectedItem, 0, ShapeMix.SelectedItem, ToneMix.SelectedItem, 0f, 0);
                 CurrentOutfit.FacialMpProp.blendData.ShapeFather = ShapeFather.SelectedItem;
@@ -408,58 +408,13 @@ public class PlayerJson : Script
                 CurrentOutfit.FacialMpProp.blendData.ShapeMix = ShapeMix.SelectedItem;
                 CurrentOutfit.FacialMpProp.blendData.ToneMix = ToneMix.SelectedItem;
                 JsonDatas.SaveJson();
-            };
-
-            ShapeMother.ItemChanged += (a, b) =>
-            {
-                Function.Call(Hash._SET_PED_HEAD_BLEND_DATA, player, ShapeFather.SelectedItem, ShapeMother.SelectedItem, 0, ToneFather.SelectedItem, ToneMother.SelectedItem, 0, ShapeMix.SelectedItem, ToneMix.SelectedItem, 0f, 0);
-                CurrentOutfit.FacialMpProp.blendData.ShapeFather = ShapeFather.SelectedItem;
-                CurrentOutfit.FacialMpProp.blendData.ShapeMother = ShapeMother.SelectedItem;
-                CurrentOutfit.FacialMpProp.blendData.ToneFather = ToneFather.SelectedItem;
-                CurrentOutfit.FacialMpProp.blendData.ToneMother = ToneMother.SelectedItem;
-                CurrentOutfit.FacialMpProp.blendData.ShapeMix = ShapeMix.SelectedItem;
-                CurrentOutfit.FacialMpProp.blendData.ToneMix = ToneMix.SelectedItem;
-                JsonDatas.SaveJson();
-            };
-
-            ToneFather.ItemChanged += (a, b) =>
-            {
-                Function.Call(Hash._SET_PED_HEAD_BLEND_DATA, player, ShapeFather.SelectedItem, ShapeMother.SelectedItem, 0, ToneFather.SelectedItem, ToneMother.SelectedItem, 0, ShapeMix.SelectedItem, ToneMix.SelectedItem, 0f, 0);
-                CurrentOutfit.FacialMpProp.blendData.ShapeFather = ShapeFather.SelectedItem;
-                CurrentOutfit.FacialMpProp.blendData.ShapeMother = ShapeMother.SelectedItem;
-                CurrentOutfit.FacialMpProp.blendData.ToneFather = ToneFather.SelectedItem;
-                CurrentOutfit.FacialMpProp.blendData.ToneMother = ToneMother.SelectedItem;
-                CurrentOutfit.FacialMpProp.blendData.ShapeMix = ShapeMix.SelectedItem;
-                CurrentOutfit.FacialMpProp.blendData.ToneMix = ToneMix.SelectedItem;
-                JsonDatas.SaveJson();
-            };
-
-            ToneMother.ItemChanged += (a, b) =>
-            {
-                Function.Call(Hash._SET_PED_HEAD_BLEND_DATA, player, ShapeFather.SelectedItem, ShapeMother.SelectedItem, 0, ToneFather.SelectedItem, ToneMother.SelectedItem, 0, ShapeMix.SelectedItem, ToneMix.SelectedItem, 0f, 0);
-                CurrentOutfit.FacialMpProp.blendData.ShapeFather = ShapeFather.SelectedItem;
-                CurrentOutfit.FacialMpProp.blendData.ShapeMother = ShapeMother.SelectedItem;
-                CurrentOutfit.FacialMpProp.blendData.ToneFather = ToneFather.SelectedItem;
-                CurrentOutfit.FacialMpProp.blendData.ToneMother = ToneMother.SelectedItem;
-                CurrentOutfit.FacialMpProp.blendData.ShapeMix = ShapeMix.SelectedItem;
-                CurrentOutfit.FacialMpProp.blendData.ToneMix = ToneMix.SelectedItem;
-                JsonDatas.SaveJson();
-            };
-
-            // The two mixes are joined as the four rows above.
-            EventHandler<ItemChangedEventArgs<float>> mixChanged = (a, b) =>
-            {
-                Function.Call(Hash._SET_PED_HEAD_BLEND_DATA, player, ShapeFather.SelectedItem, ShapeMother.SelectedItem, 0, ToneFather.SelectedItem, ToneMother.SelectedItem, 0, ShapeMix.SelectedItem, ToneMix.SelectedItem, 0f, 0);
-                CurrentOutfit.FacialMpProp.blendData.ShapeFather = ShapeFather.SelectedItem;
-                CurrentOutfit.FacialMpProp.blendData.ShapeMother = ShapeMother.SelectedItem;
-                CurrentOutfit.FacialMpProp.blendData.ToneFather = ToneFather.SelectedItem;
-                CurrentOutfit.FacialMpProp.blendData.ToneMother = ToneMother.SelectedItem;
-                CurrentOutfit.FacialMpProp.blendData.ShapeMix = ShapeMix.SelectedItem;
-                CurrentOutfit.FacialMpProp.blendData.ToneMix = ToneMix.SelectedItem;
-                JsonDatas.SaveJson();
-            };
-            ShapeMix.ItemChanged += mixChanged;
-            ToneMix.ItemChanged += mixChanged;
+            }
+            ShapeFather.ItemChanged += (a, b) => BlendChanged();
+            ShapeMother.ItemChanged += (a, b) => BlendChanged();
+            ToneFather.ItemChanged += (a, b) => BlendChanged();
+            ToneMother.ItemChanged += (a, b) => BlendChanged();
+            ShapeMix.ItemChanged += (a, b) => BlendChanged();
+            ToneMix.ItemChanged += (a, b) => BlendChanged();
 
             // 41 entries from -1.00 to 1.00 in steps of 0.05. i = 0 gives -1.00, i = 20 gives 0.00
             // and i = 40 gives 1.00.
