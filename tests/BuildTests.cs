@@ -16,12 +16,10 @@ public class BuildTests
 
     /// <summary>
     /// Adds a build to PlacedCrafts the way the save holds it (a copy of its backpack entry, no
-    /// props), away from everything else, then loads the scripts' state again as a script reload
-    /// does: the next tick rebuilds the saved builds.
+    /// props), away from everything else.
     /// </summary>
-    static PlacedCraftData Place(string name, CraftType type)
+    static PlacedCraftData Save(string name, CraftType type)
     {
-        TestGame.Do("wait 1000");
         var place = new PlacedCraftData
         {
             Name = name,
@@ -30,6 +28,17 @@ public class BuildTests
             Position = new Vector3(3000f, 3000f, 0f),
         };
         JsonDatas.ZombiModDatas.PlacedCrafts.Add(place);
+        return place;
+    }
+
+    /// <summary>
+    /// Saves a build, then loads the scripts' state again as a script reload does: the next tick
+    /// rebuilds the saved builds.
+    /// </summary>
+    static PlacedCraftData Place(string name, CraftType type)
+    {
+        TestGame.Do("wait 1000");
+        var place = Save(name, type);
         ItemsFunctionnality.init = false;
         TestGame.Do("");
         return place;
@@ -242,12 +251,7 @@ public class BuildTests
     [Fact]
     public void SavedBuildsWhosePropsCannotBeMadeAllLeaveTheSave()
     {
-        for (int i = 0; i < 2; i++)
-        {
-            var place = new PlacedCraftData { Name = "Barrier", Type = CraftType.Barrier, Data = JsonConvert.DeserializeObject<BackpackItemData>(JsonConvert.SerializeObject(Items["Barrier"])) };
-            place.Data.Parent.PropName = "";
-            JsonDatas.ZombiModDatas.PlacedCrafts.Add(place);
-        }
+        for (int i = 0; i < 2; i++) Save("Barrier", CraftType.Barrier).Data.Parent.PropName = "";
         ItemsFunctionnality.init = false;
         TestGame.Do("", "");
         TestGame.OpenMenu("Edit build");
