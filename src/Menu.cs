@@ -560,6 +560,7 @@ public class Menu : Script
     public static void UpdatePlacedMenu()
     {
         PlacedCraftMenu.Clear();
+        foreach (var old in PlacedSubMenu.Keys) pool.Remove(old);
         PlacedSubMenu.Clear();
 
         // The list is iterated as a snapshot because Dismantle removes entries from PlacedCrafts
@@ -715,6 +716,7 @@ public class Menu : Script
         _bodyguards.Opening += (a, b) =>
         {
             _bodyguards.Clear();
+            foreach (var old in BGMenus) pool.Remove(old.Item2);
             BGMenus.Clear();
             // The focused bodyguard is cleared on each opening, and the loop leaves it set to the
             // last bodyguard built. Moving the selection then picks the matching entry in BGMenus,
@@ -803,9 +805,8 @@ public class Menu : Script
 
                 _bgRelease.Activated += (s, e) =>
                 {
-                    // Releasing a bodyguard rebuilds the list and returns to it.
+                    // Releasing a bodyguard returns to the list, which its Opening rebuilds.
                     RandomPeds.RemoveFromRandomPeds(bodyguard.ped);
-                    UpdateBodyguards();
                     _bgSubMenu.MouseBehavior = MenuMouseBehavior.Disabled;
                     _bgSubMenu.Visible = false;
                     _bodyguards.Visible = true;
@@ -906,13 +907,13 @@ public class Menu : Script
         {
 
             JsonDatas.ZombiModDatas.Settings.EnableZombiesBlips = EnableZBlips.Checked;
-            // Toggling this reapplies the perception settings to every live zombie. Hearing range
-            // is always reset to 300.
+            // Toggling this reapplies the perception settings to every live zombie. Seeing and
+            // hearing ranges are always reset to 300.
             foreach (var p in Zombies.zombies)
             {
                 Function.Call(Hash.SET_PED_TARGET_LOSS_RESPONSE, p.ped, EnableZBlips.Checked);
                 Function.Call(Hash.SET_PED_HIGHLY_PERCEPTIVE, p.ped, EnableZBlips.Checked);
-                Function.Call(Hash.SET_PED_SEEING_RANGE, p.ped, EnableZBlips.Checked);
+                Function.Call(Hash.SET_PED_SEEING_RANGE, p.ped, 300f);
                 Function.Call(Hash.SET_PED_HEARING_RANGE, p.ped, 300f);
             }
             JsonDatas.SaveJson();

@@ -120,7 +120,7 @@ public class Zombies : Script
         bool blips = JsonDatas.ZombiModDatas.Settings.EnableZombiesBlips;
         Function.Call(Hash.SET_PED_TARGET_LOSS_RESPONSE, ped, blips);
         Function.Call(Hash.SET_PED_HIGHLY_PERCEPTIVE, ped, blips);
-        Function.Call(Hash.SET_PED_SEEING_RANGE, ped, blips);
+        Function.Call(Hash.SET_PED_SEEING_RANGE, ped, 300f);
         Function.Call(Hash.SET_PED_HEARING_RANGE, ped, 300f);
 
         zombies.Add(pedConfig);

@@ -20,6 +20,8 @@ namespace LemonUI
                 menus.Add(menu);
         }
 
+        public void Remove(NativeMenu menu) => menus.Remove(menu);
+
         public bool AreAnyVisible => menus.Any(m => m.Visible);
 
         public void HideAll()
