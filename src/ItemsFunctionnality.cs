@@ -859,9 +859,11 @@ public class ItemsFunctionnality : Script
                                 text = "store or pick items from storage";
                                 break;
                             // A door never shows a prompt. Its first child is the moving leaf, so
-                            // a door entry must have at least one child.
+                            // a door entry must have at least one child. A leaf whose model was
+                            // missing at load was never made, and the door stands without it.
                             case CraftType.Door:
                                 shouldDisplay = false;
+                                if (item.Data.Children[0].Prop == null) break;
                                 // Within 2 units the leaf is unfrozen so the player can push it
                                 // open.
                                 if (player.Position.DistanceTo(item.Data.Parent.Prop.Position) < Distance)

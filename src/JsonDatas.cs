@@ -123,17 +123,19 @@ public class JsonDatas
             var backupQuadcopterProp = ZombiModDatas.Quadcopter?.Prop;
             var originalRandomPeds = RandomPeds.randomPeds;
 
-            ZombiModDatas = JsonConvert.DeserializeObject<JsonDatas>(
+            var loaded = JsonConvert.DeserializeObject<JsonDatas>(
                 File.ReadAllText(jsonPath)
             );
 
             // Only vehicles, placed crafts, bodyguards and the drone prop survive a reload;
-            // settings, player data and weapons come from disk.
-            ZombiModDatas.Vehicles = backupVehicles;
-            ZombiModDatas.PlacedCrafts = backupPlacedCrafts;
-            if (ZombiModDatas.Quadcopter != null) ZombiModDatas.Quadcopter.Prop = backupQuadcopterProp;
+            // settings, player data and weapons come from disk. The loaded data replaces the data
+            // in play only once all of it is set, so a file that can't be read changes nothing.
+            loaded.Vehicles = backupVehicles;
+            loaded.PlacedCrafts = backupPlacedCrafts;
+            if (loaded.Quadcopter != null) loaded.Quadcopter.Prop = backupQuadcopterProp;
             RandomPeds.randomPeds = originalRandomPeds;
-            ZombiModDatas.Bodyguards = backupBodyguards;
+            loaded.Bodyguards = backupBodyguards;
+            ZombiModDatas = loaded;
         }
         catch (Exception ex)
         {

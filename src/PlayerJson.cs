@@ -233,10 +233,10 @@ public class PlayerJson : Script
                     if (Abilities.Hunger.Value <= 30) Abilities.Hunger.Value = 60;
                 }
 
-                // When the model differs outside a respawn, the current model is adopted into the
-                // outfit and saved. The outfit therefore follows model changes made by other
-                // means.
-                if (!RespawnAfterDeath && Game.Player.IsPlaying)
+                // When the model differs outside a respawn and outside an outfit change still
+                // under way, the current model is adopted into the outfit and saved. The outfit
+                // therefore follows model changes made by other means.
+                if (!RespawnAfterDeath && Game.Player.IsPlaying && ChangeState == ChangeModelState.None)
                 {
                     if (CurrentOutfit.Model != player.Model.ToString())
                     {

@@ -99,6 +99,13 @@ public class BuildTests
         TestGame.Do("");
         Assert.True(leaf.IsPositionFrozen);
         Assert.Equal(place.Data.Parent.Prop.Rotation, leaf.Rotation);
+
+        // A door whose leaf model is missing stands without it, near and away.
+        Save("Door", CraftType.Door).Data.Children[0].PropName = "";
+        ItemsFunctionnality.init = false;
+        TestGame.Do("", "");
+        Player.Position = place.Position + new Vector3(0f, -1f, 0f);
+        TestGame.Do("");
     }
 
     [Fact]

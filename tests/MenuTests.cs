@@ -225,6 +225,12 @@ public class MenuTests
 
         TestGame.Do("FrontendAccept");
         Assert.Equal(saved, JsonDatas.ZombiModDatas.Player.Backpack.Items["Wood"].Count);
+
+        // An empty save file reloads nothing, and the data in play stays.
+        var inPlay = JsonDatas.ZombiModDatas;
+        File.WriteAllText(JsonDatas.jsonPath, "");
+        TestGame.Do("FrontendAccept");
+        Assert.Same(inPlay, JsonDatas.ZombiModDatas);
     }
 
     [Fact]

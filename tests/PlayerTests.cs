@@ -92,7 +92,12 @@ public class PlayerTests
         Assert.NotSame(PlayerJson.CurrentOutfit, Saved.Outfits["Camp_0"]);
         Assert.Contains("  Camp_1", TestGame.Shown);
 
+        // While the player can't take the new model, the change waits and the outfit keeps its model.
+        Game.Player.CanControlCharacter = false;
         TestGame.Choose("Camp");
+        TestGame.Do("wait 300");
+        Game.Player.CanControlCharacter = true;
+        Assert.Equal(FreemodeMale, Saved.Outfits["Camp"].Model);
         TestGame.Do("wait 300");
         Assert.Equal("Camp", Saved.CurrentOutfitName);
         Assert.Equal(FreemodeMale, player.Model.ToString());
