@@ -282,9 +282,10 @@ public class RandomPeds : Script
                     pedmodel.Request();
                     // The spawn is abandoned without resetting the timer, so it is retried next
                     // tick when no ground position was found or the model has not finished
-                    // loading.
-                    if (pos == Vector3.Zero || !pedmodel.IsLoaded) return;
+                    // loading; the group made for it is deleted, as a new one is made then.
+                    if (pos == Vector3.Zero || !pedmodel.IsLoaded) { attackerPedGroup.Delete(); return; }
                     Ped leaderPed = World.CreatePed(pedmodel, pos);
+                    pedmodel.MarkAsNoLongerNeeded();
                     if (leaderPed != null)
                     {
                         leaderPed.RelationshipGroup = RelationShips.SurvivorGroup;
@@ -295,11 +296,13 @@ public class RandomPeds : Script
 
                             Ped ped = null;
                             // Keeps creating random peds until a human one appears, deleting any
-                            // non-human result so animals never join a survivor group.
+                            // non-human result so animals never join a survivor group; a failed
+                            // creation (a full ped pool) ends the try and the follower is skipped.
                             while (ped == null || !ped.IsHuman)
                             {
                                 if (ped != null) ped.Delete();
                                 ped = World.CreateRandomPed(pos);
+                                if (ped == null) break;
                             }
                             if (ped != null)
                             {
@@ -325,6 +328,7 @@ public class RandomPeds : Script
                     }
                     else
                     {
+                        attackerPedGroup.Delete();
                         return;
                     }
 
@@ -517,7 +521,8 @@ public class RandomPeds : Script
 
 
         // Every ped in the world that is neither the player, a zombie nor already tracked is
-        // classified once and added to randomPeds.
+        // classified once and added to randomPeds, unless it is of no known kind (deleted if
+        // alive, released if dead).
         var peds = World.GetAllPeds();
         for (int p = 0; p < peds.Length; p++)
         {
@@ -556,6 +561,7 @@ public class RandomPeds : Script
             else if( ped.IsAlive)
             {
                 ped.Delete();
+                continue;
             }
             else
             {
@@ -793,8 +799,8 @@ public class RandomPeds : Script
                         }
                     }
                     // Every living attacker is switched to the enemy group once and ordered to
-                    // fight hated targets within 200 m; the group record is then dropped so it is
-                    // never reused as friendly.
+                    // fight hated targets within 200 m; the group record of an attacker is then
+                    // dropped so it is never reused as friendly.
                     if (AttackerPeds != null && AttackerPeds.Count > 0)
                     {
                         foreach (Ped item in AttackerPeds)
@@ -807,7 +813,7 @@ public class RandomPeds : Script
                                 item.Task.CombatHatedTargetsAroundPed(200, 0);
                             }
                         }
-                        survivorGroups.Remove(survivorGroups.FirstOrDefault(grp => grp.Contains(pedConfig.ped)));
+                        if (AttackerPeds.Contains(pedConfig.ped)) survivorGroups.Remove(survivorGroups.FirstOrDefault(grp => grp.Contains(pedConfig.ped)));
                     }
                     if (pedConfig.ped.RelationshipGroup == RelationShips.EnemySurvivorGroup)
                     {

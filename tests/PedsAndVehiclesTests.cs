@@ -342,6 +342,50 @@ public class PedsAndVehiclesTests
     }
 
     [Fact]
+    public void HurtingOneMemberOfAFriendlyGroupTurnsTheWholeGroupHostileWhileOthersAttack()
+    {
+        var attacker = PedNear("a_m_y_stbla_01", "SURVIVORS", 20);
+        var group = new PedGroup();
+        var members = Enumerable.Range(0, 3).Select(i => World.CreatePed(new Model("a_m_y_stbla_01"), Player.Position + new Vector3(30, i, 0))).ToList();
+        foreach (var member in members)
+        {
+            member.RelationshipGroup = "SURVIVORS";
+            group.Add(member, member == members[0]);
+        }
+        TestGame.Do("");
+        attacker.ApplyDamage(10, Player);
+        TestGame.Do("");
+        Assert.Equal(RelationShips.EnemySurvivorGroup, attacker.RelationshipGroup);
+
+        members[1].ApplyDamage(10, Player);
+        TestGame.Do("");
+        Assert.All(members, m => Assert.Equal(RelationShips.EnemySurvivorGroup, m.RelationshipGroup));
+    }
+
+    [Fact]
+    public void WithThePedPoolFullASurvivorSpawnLeavesNoGroupBehindNorHangs()
+    {
+        var groups = (System.Collections.IList)typeof(World).GetField("groups", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        TestGame.Do("wait 1000");
+        try
+        {
+            // No room even for the leader: each due tick's try fails.
+            World.PedPoolSize = World.GetAllPeds().Length;
+            int before = groups.Count;
+            TestGame.Do("wait 120000");
+            Assert.Equal(before, groups.Count);
+
+            // Room for the leader alone: the followers cannot be made.
+            World.PedPoolSize++;
+            var spawn = new System.Threading.Thread(() => TestGame.Do("", "")) { IsBackground = true };
+            spawn.Start();
+            Assert.True(spawn.Join(10000), "the spawn never ends");
+            Assert.Single(RandomPeds.randomPeds, p => p.pedType == Z_type.Survivor);
+        }
+        finally { World.PedPoolSize = int.MaxValue; }
+    }
+
+    [Fact]
     public void ACatNearThePlayerCanBeAdopted()
     {
         var cat = PedNear("a_c_cat_01", null);

@@ -23,6 +23,8 @@ namespace GTA
         public const float GroundHeight = 0;
         /// <summary>What the ground is made of, as probes of the map report it.</summary>
         public static MaterialHash GroundMaterial { get; set; }
+        /// <summary>How many peds the game's ped pool holds: creating a ped in a full pool gives null.</summary>
+        public static int PedPoolSize { get; set; } = int.MaxValue;
 
         internal static int NextHandle() => ++lastHandle;
         internal static Blip AddBlip(Blip blip) { blips.Add(blip); return blip; }
@@ -48,7 +50,7 @@ namespace GTA
 
         public static Ped CreatePed(Model model, Vector3 position, float heading = 0)
         {
-            if (!model.IsValid) return null;
+            if (!model.IsValid || entities.Values.OfType<Ped>().Count() >= PedPoolSize) return null;
             var ped = Add(new Ped(NextHandle(), model, position));
             ped.Heading = heading;
             return ped;
