@@ -347,8 +347,8 @@ public class VehiclesJson : Script
         Tick += (a, b) =>
         {
             // Saved vehicles spawn one per tick, at least 200 ms apart; each return leaves init
-            // false so the loop resumes on the next tick. The menu is built only after all of them
-            // exist.
+            // false so the loop resumes on the next tick. A vehicle that fails to spawn is passed
+            // over (the tracking below drops it); the menu is built once every one was tried.
             if (!init)
             {
                 if (JsonVehicles.Count > 0)
@@ -361,7 +361,7 @@ public class VehiclesJson : Script
                             {
                                 v.LoadVehicle();
                                 if (v.Vehicle == null)
-                                    return;
+                                    continue;
                             }
                             else
                             {

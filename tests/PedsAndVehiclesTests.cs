@@ -219,6 +219,19 @@ public class PedsAndVehiclesTests
     }
 
     [Fact]
+    public void ASavedVehicleWhoseModelFailsToSpawnDoesNotHoldUpTheStart()
+    {
+        // A model the game lacks (the stand-in's one invalid model).
+        VehiclesJson.JsonVehicles.Add(new JsonVehicle { Data = new JsonVehicleData { Name = "Gone", Model = "0x00000000" } });
+        VehiclesJson.init = false;
+        TestGame.Do("wait 300");
+        Assert.True(VehiclesJson.init);
+
+        var car = Drive("blista");
+        Assert.Contains(VehiclesJson.JsonVehicles, v => v.Vehicle == car);
+    }
+
+    [Fact]
     public void ABrokenVehicleIsSavedOnlyOnceRepaired()
     {
         var car = World.CreateVehicle(new Model("blista"), Player.Position + new Vector3(0, 10, 0));
