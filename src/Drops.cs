@@ -127,8 +127,14 @@ public class Drops : Script
             // target, the grab is repeated every tick so the crate stays hooked during the flight.
             case DropPhase.GoToDestination: //attach
                 // It counts as arrived only once it has slowed to 1.5 or less and is within 20 m,
-                // so the crate is released at a hover and not dropped while flying.
-                if (drop.vehicle.Speed <= 1.5f && drop.vehicle.Position.DistanceTo2D(drop.destinationPosition) < 20f)
+                // so the crate is released at a hover and not dropped while flying. A helicopter
+                // destroyed or a pilot killed on the way ends the drop, so a later flare is heard;
+                // the next Start deletes what is left of it.
+                if (drop.vehicle.IsDead || drop.driver.IsDead)
+                {
+                    drop.phase = DropPhase.None;
+                }
+                else if (drop.vehicle.Speed <= 1.5f && drop.vehicle.Position.DistanceTo2D(drop.destinationPosition) < 20f)
                 {
                     CargoBobHookReleaseEntity(drop.vehicle, drop.prop);
                     // After release the pilot is sent 300 m ahead at a higher speed so it leaves

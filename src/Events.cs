@@ -1485,8 +1485,10 @@ public class Events : Script
                 break;
             case LootState.Looting:
                 // The sequence moves on once the pickup clip passes 90% of its length, rather than
-                // waiting for it to finish fully.
-                if (DracarysModHelper.player.GetAnimationCurrentTime(new CrClipAsset("pickup_object", "pickup_low")) > 0.9f)
+                // waiting for it to finish fully, or once the clip's length has passed since it
+                // started, for a clip cut short (the player hit or ragdolled) reads 0.
+                if (DracarysModHelper.player.GetAnimationCurrentTime(new CrClipAsset("pickup_object", "pickup_low")) > 0.9f
+                    || Game.GameTime - animTime >= Function.Call<float>(Hash.GET_ANIM_DURATION, "pickup_object", "pickup_low") * 1000f)
                 {
                     lootState = LootState.End;
                 }

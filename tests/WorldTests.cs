@@ -64,6 +64,23 @@ public class WorldTests
     }
 
     [Fact]
+    public void ACrateWhosePickupIsCutShortIsLootedAndTheNextCanBeLooted()
+    {
+        var crash = Script<Events>().events.Where(e => e.eventType == Events.EventType.CrashedCargo).OrderBy(e => e.SpawnedTime + e.Interval).First();
+        using (new RiggedRandom((min, max) => min == 0 && max == 101 ? 0 : (int?)null))
+            WaitUntilDue(crash);
+        var loot = crash.Lootables.OrderByDescending(l => crash.Lootables.Where(o => o != l).Min(o => o.Position.DistanceTo(l.Position))).First();
+        Player.Position = loot.Prop.Position + new Vector3(1.5f, 0, 0);
+        TestGame.Do("", "Context");
+        for (int i = 0; i < 20 && Script<Events>().lootState != Events.LootState.Looting; i++) TestGame.Do("");
+        Player.Task.ClearAll(); // the player is hit: the pickup clip stops
+        TestGame.Do("wait 1500");
+
+        Assert.True(loot.isLooted);
+        Assert.Equal(Events.LootState.None, Script<Events>().lootState);
+    }
+
+    [Fact]
     public void ADealerTradesOnlyWhenThePlayerHasEverythingHeWants()
     {
         var dealer = Script<Events>().events.Where(e => e.eventType == Events.EventType.Dealer).OrderBy(e => e.SpawnedTime + e.Interval).First();
@@ -146,6 +163,29 @@ public class WorldTests
         Assert.Equal(15, Player.Weapons[WeaponHash.Pistol].Ammo);
         Assert.Equal(1, Items["Water"].Count);
         Assert.Contains(TestGame.Shown.Skip(shown), line => line.StartsWith("[notification] Pistol\n") && line.Contains("Water : 1\n"));
+    }
+
+    [Fact]
+    public void AHelicopterShotDownOnItsWayLetsTheNextFlareCallAnother()
+    {
+        var drops = Script<Drops>();
+        Vector3 flare = drops.drop.AreaToNotCheck + new Vector3(200, -100, 0);
+        flare.Z = 0;
+        Player.Position = flare + new Vector3(5, 0, 0);
+        World.AddExplosion(flare, ExplosionType.Flare, 1, 0);
+        for (int i = 0; i < 20 && drops.drop.phase != Drops.DropPhase.GoToDestination; i++) TestGame.Do("");
+        // Shot down on its way: the wreck lies short of the flare.
+        Vehicle first = drops.drop.vehicle;
+        first.Position = flare + new Vector3(60, 0, 50);
+        first.ApplyDamage(1000);
+        TestGame.Do("wait 1000");
+
+        Vector3 next = flare + new Vector3(100, 0, 0);
+        Player.Position = next + new Vector3(5, 0, 0);
+        World.AddExplosion(next, ExplosionType.Flare, 1, 0);
+        TestGame.Do("wait 1000");
+        Assert.NotEqual(first, drops.drop.vehicle);
+        Assert.True(drops.drop.prop.Position.DistanceTo(next) < 2);
     }
 
     [Fact]
