@@ -468,11 +468,14 @@ public class Environment: Script
                     // Paint cans get a random tint from 0 to 4, since Random.Next excludes 5.
                     Function.Call(Hash.SET_OBJECT_TINT_INDEX, t.Prop, selected);
                 }
-                // The prop is snapped to ground height; if no ground is found the prop stays where
-                // it is and is not registered, so the spawn timer does not reset.
+                // The prop is snapped to ground height; if no ground is found the prop is deleted
+                // and not registered, so the spawn timer does not reset.
                 t.Prop.Position = DracarysModHelper.GetGroundOfPosition(t.Prop.Position);
                 if (t.Prop.Position == Vector3.Zero)
+                {
+                    t.Prop.Delete();
                     return;
+                }
                 // The half-unit lift keeps the prop from starting inside the ground; the per-type
                 // offset then sinks trees and snowmen back down, so a tree ends 0.1 units below
                 // ground.
@@ -756,6 +759,9 @@ public class Environment: Script
                             if (goingstep == GotoSteps.Stop) 
                             {
                                 aisleState = AnimState.Start0;
+                                // The searched shelf is kept for the explosion state machine,
+                                // as the nearest one may be another, or none, when the search ends.
+                                toExplode = nearestAisle;
                                 // The search timer resets when the animation starts, not when it
                                 // ends, so the shelf cannot be picked a second time while the
                                 // player is still animating.
@@ -821,9 +827,8 @@ public class Environment: Script
                         loots += string.Format("{0} : {1}\n", match.Key, match.Value);
                     }
                     DracarysModHelper.Notify(loots);
-                    // The shelf being searched is handed to the explosion state machine, which
-                    // runs alongside the exit animation.
-                    toExplode = nearestAisle;
+                    // The shelf searched (kept in toExplode when the search started) is handed to
+                    // the explosion state machine, which runs alongside the exit animation.
                     
                     explodeState = ExplodeState.GoDown0;
                     aisleState = AnimState.Exit1;
@@ -889,11 +894,11 @@ public class Environment: Script
             //LootAbleAisle Checker for not existing
             if (LootableAisles.Count > 0)
             {
-                // Entries whose prop reference is null are dropped; the loop runs over a copy so
-                // removing from the list is allowed.
+                // Entries whose prop is null or no longer exists (streamed out) are dropped; the
+                // loop runs over a copy so removing from the list is allowed.
                 foreach (LootableAisle l in LootableAisles.ToList())
                 {
-                    if (l.Prop == null)
+                    if (l.Prop == null || !l.Prop.Exists())
                     {
                         LootableAisles.Remove(l);
                     }

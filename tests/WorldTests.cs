@@ -262,6 +262,22 @@ public class WorldTests
     }
 
     [Fact]
+    public void AShopAisleSearchedWhileThePlayerIsKnockedAwayIsStillTheOneSunkAndRaised()
+    {
+        Prop shelf = World.CreateProp(new Model(0x0B18AA09), new Vector3(500, 500, 0), false, false);
+        Player.Position = shelf.Position + new Vector3(1, 0, 0);
+        TestGame.Do("", "Context");
+        for (int i = 0; i < 100 && Environment.aisleState != Environment.AnimState.Loop1; i++) TestGame.Do("");
+        // A zombie's blow knocks the player 3 m back from the shelf before the search ends.
+        Player.Position = shelf.Position + new Vector3(3, 0, 0);
+        TestGame.Do("wait 3000");
+
+        Assert.Equal(Environment.AnimState.None, Environment.aisleState);
+        Assert.Equal(new Vector3(500, 500, 0), shelf.Position);
+        shelf.Delete();
+    }
+
+    [Fact]
     public void ALootAppearsAroundThePlayerEveryNinetySecondsAndIsPickedUp()
     {
         TestGame.Do("wait 90000");
