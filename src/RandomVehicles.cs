@@ -222,10 +222,11 @@ public class RandomVehicles : Script
 
                 case RepairSteps.TurningToVeh:
                     // If the player drifts more than 0.5 away while turning, the walk starts
-                    // again. This tick still goes on to test the angle.
+                    // again, and the angle is not tested this tick.
                     if (DracarysModHelper.player.Position.DistanceTo2D(positionToRepair) > 0.5f)
                     {
                         RepairingSteps = RepairSteps.StartGotTo;
+                        break;
                     }
                     Vector2 directionToCapot = (Vector2)(VehicleToRepair.Position - DracarysModHelper.player.Position);
                     directionToCapot.Normalize();
@@ -329,10 +330,10 @@ public class RandomVehicles : Script
                 {
                     foreach (Vehicle item in nearbyVehicles)
                     {
-                        // Only persistent cars within 5 units are deleted, so the new car does not
-                        // overlap them. Tracked broken cars are persistent and can be removed here
-                        // too.
-                        if (item.IsPersistent)
+                        // Only tracked broken cars within 5 units are deleted (and dropped from
+                        // the list), so the new car does not overlap them; other persistent cars,
+                        // such as the player's saved ones, are left alone.
+                        if (item.IsPersistent && RandomBrokenVehicles.Remove(item))
                         {
                             item.Delete();
                         }
