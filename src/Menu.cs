@@ -119,7 +119,7 @@ public class Menu : Script
 
             // Stored counts are clamped to 0..backpack max before display. An over-full or
             // negative count from the save file is corrected in place here.
-            ZombiModDatas.Player.Backpack.Items[source.Key].Count = (int)Clamp(ZombiModDatas.Player.Backpack.Items[source.Key].Count, 0, (float)JsonDatas.GetBackpackMax());
+            ZombiModDatas.Player.Backpack.Items[source.Key].Count = (int)Clamp(ZombiModDatas.Player.Backpack.Items[source.Key].Count, 0, JsonDatas.GetBackpackMax());
             ressource.AltTitle = ZombiModDatas.Player.Backpack.Items[source.Key].Count.ToString() + "/" + JsonDatas.GetBackpackMax().ToString();
             ressource.Description = source.Value.Description;
             // SourceType 0 means resources, 1 usable items and 2 builds. Any other value is listed
@@ -171,11 +171,11 @@ public class Menu : Script
         {
             // Item titles double as backpack dictionary keys, so a menu title must match its data
             // key exactly.
-            Dictionary<string, int> source = ZombiModDatas.Player.Backpack.Items[InventoryMenu.SelectedItem.Title].Recipe;
-            RecipeSMenu.UpdateElements([.. source.Keys]);
+            Dictionary<string, int> recipe = ZombiModDatas.Player.Backpack.Items[InventoryMenu.SelectedItem.Title].Recipe;
+            RecipeSMenu.UpdateElements([.. recipe.Keys]);
             foreach (var e in RecipeSMenu.Elements)
             {
-                e.RecipeCount = source[e.Source];
+                e.RecipeCount = recipe[e.Source];
             }
         };
         InventoryMenu.ItemActivated += (a, b) =>
@@ -213,18 +213,17 @@ public class Menu : Script
             // Workbench entry as custom text.
             if (CraftMenu.SelectedItem.Title == "Workbench" || CraftMenu.SelectedItem.Title == "Campfire")
             {
-                Dictionary<string, int> source = ZombiModDatas.Player.Backpack.Items[CraftMenu.SelectedItem.Title].Recipe;
-                RecipeSMenu.UpdateElements([.. source.Keys]);
+                Dictionary<string, int> recipe = ZombiModDatas.Player.Backpack.Items[CraftMenu.SelectedItem.Title].Recipe;
+                RecipeSMenu.UpdateElements([.. recipe.Keys]);
                 foreach (var e in RecipeSMenu.Elements)
                 {
-                    e.RecipeCount = source[e.Source];
+                    e.RecipeCount = recipe[e.Source];
                 }
                 RecipeSMenu.Elements[0].ShowType = ElementShowType.Full;
             }
             else
             {
-                string[] values = ["Workbench"];
-                RecipeSMenu.UpdateElements(values);
+                RecipeSMenu.UpdateElements(["Workbench"]);
                 RecipeSMenu.Elements[0].ShowType = ElementShowType.CustomText;
             }
 
@@ -279,18 +278,18 @@ public class Menu : Script
         var positions = new List<NativeDynamicItem<float>> { PosX, PosY, PosZ };
         foreach (var position in positions)
         {
-            position.ItemChanged += (currentValue, value) =>
+            position.ItemChanged += (s, e) =>
             {
-                float i = float.Parse(mult.SelectedItem);
-                float direction = value.Direction == Direction.Right ? i : -i;
+                float step = float.Parse(mult.SelectedItem);
+                float delta = e.Direction == Direction.Right ? step : -step;
                 // Each nudge is rounded to 2 decimals so repeated 0.1 or 0.01 steps do not build
                 // up float error. For example, 0.1 added three times stays 0.3.
-                value.Object = (float)Math.Round(value.Object + direction, multPrecision);
+                e.Object = (float)Math.Round(e.Object + delta, multPrecision);
 
                 var offset = JsonDatas.ZombiModDatas.Quadcopter.Offset;
-                var Offset = new Vector3(position == PosX ? value.Object : offset.X,
-                                         position == PosY ? value.Object : offset.Y,
-                                         position == PosZ ? value.Object : offset.Z);
+                var Offset = new Vector3(position == PosX ? e.Object : offset.X,
+                                         position == PosY ? e.Object : offset.Y,
+                                         position == PosZ ? e.Object : offset.Z);
                 JsonDatas.ZombiModDatas.Quadcopter.Offset = Offset;
                 // Every offset change is written to the save file immediately.
                 JsonDatas.SaveJson();
@@ -398,8 +397,7 @@ public class Menu : Script
                     QT_SMenuDraw = false;
                     if (QuadcopterMenu.SelectedItem == Recharge)
                     {
-                        string[] values = ["Battery"];
-                        QuadcopterSMenu.UpdateElements(values);
+                        QuadcopterSMenu.UpdateElements(["Battery"]);
                         QuadcopterSMenu.IsRecipe = true;
                         QuadcopterSMenu.Elements[0].RecipeCount = 1;
                         QT_SMenuDraw = true;
@@ -432,17 +430,17 @@ public class Menu : Script
                 };
                 // Brightness options are 0, 0.5, 1 and 1.5. A saved value outside this list is
                 // reset to 0.5 and saved.
-                var lightColorValues = Enumerable.Range(0, 4).Select(i => (float)Math.Round(i * 0.5f, 1)).ToArray();
-                var LightColor = new NativeListItem<float>("Brightness", lightColorValues);
-                if (!LightColor.Contains(JsonDatas.ZombiModDatas.Quadcopter.Light.Brightness))
+                var brightnessValues = Enumerable.Range(0, 4).Select(i => (float)Math.Round(i * 0.5f, 1)).ToArray();
+                var Brightness = new NativeListItem<float>("Brightness", brightnessValues);
+                if (!Brightness.Contains(JsonDatas.ZombiModDatas.Quadcopter.Light.Brightness))
                 {
-                    JsonDatas.ZombiModDatas.Quadcopter.Light.Brightness = lightColorValues[1];
+                    JsonDatas.ZombiModDatas.Quadcopter.Light.Brightness = brightnessValues[1];
                     JsonDatas.SaveJson();
                 }
-                LightColor.SelectedItem = JsonDatas.ZombiModDatas.Quadcopter.Light.Brightness;
-                LightColor.ItemChanged += (s, e) =>
+                Brightness.SelectedItem = JsonDatas.ZombiModDatas.Quadcopter.Light.Brightness;
+                Brightness.ItemChanged += (s, e) =>
                 {
-                    JsonDatas.ZombiModDatas.Quadcopter.Light.Brightness = LightColor.SelectedItem;
+                    JsonDatas.ZombiModDatas.Quadcopter.Light.Brightness = Brightness.SelectedItem;
                     JsonDatas.SaveJson();
                 };
 
@@ -463,7 +461,7 @@ public class Menu : Script
                 };
 
                 QuadcopterLightMenu.Add(EnableLight);
-                QuadcopterLightMenu.Add(LightColor);
+                QuadcopterLightMenu.Add(Brightness);
                 QuadcopterLightMenu.Add(Radius);
             }
         };
@@ -506,17 +504,17 @@ public class Menu : Script
         var positions = new List<NativeDynamicItem<float>> { PosX, PosY, PosZ };
         foreach (var position in positions)
         {
-            position.ItemChanged += (currentValue, value) =>
+            position.ItemChanged += (s, e) =>
             {
-                float i = float.Parse(mult.SelectedItem);
-                float direction = value.Direction == Direction.Right ? i : -i;
-                direction = (float)Math.Round(direction, multPrecision);
-                value.Object += direction;
+                float step = float.Parse(mult.SelectedItem);
+                float delta = e.Direction == Direction.Right ? step : -step;
+                delta = (float)Math.Round(delta, multPrecision);
+                e.Object += delta;
 
                 var offset = ZombiModDatas.Player.Backpack.Position;
-                var Offset = new Vector3(position == PosX ? value.Object : offset.X,
-                                         position == PosY ? value.Object : offset.Y,
-                                         position == PosZ ? value.Object : offset.Z);
+                var Offset = new Vector3(position == PosX ? e.Object : offset.X,
+                                         position == PosY ? e.Object : offset.Y,
+                                         position == PosZ ? e.Object : offset.Z);
                 // The backpack is detached and reattached to the SkelSpine3 bone so the new offset
                 // takes effect immediately.
                 ItemsFunctionnality.CurrentBP.Detach();
@@ -531,17 +529,17 @@ public class Menu : Script
         var rotations = new List<NativeDynamicItem<float>> { RotX, RotY, RotZ };
         foreach (var rotation in rotations)
         {
-            rotation.ItemChanged += (currentValue, value) =>
+            rotation.ItemChanged += (s, e) =>
             {
-                float i = float.Parse(mult.SelectedItem);
-                float direction = value.Direction == Direction.Right ? i : -i;
-                direction = (float)Math.Round(direction, multPrecision);
-                value.Object += direction;
+                float step = float.Parse(mult.SelectedItem);
+                float delta = e.Direction == Direction.Right ? step : -step;
+                delta = (float)Math.Round(delta, multPrecision);
+                e.Object += delta;
 
                 var rot = ZombiModDatas.Player.Backpack.Rotation;
-                var Rotation = new Vector3(rotation == RotX ? value.Object : rot.X,
-                                         rotation == RotY ? value.Object : rot.Y,
-                                         rotation == RotZ ? value.Object : rot.Z);
+                var Rotation = new Vector3(rotation == RotX ? e.Object : rot.X,
+                                         rotation == RotY ? e.Object : rot.Y,
+                                         rotation == RotZ ? e.Object : rot.Z);
                 ItemsFunctionnality.CurrentBP.Detach();
                 ItemsFunctionnality.CurrentBP.AttachTo(DracarysModHelper.player.Bones[Bone.SkelSpine3], ZombiModDatas.Player.Backpack.Position, Rotation);
                 JsonDatas.ZombiModDatas.Player.Backpack.Rotation = Rotation;
@@ -583,17 +581,17 @@ public class Menu : Script
             
             foreach (var position in positions)
             {
-                position.ItemChanged += (currentValue, value) =>
+                position.ItemChanged += (s, e) =>
                 {
-                    float i = float.Parse(mult.SelectedItem);
-                    float direction = value.Direction == Direction.Right ? i : -i;
-                    direction = (float)Math.Round(direction, multPrecision);
-                    value.Object += direction;
+                    float step = float.Parse(mult.SelectedItem);
+                    float delta = e.Direction == Direction.Right ? step : -step;
+                    delta = (float)Math.Round(delta, multPrecision);
+                    e.Object += delta;
 
                     var currentPos = placed.Data.Parent.Prop.Position;
-                    var parentMove = new Vector3(position == PosX ? value.Object : currentPos.X,
-                                             position == PosY ? value.Object : currentPos.Y,
-                                             position == PosZ ? value.Object : currentPos.Z);
+                    var parentMove = new Vector3(position == PosX ? e.Object : currentPos.X,
+                                             position == PosY ? e.Object : currentPos.Y,
+                                             position == PosZ ? e.Object : currentPos.Z);
                     placed.Data.Parent.Prop.Position = parentMove;
                     placed.Position = parentMove;
                     // Children are reattached to the moved parent so they keep their relative
@@ -623,17 +621,17 @@ public class Menu : Script
             var rotations = new List<NativeDynamicItem<float>> { RotX, RotY, RotZ };
             foreach (var rotation in rotations)
             {
-                rotation.ItemChanged += (currentValue, value) =>
+                rotation.ItemChanged += (s, e) =>
                 {
-                    float i = float.Parse(mult.SelectedItem);
-                    float direction = value.Direction == Direction.Right ? i : -i;
-                    direction = (float)Math.Round(direction, multPrecision);
-                    value.Object += direction;
+                    float step = float.Parse(mult.SelectedItem);
+                    float delta = e.Direction == Direction.Right ? step : -step;
+                    delta = (float)Math.Round(delta, multPrecision);
+                    e.Object += delta;
 
                     var currentRot = placed.Data.Parent.Prop.Rotation;
-                    var parentRot = new Vector3(rotation == RotX ? value.Object : currentRot.X,
-                                             rotation == RotY ? value.Object : currentRot.Y,
-                                             rotation == RotZ ? value.Object : currentRot.Z);
+                    var parentRot = new Vector3(rotation == RotX ? e.Object : currentRot.X,
+                                             rotation == RotY ? e.Object : currentRot.Y,
+                                             rotation == RotZ ? e.Object : currentRot.Z);
                     placed.Data.Parent.Prop.Rotation = parentRot;
                     placed.Rotation = parentRot;
                     foreach (var childrenData in placed.Data.Children)
@@ -776,8 +774,8 @@ public class Menu : Script
                     JsonDatas.SaveJson();
                 };
 
-                var Wonoff = bodyguard.AllowFight ? "Weapon" : "Weapon Off";
-                _bgFight.RightBadgeSet = new BadgeSet("zombimod", Wonoff, Wonoff);
+                var weaponOnOff = bodyguard.AllowFight ? "Weapon" : "Weapon Off";
+                _bgFight.RightBadgeSet = new BadgeSet("zombimod", weaponOnOff, weaponOnOff);
 
                 if (bodyguard.ped != null)
                 {
@@ -788,8 +786,8 @@ public class Menu : Script
                 _bgFight.Activated += (s, e) =>
                 {
                     bodyguard.AllowFight = !bodyguard.AllowFight;
-                    Wonoff = bodyguard.AllowFight ? "Weapon" : "Weapon Off";
-                    _bgFight.RightBadgeSet = new BadgeSet("zombimod", Wonoff, Wonoff);
+                    weaponOnOff = bodyguard.AllowFight ? "Weapon" : "Weapon Off";
+                    _bgFight.RightBadgeSet = new BadgeSet("zombimod", weaponOnOff, weaponOnOff);
                     if (bodyguard.ped != null)
                     {
                         bodyguard.ped.Task.ClearAll();
@@ -874,17 +872,17 @@ public class Menu : Script
             .ToArray();
 
         NativeListItem<float> RefuelSpeed = new NativeListItem<float>("Refuel Speed", "Refuel speed multiplier\nLower value refuel faster\nHigher value refuel slower", refuelSpeedRanges);
-        int selectedIndex1 = 0;
-        int i1 = 0;
+        int selectedRefuelIndex = 0;
+        int refuelIndex = 0;
         foreach (var item in RefuelSpeed)
         {
             if ((float)Math.Round(item, 1) == JsonDatas.ZombiModDatas.Settings.RefuelSpeed)
             {
-                selectedIndex1 = i1;
+                selectedRefuelIndex = refuelIndex;
             }
-            i1 += 1;
+            refuelIndex += 1;
         }
-        RefuelSpeed.SelectedIndex = selectedIndex1;
+        RefuelSpeed.SelectedIndex = selectedRefuelIndex;
         RefuelSpeed.ItemChanged += (a, b) =>
         {
             JsonDatas.ZombiModDatas.Settings.RefuelSpeed = RefuelSpeed.SelectedItem;
@@ -1006,17 +1004,17 @@ public class Menu : Script
         {
             0f, 0.1f, 0.2f, 0.3f, 0.4f, 0.5f, 0.6f, 0.7f, 0.8f, 0.9f, 1f
         };
-        int selectedIndex2 = 0;
-        int i2 = 0;
+        int selectedDensityMultIndex = 0;
+        int densityMultIndex = 0;
         foreach (var item in DensityMult)
         {
             if ((float)Math.Round(item, 1) == JsonDatas.ZombiModDatas.Settings.ZombieDensityMultiplier)
             {
-                selectedIndex2 = i2;
+                selectedDensityMultIndex = densityMultIndex;
             }
-            i2 += 1;
+            densityMultIndex += 1;
         }
-        DensityMult.SelectedIndex = selectedIndex2;
+        DensityMult.SelectedIndex = selectedDensityMultIndex;
         DensityMult.ItemChanged += (a, b) =>
         {
             JsonDatas.ZombiModDatas.Settings.ZombieDensityMultiplier = DensityMult.SelectedItem;
@@ -1027,9 +1025,9 @@ public class Menu : Script
         NativeListItem<int> ZombieDensity = new NativeListItem<int>("Zombie density", "Max number of zombies at the same time (increasing this can decrease performance depend on your machine)");
         // The options are 0 to 50, so each option's index equals its value. This lets the saved
         // density be used directly as the selected index.
-        for (int i3 = 0; i3 <= 50; i3++)
+        for (int density = 0; density <= 50; density++)
         {
-            ZombieDensity.Add(i3);
+            ZombieDensity.Add(density);
         }
         ZombieDensity.SelectedIndex = JsonDatas.ZombiModDatas.Settings.ZombieDensity;
         ZombieDensity.ItemChanged += (a, b) =>
@@ -1044,16 +1042,16 @@ public class Menu : Script
             .ToArray();
 
         NativeListItem<float> OffsetValuesX = new NativeListItem<float>("Help Text Offset X", "Help text position offset multiplier (X)", offsetValues);
-        int selectedIndex3 = 0;
-        int i4 = 0;
+        int selectedOffsetXIndex = 0;
+        int offsetXIndex = 0;
         foreach (var item in OffsetValuesX)
         {
             if ((float)Math.Round(item, 2) == JsonDatas.ZombiModDatas.Settings.HelpMessageOffsetX)
-                selectedIndex3 = i4;
+                selectedOffsetXIndex = offsetXIndex;
 
-            i4 += 1;
+            offsetXIndex += 1;
         }
-        OffsetValuesX.SelectedIndex = selectedIndex3;
+        OffsetValuesX.SelectedIndex = selectedOffsetXIndex;
         OffsetValuesX.ItemChanged += (a, b) =>
         {
             JsonDatas.ZombiModDatas.Settings.HelpMessageOffsetX = OffsetValuesX.SelectedItem;
@@ -1061,16 +1059,16 @@ public class Menu : Script
         };
 
         NativeListItem<float> OffsetValuesY = new NativeListItem<float>("Help Text Offset Y", "Help text position offset multiplier (Y)", offsetValues);
-        int selectedIndex4 = 0;
-        int i5 = 0;
+        int selectedOffsetYIndex = 0;
+        int offsetYIndex = 0;
         foreach (var item in OffsetValuesY)
         {
             if ((float)Math.Round(item, 2) == JsonDatas.ZombiModDatas.Settings.HelpMessageOffsetY)
-                selectedIndex4 = i5;
+                selectedOffsetYIndex = offsetYIndex;
 
-            i5 += 1;
+            offsetYIndex += 1;
         }
-        OffsetValuesY.SelectedIndex = selectedIndex4;
+        OffsetValuesY.SelectedIndex = selectedOffsetYIndex;
         OffsetValuesY.ItemChanged += (a, b) =>
         {
             JsonDatas.ZombiModDatas.Settings.HelpMessageOffsetY = OffsetValuesY.SelectedItem;
@@ -1105,10 +1103,10 @@ public class Menu : Script
 
     private void OnTick(object sender, EventArgs e)
     {
-        (BodyguardConfig bg, NativeMenu menu) = currentBG;
+        (BodyguardConfig bg, NativeMenu bgMenu) = currentBG;
         // The cone is drawn over the focused bodyguard's head only while the bodyguard list or
         // that bodyguard's submenu is open, and only if the bodyguard has a live ped.
-        if ((bg != null || menu != null) && currentBG.Item1 != null && currentBG.Item1.ped != null && (_bodyguards.Visible || currentBG.Item2.Visible))
+        if ((bg != null || bgMenu != null) && currentBG.Item1 != null && currentBG.Item1.ped != null && (_bodyguards.Visible || currentBG.Item2.Visible))
         {
             FastDebugMarker(currentBG.Item1.ped.Position + new Vector3(0, 0, 1.7f),
                 .6f, Color.FromArgb(190, 0, 100, 255), MarkerType.MarkerTypeUpsideDownCone);
@@ -1435,8 +1433,8 @@ public class Menu : Script
                     // The Forward flag picks which camera axis the prop's front follows: the
                     // camera's forward or right vector. That axis is flattened onto the ground
                     // plane so the build faces the way the player is looking.
-                    Vector3 propForwardFlat = currentProp.Data.Parent.Forward ? GameplayCamera.ForwardVector : GameplayCamera.RightVector;
-                    Vector3 projectedForward = Vector3.ProjectOnPlane(propForwardFlat, groundNormal).Normalized;
+                    Vector3 cameraAxis = currentProp.Data.Parent.Forward ? GameplayCamera.ForwardVector : GameplayCamera.RightVector;
+                    Vector3 projectedForward = Vector3.ProjectOnPlane(cameraAxis, groundNormal).Normalized;
 
                     Quaternion rot = Quaternion.LookRotation(projectedForward, groundNormal);
 

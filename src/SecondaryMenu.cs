@@ -12,10 +12,10 @@ public class SecondaryMenu
     public Sprite MenuSprite { get; set; }
     public List<SM_Element> Elements { get; private set; } = new List<SM_Element>();
     public bool IsRecipe = false;
-    float off = 1.5f;
+    float scaleDivisor = 1.5f;
 
     /// <summary>
-    /// Sizes come from the screen resolution at build time, and every size is divided by off (1.5).
+    /// Sizes come from the screen resolution at build time, and every size is divided by scaleDivisor (1.5).
     /// </summary>
     public SecondaryMenu(params string[] sources)
     {
@@ -27,7 +27,7 @@ public class SecondaryMenu
     private void BuildMenu(string[] sources)
     {
         // The background texture is chosen by element count, for example "SecondaryMenu 3".
-        MenuSprite = new Sprite("zombimod", $"SecondaryMenu {sources.Length}", new SizeF(baseWidth / off, baseHeight / off), PointF.Empty);
+        MenuSprite = new Sprite("zombimod", $"SecondaryMenu {sources.Length}", new SizeF(baseWidth / scaleDivisor, baseHeight / scaleDivisor), PointF.Empty);
         var firstPos = GetFirstElementPosition(sources.Length);
         CreateElements(sources, firstPos);
     }
@@ -42,15 +42,15 @@ public class SecondaryMenu
         switch (count)
         {
             case 1:
-                return new PointF((baseWidth * 0.5f) / off, (baseHeight * height) / off);
+                return new PointF((baseWidth * 0.5f) / scaleDivisor, (baseHeight * height) / scaleDivisor);
             case 2:
-                return new PointF((baseWidth * 0.47343f) / off, (baseHeight * height) / off);
+                return new PointF((baseWidth * 0.47343f) / scaleDivisor, (baseHeight * height) / scaleDivisor);
             case 3:
-                return new PointF((baseWidth * 0.44635f) / off, (baseHeight * height) / off);
+                return new PointF((baseWidth * 0.44635f) / scaleDivisor, (baseHeight * height) / scaleDivisor);
             case 4:
-                return new PointF((baseWidth * 0.41875f) / off, (baseHeight * height) / off);
+                return new PointF((baseWidth * 0.41875f) / scaleDivisor, (baseHeight * height) / scaleDivisor);
             case 5:
-                return new PointF((baseWidth * 0.3921f) / off, (baseHeight * height) / off);
+                return new PointF((baseWidth * 0.3921f) / scaleDivisor, (baseHeight * height) / scaleDivisor);
             default:
                 return PointF.Empty;
         }
@@ -70,9 +70,9 @@ public class SecondaryMenu
                 LogoSprite = new Sprite("zombimod", item, new SizeF(55, 55), new PointF(xOffset, yOffset)) { Centered = true },
             };
 
-            // The text X is multiplied by off back to full scale, and its Y is 2.3 times the logo
+            // The text X is multiplied by scaleDivisor back to full scale, and its Y is 2.3 times the logo
             // Y.
-            var text = new ScaledText(new PointF(xOffset * off, yOffset * 2.3f), JsonDatas.GetSourceCount(item).ToString())
+            var text = new ScaledText(new PointF(xOffset * scaleDivisor, yOffset * 2.3f), JsonDatas.GetSourceCount(item).ToString())
             {
                 Alignment = GTA.UI.Alignment.Center,
                 Scale = 0.4f,
@@ -82,8 +82,8 @@ public class SecondaryMenu
             Elements.Add(newElement);
 
             // Elements are 70 units apart (105 / 1.5).
-            xOffset += 105 / off;
-            firstX += 105 / off;
+            xOffset += 105 / scaleDivisor;
+            firstX += 105 / scaleDivisor;
         }
     }
 
