@@ -321,7 +321,7 @@ public class PlayerJson : Script
                     {
                         // Clears every badge so exactly one item, the newly chosen outfit, carries
                         // it.
-                        foreach (var item in Outfits.Menu.Items.Cast<NativeItem>())
+                        foreach (var item in Outfits.Menu.Items)
                         {
                             if (item.RightBadgeSet != null)
                             {
@@ -419,7 +419,7 @@ public class PlayerJson : Script
             // 41 entries from -1.00 to 1.00 in steps of 0.05. i = 0 gives -1.00, i = 20 gives 0.00
             // and i = 40 gives 1.00.
             var floatFaceRange = Enumerable.Range(0, 41).Select(i => (float)Math.Round(-1.0f + i * (1f / 20.0f), 2)).ToArray();
-            string[] MircoMorphNames = new string[] { "Nose Width",
+            string[] MicroMorphNames = new string[] { "Nose Width",
             "Nose Peak",
             "Nose Length",
             "Nose Bone Curveness",
@@ -443,11 +443,11 @@ public class PlayerJson : Script
 
             // The array position is passed as the feature index to the native call, so the order
             // of the names must match both switch statements and the game's feature order.
-            for (int i = 0; i < MircoMorphNames.Length; i++)
+            for (int i = 0; i < MicroMorphNames.Length; i++)
             {
                 // The loop variable is copied so each ItemChanged closure keeps its own index.
                 int index = i;
-                NativeListItem<float> MircoMorphItem = new NativeListItem<float>(MircoMorphNames[index], floatFaceRange);
+                NativeListItem<float> MicroMorphItem = new NativeListItem<float>(MicroMorphNames[index], floatFaceRange);
 
                 // -2.0 lies outside floatFaceRange. It stays -2.0 only when no case matches, and
                 // then the item gets no change handler.
@@ -477,19 +477,19 @@ public class PlayerJson : Script
 
                 }
 
-                MircoMorphItem.SelectedItem = ToEdit;
+                MicroMorphItem.SelectedItem = ToEdit;
                 // Applies the saved micro-morph value immediately, so a rebuild restores the face
                 // without user input.
-                Function.Call((Hash)0x71A5C1DBA060049E, player, index, MircoMorphItem.SelectedItem);
+                Function.Call((Hash)0x71A5C1DBA060049E, player, index, MicroMorphItem.SelectedItem);
 
                 if (ToEdit != -2.0f)
                 {
-                    MircoMorphItem.ItemChanged += (a, b) =>
+                    MicroMorphItem.ItemChanged += (a, b) =>
                     {
-                        Function.Call((Hash)0x71A5C1DBA060049E, player, index, MircoMorphItem.SelectedItem);
+                        Function.Call((Hash)0x71A5C1DBA060049E, player, index, MicroMorphItem.SelectedItem);
                         // ToEdit is captured per iteration, so overwriting it here affects only
                         // this feature's closure.
-                        ToEdit = MircoMorphItem.SelectedItem;
+                        ToEdit = MicroMorphItem.SelectedItem;
                         switch (index)
                         {
                             case 0: CurrentOutfit.FacialMpProp.microMorph.NoseWidth = ToEdit; break;
@@ -516,7 +516,7 @@ public class PlayerJson : Script
                         JsonDatas.SaveJson();
                     };
                 }
-                FaceMicroMorph.Menu.Add(MircoMorphItem);
+                FaceMicroMorph.Menu.Add(MicroMorphItem);
             }
 
             FaceBlendData.Menu.Add(ShapeFather);
@@ -527,11 +527,11 @@ public class PlayerJson : Script
             FaceBlendData.Menu.Add(ToneMix);
 
             // Count 33 gives eye colours 0 to 32.
-            int[] HairColorEyeRange = Enumerable.Range(0, 33).ToArray(); // Min 0; Max 32
+            int[] EyeColorRange = Enumerable.Range(0, 33).ToArray(); // Min 0; Max 32
 
             NativeListItem<int> HairMainColor = new NativeListItem<int>("Hair main color", hairColorsRange);
             NativeListItem<int> HairSecondaryColor = new NativeListItem<int>("Hair secondary color", hairColorsRange);
-            NativeListItem<int> EyeColor = new NativeListItem<int>("Eye color", HairColorEyeRange);
+            NativeListItem<int> EyeColor = new NativeListItem<int>("Eye color", EyeColorRange);
             Face.Menu.Add(HairMainColor);
             Face.Menu.Add(HairSecondaryColor);
             Face.Menu.Add(EyeColor);
@@ -541,7 +541,7 @@ public class PlayerJson : Script
             int EyeColorToedit = CurrentOutfit.FacialMpProp.EyeColor;
             // A saved eye colour outside 0 to 32 is ignored, and the list keeps its default
             // selection.
-            if (HairColorEyeRange.Contains(EyeColorToedit))
+            if (EyeColorRange.Contains(EyeColorToedit))
             {
                 EyeColor.SelectedItem = EyeColorToedit;
             }
@@ -983,9 +983,9 @@ public class PlayerJson : Script
                         {
                             if (checkTattoos.Name == tattoo.Name && checkTattoos.Collection == tattoo.Collection && checkTattoos.Caption == tattoo.Caption)
                             {
-                                uint collection4 = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Collection);
-                                uint value6 = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Name);
-                                Function.Call((Hash)0x5F5D1665E352A839, player, collection4, value6);
+                                uint collection = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Collection);
+                                uint nameHash = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Name);
+                                Function.Call((Hash)0x5F5D1665E352A839, player, collection, nameHash);
                                 tattooItem.RightBadgeSet = new BadgeSet("commonmenu", "shop_tattoos_icon_a", "shop_tattoos_icon_b");
                             }
                         }
@@ -996,15 +996,14 @@ public class PlayerJson : Script
                             if (tattooItem.RightBadgeSet == null)
                             {
                                 tattooItem.RightBadgeSet = new BadgeSet("commonmenu", "shop_tattoos_icon_a", "shop_tattoos_icon_b");
-                                // True here means the tattoo is already in the list, so it is not
-                                // added a second time.
-                                bool ToAdd = false;
+                                // A tattoo already in the list is not added a second time.
+                                bool AlreadyAdded = false;
                                 foreach (var checkTattoos in ToEdit)
                                 {
                                     if (checkTattoos.Name == tattoo.Name && checkTattoos.Collection == tattoo.Collection && checkTattoos.Caption == tattoo.Caption)
-                                    { ToAdd = true; }
+                                    { AlreadyAdded = true; }
                                 }
-                                if (!ToAdd)
+                                if (!AlreadyAdded)
                                 {
                                     DracarysModHelper.Outfit.DecalEntry NewEntry = new DracarysModHelper.Outfit.DecalEntry();
                                     NewEntry.Caption = tattoo.Caption;
@@ -1063,50 +1062,50 @@ public class PlayerJson : Script
                             foreach (var checkTattoos in CurrentOutfit.decalOverlays.Tattoos.Torso)
                             {
                                 uint collection = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Collection);
-                                uint value1 = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Name);
-                                Function.Call((Hash)0x5F5D1665E352A839, player, collection, value1);
+                                uint nameHash = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Name);
+                                Function.Call((Hash)0x5F5D1665E352A839, player, collection, nameHash);
                             }
                             foreach (var checkTattoos in CurrentOutfit.decalOverlays.Tattoos.Back)
                             {
                                 uint collection = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Collection);
-                                uint value1 = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Name);
-                                Function.Call((Hash)0x5F5D1665E352A839, player, collection, value1);
+                                uint nameHash = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Name);
+                                Function.Call((Hash)0x5F5D1665E352A839, player, collection, nameHash);
                             }
                             foreach (var checkTattoos in CurrentOutfit.decalOverlays.Tattoos.Neck)
                             {
                                 uint collection = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Collection);
-                                uint value2 = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Name);
-                                Function.Call((Hash)0x5F5D1665E352A839, player, collection, value2);
+                                uint nameHash = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Name);
+                                Function.Call((Hash)0x5F5D1665E352A839, player, collection, nameHash);
                             }
                             foreach (var checkTattoos in CurrentOutfit.decalOverlays.Tattoos.Head)
                             {
                                 uint collection = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Collection);
-                                uint value7 = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Name);
-                                Function.Call((Hash)0x5F5D1665E352A839, player, collection, value7);
+                                uint nameHash = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Name);
+                                Function.Call((Hash)0x5F5D1665E352A839, player, collection, nameHash);
                             }
                             foreach (var checkTattoos in CurrentOutfit.decalOverlays.Tattoos.RightArm)
                             {
                                 uint collection = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Collection);
-                                uint value3 = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Name);
-                                Function.Call((Hash)0x5F5D1665E352A839, player, collection, value3);
+                                uint nameHash = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Name);
+                                Function.Call((Hash)0x5F5D1665E352A839, player, collection, nameHash);
                             }
                             foreach (var checkTattoos in CurrentOutfit.decalOverlays.Tattoos.LeftArm)
                             {
                                 uint collection = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Collection);
-                                uint value4 = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Name);
-                                Function.Call((Hash)0x5F5D1665E352A839, player, collection, value4);
+                                uint nameHash = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Name);
+                                Function.Call((Hash)0x5F5D1665E352A839, player, collection, nameHash);
                             }
                             foreach (var checkTattoos in CurrentOutfit.decalOverlays.Tattoos.RightLeg)
                             {
                                 uint collection = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Collection);
-                                uint value5 = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Name);
-                                Function.Call((Hash)0x5F5D1665E352A839, player, collection, value5);
+                                uint nameHash = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Name);
+                                Function.Call((Hash)0x5F5D1665E352A839, player, collection, nameHash);
                             }
                             foreach (var checkTattoos in CurrentOutfit.decalOverlays.Tattoos.LeftLeg)
                             {
                                 uint collection = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Collection);
-                                uint value6 = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Name);
-                                Function.Call((Hash)0x5F5D1665E352A839, player, collection, value6);
+                                uint nameHash = Function.Call<uint>(Hash.GET_HASH_KEY, checkTattoos.Name);
+                                Function.Call((Hash)0x5F5D1665E352A839, player, collection, nameHash);
                             }
                         };
                     }
@@ -1230,7 +1229,7 @@ public class PlayerJson : Script
 
                     // After a type change the list holds 0 to length - 1 plus -1, so 2 textures
                     // give [0, 1, -1].
-                    List<int> range2 = Enumerable.Range(0, length).Cast<int>().ToList();
+                    List<int> range2 = Enumerable.Range(0, length).ToList();
                     range2.Add(-1);
 
                     // The index is reset before the item list is swapped, so it cannot point past
@@ -1411,7 +1410,7 @@ public class PlayerJson : Script
 
                     // After a type change the list holds 0 to length - 1 plus -1, so 3 textures
                     // give [0, 1, 2, -1].
-                    List<int> range2 = Enumerable.Range(0, length).Cast<int>().ToList();
+                    List<int> range2 = Enumerable.Range(0, length).ToList();
                     range2.Add(-1);
 
                     texture.SelectedIndex = 0;
