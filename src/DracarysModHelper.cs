@@ -107,17 +107,15 @@ public static partial class DracarysModHelper
 
     #region Walk and turn
     /// <summary>
-    /// NotStarted (None) is idle, and also what a cancelled walk returns to. Finish (Stop) means
-    /// the ped stands at the spot, faces the target and is frozen.
+    /// NotStarted is idle, and also what a cancelled walk returns to. Finish means the ped stands
+    /// at the spot, faces the target and is frozen.
     /// </summary>
     public enum GotoSteps
     {
         NotStarted = 0,
-        None = NotStarted,
         Walking,
         Turning,
         Finish,
-        Stop = Finish,
     }
 
     /// <summary>
@@ -231,7 +229,7 @@ public static partial class DracarysModHelper
     /// <summary>
     /// True when an explosion of any type is within radius of center.
     /// </summary>
-    public static bool isExplosionInSphere(Vector3 center, float radius)
+    public static bool IsExplosionInSphere(Vector3 center, float radius)
     {
         return Function.Call<bool>(Hash.IS_EXPLOSION_IN_SPHERE, -1, center.X, center.Y, center.Z, radius);
     }
@@ -360,7 +358,7 @@ public static partial class DracarysModHelper
         Function.Call(Hash.ATTACH_ENTITY_TO_CARGOBOB, cargobob, prop, -1, 0f, 0f, 0f);
     }
 
-    public static void CargoBobHookReleaseEntity(Vehicle cargobob, Prop prop)
+    public static void CargobobHookReleaseEntity(Vehicle cargobob, Prop prop)
     {
         Function.Call(Hash.DETACH_ENTITY_FROM_CARGOBOB, cargobob, prop);
     }

@@ -12,7 +12,7 @@ public class Drops : Script
     public Drop drop = new Drop();
     public Prop LastDropProp = null;
     public Vector3 currentFlarePos = Vector3.Zero;
-    public int LastSpawnedDrop = 0;
+    public int LastDropTime = 0;
     public int LastExplosionCheckTime = Game.GameTime;
 
     //[Loot (name), % to have 1 static iteration]
@@ -59,7 +59,7 @@ public class Drops : Script
         // Check if an area needs to spawn a cargobob
         if (Game.GameTime - LastExplosionCheckTime > 200)
         {
-            if (Zombies.IsZombiesEnabled && DracarysModHelper.isExplosionInSphere(DracarysModHelper.player.Position, 50f))
+            if (Zombies.IsZombiesEnabled && DracarysModHelper.IsExplosionInSphere(DracarysModHelper.player.Position, 50f))
             {
                 currentFlarePos = FindExplosionInSphere(DracarysModHelper.player.Position, 22, 50f, 1.5f, false);
                 // Vector3.Zero means no matching explosion was found, so a flare exactly at the
@@ -69,7 +69,7 @@ public class Drops : Script
                     // A new drop needs either five minutes (300000 ms) since the last helicopter
                     // left, or a flare more than 50 m from the previous drop point; this stops one
                     // flare from calling helicopters over and over.
-                    if (Game.GameTime - LastSpawnedDrop > 300000 || currentFlarePos.DistanceTo(drop.AreaToNotCheck) > 50f)
+                    if (Game.GameTime - LastDropTime > 300000 || currentFlarePos.DistanceTo(drop.AreaToNotCheck) > 50f)
                     {
                         // Only one helicopter at a time: a flare seen while a drop is running is
                         // ignored, not queued.
@@ -103,7 +103,7 @@ public class Drops : Script
 
 
                 // Create a vehicle at a random position around the player away.
-                drop.spawnPosition = GetRandomSpawnPositionAroundPed(player, 80f, 90f, default(RandomPosType), false) + player.UpVector * 50;
+                drop.spawnPosition = GetRandomSpawnPositionAroundPed(player, 80f, 90f, RandomPosType.Ground, false) + player.UpVector * 50;
                 drop.vehicle = World.CreateVehicle(VehicleHash.Cargobob, drop.spawnPosition, rand.Next(-180, 180));
                 drop.vehicle.HeliBladesSpeed = 60;
                 drop.vehicle.DropCargobobHook(CargobobHook.Hook);
@@ -113,7 +113,7 @@ public class Drops : Script
                 drop.driver.BlockPermanentEvents = true;
                 drop.driver.SetIntoVehicle(drop.vehicle, VehicleSeat.Driver);
                 SimpleDriveTo(drop.driver, drop.vehicle, drop.destinationPosition, 20f);
-                drop.driver.RelationshipGroup = RelationShips.CargobobDriver;
+                drop.driver.RelationshipGroup = RelationShips.CargobobDriverGroup;
                 drop.phase = DropPhase.GoToDestination;
 
                 // Create the crate for the cargobob to grab, and attach it to the cargobob's hook
@@ -136,7 +136,7 @@ public class Drops : Script
                 }
                 else if (drop.vehicle.Speed <= 1.5f && drop.vehicle.Position.DistanceTo2D(drop.destinationPosition) < 20f)
                 {
-                    CargoBobHookReleaseEntity(drop.vehicle, drop.prop);
+                    CargobobHookReleaseEntity(drop.vehicle, drop.prop);
                     // After release the pilot is sent 300 m ahead at a higher speed so it leaves
                     // the area.
                     SimpleDriveTo(drop.driver, drop.vehicle, drop.vehicle.Position + drop.driver.ForwardVector * 300f, 60f);
@@ -163,7 +163,7 @@ public class Drops : Script
                         drop.vehicle.Delete();
                     // The five-minute cooldown starts when the helicopter is removed, not when it
                     // was called.
-                    LastSpawnedDrop = Game.GameTime;
+                    LastDropTime = Game.GameTime;
                     drop.phase = DropPhase.None;
                 }
                 else
@@ -195,9 +195,9 @@ public class Drops : Script
                     drop.isLooted = true;
                     // One random dealer weapon with 15 rounds is always given; the item rolls
                     // below come on top of it.
-                    WeaponHash bestw = Events.DealerWeapons[rand.Next(0, Events.DealerWeapons.Count)];
-                    player.Weapons.Give(bestw, 15, false, true);
-                    string loot = Events.ConvertedToDisplay[bestw.ToString()] + "\n";
+                    WeaponHash weapon = Events.DealerWeapons[rand.Next(0, Events.DealerWeapons.Count)];
+                    player.Weapons.Give(weapon, 15, false, true);
+                    string loot = Events.ConvertedToDisplay[weapon.ToString()] + "\n";
 
                     foreach (KeyValuePair<string, int> item in dropLoots)
                     {

@@ -154,8 +154,8 @@ public class Environment: Script
 
     
 
-    Random Random1 = new Random();
-    Random Random2 = new Random();
+    Random AisleAmountRandom = new Random();
+    Random AisleItemRandom = new Random();
 
     public enum AnimState
     {
@@ -425,7 +425,7 @@ public class Environment: Script
                 // under it; only map geometry is hit.
                 ShapeTestHandle handle = ShapeTest.StartExpensiveSyncTestLOSProbe(loc, loc - new Vector3(0f, 0f, 5f), IntersectFlags.Map, null, ShapeTestOptions.IgnoreGlass | ShapeTestOptions.IgnoreSeeThrough | ShapeTestOptions.IgnoreNoCollision);
                 bool AttachToSurface = false;
-                if (ValidMaterialsForWood.Contains((MaterialHash)handle.GetResultIncludingMaterial().Item3))
+                if (ValidMaterialsForWood.Contains(handle.GetResultIncludingMaterial().Item3))
                 {
                     // On one of the listed ground materials there is a 71 in 101 chance (values 0
                     // to 70 of 0 to 100) of growing a tree in place of normal loot.
@@ -482,7 +482,7 @@ public class Environment: Script
                 t.Prop.Position = t.Prop.Position + new Vector3(0f, 0f, 0.5f);
                 t.Prop.Position = t.Prop.Position + t.Offset;
                 // The prop gets a random heading from -180 to 179 degrees.
-                t.Prop.Rotation = new Vector3(t.Prop.Rotation.X, t.Prop.Rotation.Y, (float)DracarysModHelper.rand.Next(-180, 180));
+                t.Prop.Rotation = new Vector3(t.Prop.Rotation.X, t.Prop.Rotation.Y, DracarysModHelper.rand.Next(-180, 180));
                 // Trees and seasonal props stay frozen after physics is turned on; other loot is
                 // free to drop onto the ground.
                 t.Prop.IsPositionFrozen = t.IsFrozen;
@@ -587,10 +587,10 @@ public class Environment: Script
                     {
                         foreach (var o in World.GetNearbyProps(player.Position,6f))
                         {
-                            var finaldoor = player.Position;
+                            var playerPos = player.Position;
                             // The closest door of this model to the player is set unlocked; the
                             // last false leaves it free to move and not forced shut.
-                            Function.Call(Hash.SET_STATE_OF_CLOSEST_DOOR_OF_TYPE, o.Model, finaldoor.X, finaldoor.Y, finaldoor.Z, false, -1, false);
+                            Function.Call(Hash.SET_STATE_OF_CLOSEST_DOOR_OF_TYPE, o.Model, playerPos.X, playerPos.Y, playerPos.Z, false, -1, false);
                         }
                             
                     }
@@ -751,12 +751,12 @@ public class Environment: Script
                     {
                         GoAndTurnTo(DracarysModHelper.player , pos1 , nearestAisle.Position,0.2f,20);
                         // GoAndTurnTo is called every frame while LootAisle is set. When it ends
-                        // in Stop the animation starts and the shelf's timer resets. When it ends
-                        // in None the request is dropped without looting.
-                        if (goingstep == GotoSteps.None || goingstep == GotoSteps.Stop) 
+                        // in Finish the animation starts and the shelf's timer resets. When it ends
+                        // in NotStarted the request is dropped without looting.
+                        if (goingstep == GotoSteps.NotStarted || goingstep == GotoSteps.Finish) 
                         {
                             player.IsPositionFrozen = false;
-                            if (goingstep == GotoSteps.Stop) 
+                            if (goingstep == GotoSteps.Finish) 
                             {
                                 aisleState = AnimState.Start0;
                                 // The searched shelf is kept for the explosion state machine,
@@ -767,7 +767,7 @@ public class Environment: Script
                                 // player is still animating.
                                 LootableAisles.FirstOrDefault(aisle => aisle.Prop == nearestAisle).LootedTime = Game.GameTime;
                             }
-                            goingstep = GotoSteps.None;
+                            goingstep = GotoSteps.NotStarted;
                             LootAisle = false;
                         }
                     }
@@ -812,10 +812,10 @@ public class Environment: Script
                     // between 1 and 5 items. Each item is drawn on its own, so the same kind can
                     // come up more than once; duplicates are counted in matches and shown as a
                     // single line.
-                    int amount = Random1.Next(1,AisleChance.Count);
+                    int amount = AisleAmountRandom.Next(1,AisleChance.Count);
                     for (int i = 0; i < amount; i++)
                     {
-                        int randomIndex = Random2.Next(0, AisleChance.Count);  
+                        int randomIndex = AisleItemRandom.Next(0, AisleChance.Count);  
                         string randomElement = AisleChance[randomIndex];
                         if (matches.ContainsKey(randomElement)) matches[randomElement]++;
                         else matches[randomElement] = 1;

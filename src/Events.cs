@@ -318,7 +318,7 @@ public class Events : Script
         public Vehicle Vehicle { get; set; }
         public float EngineHealth { get; set; }
         public List<VehicleDoorIndex> DoorsToOpen { get; set; }
-        public bool canBeDrived { get; set; } = false;
+        public bool canBeDriven { get; set; } = false;
         public bool isPositionFrozen { get; set; } = true;
         public EventVehicle(VehicleHash model, Vector3 pos, Vector3 rot, bool frozen, bool candrive, List<VehicleDoorIndex> toOpen, float engineHealth)
         {
@@ -326,7 +326,7 @@ public class Events : Script
             Position = pos;
             Rotation = rot;
             isPositionFrozen = frozen;
-            canBeDrived = candrive;
+            canBeDriven = candrive;
             DoorsToOpen = toOpen;
             EngineHealth = engineHealth;
 
@@ -900,8 +900,8 @@ public class Events : Script
     {
         // Only the three-item layout has a panel texture.
         string texture = "";
-        int index = currentEventPed.WantedSources.Count;
-        switch (index)
+        int wantedCount = currentEventPed.WantedSources.Count;
+        switch (wantedCount)
         {
             case 3:
                 texture = "DealerMenu";
@@ -916,7 +916,7 @@ public class Events : Script
         foreach(WantedSource wantedSource in currentEventPed.WantedSources)
         {
             int playerHasCount = 0;
-            if (JsonDatas.ZombiModDatas.Player.Backpack.Items.Any(s => (string)s.Key == wantedSource.SourceType))
+            if (JsonDatas.ZombiModDatas.Player.Backpack.Items.Any(s => s.Key == wantedSource.SourceType))
             {
                 playerHasCount = JsonDatas.ZombiModDatas.Player.Backpack.Items[wantedSource.SourceType].Count;
             }
@@ -973,19 +973,19 @@ public class Events : Script
                 {
                     Function.Call(Hash.REMOVE_IPL, ev.Name);
                 }
-                foreach(EventLoot k in ev.Lootables)
+                foreach(EventLoot eventLoot in ev.Lootables)
                 {
-                    k.isLooted = false;
+                    eventLoot.isLooted = false;
                     // The 0.01 radius only catches a prop sitting exactly on the loot spot. Such a
                     // prop was left there by an earlier run rather than spawned now.
-                    Prop p = World.GetClosestProp(k.Position, 0.01f);
-                    if ((p != null) && (p != k.Prop))
+                    Prop p = World.GetClosestProp(eventLoot.Position, 0.01f);
+                    if ((p != null) && (p != eventLoot.Prop))
                     {
                         p.Delete();
                     }
-                    if(k.Prop != null)
+                    if(eventLoot.Prop != null)
                     {
-                        k.Prop.Delete();
+                        eventLoot.Prop.Delete();
                     }
                 }
             }
@@ -1070,13 +1070,13 @@ public class Events : Script
                         Vehicle v = World.CreateVehicle(eventVehicle.VehicleModel
                             , eventVehicle.Position);
                         // Frozen vehicles cannot be pushed away from their scene. Locked ones
-                        // can't be entered unless canBeDrived is set.
+                        // can't be entered unless canBeDriven is set.
                         v.IsPositionFrozen = eventVehicle.isPositionFrozen;
                         v.IsPersistent = true;
                         v.Position = eventVehicle.Position;
                         v.Rotation = eventVehicle.Rotation;
                         v.DirtLevel = 15;
-                        v.LockStatus = eventVehicle.canBeDrived ? VehicleLockStatus.Unlocked : VehicleLockStatus.Locked;
+                        v.LockStatus = eventVehicle.canBeDriven ? VehicleLockStatus.Unlocked : VehicleLockStatus.Locked;
                         if (eventVehicle.DoorsToOpen.Count > 0)
                         {
                             foreach (var door in eventVehicle.DoorsToOpen)
@@ -1121,7 +1121,7 @@ public class Events : Script
                                 // the same dealer asks for different items on each activation.
                                 eventPed.WantedSources = new List<WantedSource>();
                                 float size = 130f;
-                                float PANEL_WIDHT = Screen.Resolution.Width * 0.66666f;
+                                float PANEL_WIDTH = Screen.Resolution.Width * 0.66666f;
                                 float PANEL_HEIGHT = Screen.Resolution.Height * 0.66666f;
                                 // Only the three-item layout has offsets; any other count would
                                 // leave both offsets at 0 and stack the icons.
@@ -1139,7 +1139,7 @@ public class Events : Script
                                 // amount. With 3 items they sit at centre -178.6488, centre and
                                 // centre +178.6488 pixels. The text uses the same scheme with 268
                                 // px steps across the full screen width.
-                                float posX = PANEL_WIDHT / 2 - xOffset;
+                                float posX = PANEL_WIDTH / 2 - xOffset;
                                 float posXText = Screen.Resolution.Width / 2 - xOffsetText;
                                 // The list is copied so picked items can be removed. This
                                 // guarantees three different items, which InitSecondaryMenu needs
@@ -1178,7 +1178,7 @@ public class Events : Script
 
 
                                 string GivingKey = "Dealer box";
-                                Sprite GivingLogo = new Sprite("zombimod", GivingKey, new SizeF(size, size), new PointF(PANEL_WIDHT / 2, PANEL_HEIGHT / 2 + 119.988f));
+                                Sprite GivingLogo = new Sprite("zombimod", GivingKey, new SizeF(size, size), new PointF(PANEL_WIDTH / 2, PANEL_HEIGHT / 2 + 119.988f));
                                 GivingLogo.Centered = true;
                                 eventPed.GivingSource.Name = GivingKey;
                                 eventPed.GivingSource.Logo = GivingLogo;
@@ -1230,7 +1230,7 @@ public class Events : Script
                                             bool CanDo = true;
                                             foreach (WantedSource wantedSource in currentEventPed.WantedSources)
                                             {
-                                                if (JsonDatas.ZombiModDatas.Player.Backpack.Items.Any(s => (string)s.Key == wantedSource.SourceType))
+                                                if (JsonDatas.ZombiModDatas.Player.Backpack.Items.Any(s => s.Key == wantedSource.SourceType))
                                                 {
                                                     if (JsonDatas.ZombiModDatas.Player.Backpack.Items[wantedSource.SourceType].Count < wantedSource.Count)
                                                     {
@@ -1257,7 +1257,7 @@ public class Events : Script
                                                 // key in ConvertedToDisplay. The notification
                                                 // lookups below throw otherwise.
                                                 WeaponHash WeaponGive = DealerWeapons[DracarysModHelper.rand.Next(0,DealerWeapons.Count)];
-                                                bool isElse = true;
+                                                bool equipWeapon = true;
                                                 string lootName = "";
                                                 string NotifyText = "";
 
@@ -1283,10 +1283,10 @@ public class Events : Script
                                                     }
                                                     else
                                                     {
-                                                        // isElse false means no weapon is equipped, because
-                                                        // the reward was backpack items rather than a
-                                                        // weapon.
-                                                        isElse = false;
+                                                        // equipWeapon false means no weapon is equipped,
+                                                        // because the reward was backpack items rather
+                                                        // than a weapon.
+                                                        equipWeapon = false;
                                                         lootName = JsonDatas.ZombiModDatas.Player.Backpack.Items.ElementAt(DracarysModHelper.rand.Next(0, JsonDatas.ZombiModDatas.Player.Backpack.Items.Count)).Key;
 
                                                         int loot = DracarysModHelper.rand.Next(1, 6);
@@ -1295,7 +1295,7 @@ public class Events : Script
                                                         JsonDatas.AddRemoveLoot(lootName, loot, true);
                                                     }
                                                 }
-                                                if (isElse)
+                                                if (equipWeapon)
                                                 {
                                                     DracarysModHelper.SetCurrentWeapon(DracarysModHelper.player, WeaponGive);
                                                 }
@@ -1394,15 +1394,15 @@ public class Events : Script
                             // Requesting the IPL is what marks the event as active. isActive reads
                             // the IPL state, so no separate flag is kept.
                             Function.Call(Hash.REQUEST_IPL, evnt.Name);
-                            string key = "";
+                            string message = "";
                             switch (evnt.eventType)
                             {
                                 case EventType.Dealer:
-                                    key = "A new dealer has appeared";break;
+                                    message = "A new dealer has appeared";break;
                                 case EventType.CrashedCargo:
-                                    key = "A new cargo plane has just crashed"; break;
+                                    message = "A new cargo plane has just crashed"; break;
                             }
-                            DracarysModHelper.Notify(key);
+                            DracarysModHelper.Notify(message);
                         }
                     }
                 }
@@ -1497,11 +1497,11 @@ public class Events : Script
                 // The crate is marked looted before rewards are rolled, so it cannot be looted
                 // again until the event respawns.
                 currentLoot.isLooted = true;
-                string key = "";
+                string message = "";
                 // A crate gives 0 to 3 rolls of 1 to 3 items each, so 0 to 9 items in total. Zero
                 // rolls produce the "Nothing found" notice.
                 int numberOfLoot = DracarysModHelper.rand.Next(0, 4);
-                Dictionary<string, int> tmpDict = new Dictionary<string, int>();
+                Dictionary<string, int> lootTotals = new Dictionary<string, int>();
 
                 for (int i = 0; i < numberOfLoot; i++)
                 {
@@ -1513,15 +1513,15 @@ public class Events : Script
 
                     // Repeated draws of one item are summed for the notice. For example, Metal 2
                     // then Metal 1 shows as "Metal : 3".
-                    if (tmpDict.ContainsKey(lootName)) tmpDict[lootName] += countLoot;
-                    else tmpDict[lootName] = countLoot;
+                    if (lootTotals.ContainsKey(lootName)) lootTotals[lootName] += countLoot;
+                    else lootTotals[lootName] = countLoot;
                 }
-                foreach (var kvp in tmpDict)
+                foreach (var kvp in lootTotals)
                 {
-                    key += $"{kvp.Key} : {kvp.Value}\n";
+                    message += $"{kvp.Key} : {kvp.Value}\n";
                 }
 
-                DracarysModHelper.Notify(key == "" ? "Nothing found" : key);
+                DracarysModHelper.Notify(message == "" ? "Nothing found" : message);
                 lootState = LootState.None;
                 break;
         }

@@ -52,9 +52,9 @@ public class RandomPeds : Script
     }
     private void OnAborted(object sender, EventArgs e)
     {
-        foreach (var eableLootable in randomPeds)
+        foreach (var pedConfig in randomPeds)
         {
-            eableLootable.ped.Delete();
+            pedConfig.ped.Delete();
         }
     }
     public int LastBodyguardSpawnTime = Game.GameTime;
@@ -84,7 +84,7 @@ public class RandomPeds : Script
                                            ped.ped.IsHuman);
         }
     }
-    private Random rand2 = new Random(817816251);
+    private Random survivorGroupRandom = new Random(817816251);
 
     public static void DeleteModBlips()
     {
@@ -269,7 +269,7 @@ public class RandomPeds : Script
                 // About 40% of groups (0..100 inclusive, so 41 of 101 values) scatter their
                 // members instead of keeping them together; about half are flagged as enemy.
                 bool attack = DracarysModHelper.rand.Next(0, 101) <= 40;
-                bool survivorIsEnemyGroup = rand2.Next(0, 101) <= 50;
+                bool survivorIsEnemyGroup = survivorGroupRandom.Next(0, 101) <= 50;
                 // Drops attackers that no longer exist, are dead, or have since been recruited
                 // into the player's group and relationship group.
                 if (AttackerPeds != null) AttackerPeds.RemoveAll(p => p == null || !p.Exists() || p.IsDead || (p.IsInGroup && p.PedGroup == DracarysModHelper.player.PedGroup && p.RelationshipGroup == DracarysModHelper.player.RelationshipGroup));
@@ -548,7 +548,7 @@ public class RandomPeds : Script
             {
                 pedConfig.pedType = Z_type.Dealer;
             }
-            else if (ped.RelationshipGroup == RelationShips.CargobobDriver)
+            else if (ped.RelationshipGroup == RelationShips.CargobobDriverGroup)
             {
                 pedConfig.pedType = Z_type.CargobobDriver;
             }
@@ -958,11 +958,10 @@ public class RandomPeds : Script
 
         // Cleanup walks a snapshot. The default range of 150 m covers types without a case of
         // their own, such as zombies.
-        var ToDelete = randomPeds.ToList();
-        foreach (PedConfig eableLootable in ToDelete)
+        foreach (PedConfig pedConfig in randomPeds.ToList())
         {
             float maxDist = 150;
-            switch (eableLootable.pedType)
+            switch (pedConfig.pedType)
             {
                 case Z_type.Bodyguard:
                     maxDist = 3000;
@@ -982,16 +981,16 @@ public class RandomPeds : Script
 
             // A ped is despawned once it is beyond its type's range; the dead-ped clause only
             // applies to zombie entries once more than ten tracked peds are dead.
-            if (eableLootable.ped.IsDead && !(randomPeds.Where(p => p.ped.IsDead).Count() <= 10 || eableLootable.pedType != Z_type.Zombie) || DracarysModHelper.Dist(DracarysModHelper.player, eableLootable.ped) > maxDist)
+            if (pedConfig.ped.IsDead && !(randomPeds.Where(p => p.ped.IsDead).Count() <= 10 || pedConfig.pedType != Z_type.Zombie) || DracarysModHelper.Dist(DracarysModHelper.player, pedConfig.ped) > maxDist)
             {
-                eableLootable.ped.IsPersistent = false;
-                eableLootable.ped.Delete();
+                pedConfig.ped.IsPersistent = false;
+                pedConfig.ped.Delete();
             }
             // Entries whose ped is missing, or out of range, stop being tracked in the same pass.
-            if (eableLootable.ped == null || !eableLootable.ped.Exists() || DracarysModHelper.Dist(DracarysModHelper.player, eableLootable.ped) > maxDist)
+            if (pedConfig.ped == null || !pedConfig.ped.Exists() || DracarysModHelper.Dist(DracarysModHelper.player, pedConfig.ped) > maxDist)
             {
-                eableLootable.ped.Delete();
-                randomPeds.Remove(eableLootable);
+                pedConfig.ped.Delete();
+                randomPeds.Remove(pedConfig);
             }
 
         }
@@ -1010,30 +1009,30 @@ public class RandomPeds : Script
             case LootingState.None:
                 // States advance one step per tick: None waits for input, Start begins the pickup
                 // animation, Loop waits for it to end, and End hands out the loot.
-                foreach (PedConfig eableLootable in randomPeds.Concat(Zombies.zombies))
+                foreach (PedConfig lootable in randomPeds.Concat(Zombies.zombies))
                 {
 
-                    if (eableLootable.ped.IsAlive || DracarysModHelper.player.IsInVehicle()) continue;
+                    if (lootable.ped.IsAlive || DracarysModHelper.player.IsInVehicle()) continue;
 
-                    if (!eableLootable.isLooted)
+                    if (!lootable.isLooted)
                     {
-                        if (DracarysModHelper.Dist(DracarysModHelper.player, eableLootable.ped) < 2)
+                        if (DracarysModHelper.Dist(DracarysModHelper.player, lootable.ped) < 2)
                         {
                             bool r = true;
-                            switch (eableLootable.pedType)
+                            switch (lootable.pedType)
                             {
                                 case Z_type.Bodyguard:
                                 case Z_type.Survivor:
                                 case Z_type.Zombie:
                                 case Z_type.Dealer:
-                                    DracarysModHelper.HelpTextThisFrame(eableLootable.ped.Position, "Press  ~INPUT_CONTEXT~to loot");
+                                    DracarysModHelper.HelpTextThisFrame(lootable.ped.Position, "Press  ~INPUT_CONTEXT~to loot");
                                     break;
                                 case Z_type.Animal:
                                     // An animal with no loot table shows no prompt, and pressing
                                     // the key does nothing.
-                                    if (eableLootable.LootableItems.Count > 0)
+                                    if (lootable.LootableItems.Count > 0)
                                     {
-                                        DracarysModHelper.HelpTextThisFrame(eableLootable.ped.Position, "Press  ~INPUT_CONTEXT~to skin the animal");
+                                        DracarysModHelper.HelpTextThisFrame(lootable.ped.Position, "Press  ~INPUT_CONTEXT~to skin the animal");
                                     }
                                     else
                                     {
@@ -1043,15 +1042,15 @@ public class RandomPeds : Script
                             }
                             if (Game.IsControlJustPressed(GTA.Control.Context) & r)
                             {
-                                if (eableLootable.pedType == Z_type.Animal)
+                                if (lootable.pedType == Z_type.Animal)
                                 {
                                     // Skinning needs the knife equipped, and each skin costs the
                                     // knife 5 durability when durability tracking is on.
                                     if (DracarysModHelper.player.Weapons.Current.Hash == WeaponHash.Knife)
                                     {
                                         lootState = LootingState.Start;
-                                        eableLootable.isLooted = true;
-                                        CurrentLootable = eableLootable;
+                                        lootable.isLooted = true;
+                                        CurrentLootable = lootable;
                                         if (JsonDatas.ZombiModDatas.Weapons.Melee.ContainsKey("Knife") && WeaponManager.WeaponsDurabilitiesEnabled)
                                         {
                                             JsonDatas.ZombiModDatas.Weapons.Melee["Knife"].Durability -= 5;
@@ -1066,8 +1065,8 @@ public class RandomPeds : Script
                                 {
 
                                     lootState = LootingState.Start;
-                                    eableLootable.isLooted = true;
-                                    CurrentLootable = eableLootable;
+                                    lootable.isLooted = true;
+                                    CurrentLootable = lootable;
                                 }
 
                                 // Only one body is handled per key press.
@@ -1084,7 +1083,7 @@ public class RandomPeds : Script
             case LootingState.Start:
 
                 DracarysModHelper.player.Task.ClearAll();
-                DracarysModHelper.player.Task.PlayAnimation("pickup_object", "pickup_low", 2, -2, 800, (AnimationFlags)48, 0);
+                DracarysModHelper.player.Task.PlayAnimation("pickup_object", "pickup_low", 2, -2, 800, AnimationFlags.UpperBodyOnly | AnimationFlags.AllowRotation, 0);
                 lootState = LootingState.Loop;
                 break;
             case LootingState.Loop:
@@ -1098,7 +1097,7 @@ public class RandomPeds : Script
 
                 msg = "";
                 Random random = new Random();
-                var dd = new Dictionary<string, int>();
+                var foundLoot = new Dictionary<string, int>();
                 foreach (var t in CurrentLootable.LootableItems)
                 {
                     // Each item is rolled Count times with Chance as a percentage; every success
@@ -1106,20 +1105,19 @@ public class RandomPeds : Script
                     // adding 1 or 2, so 0 to 4 in total.
                     for (int i = 0; i < t.Count; i++)
                     {
-                        var RandomChance = random.Next(0, 101) <= t.Chance;
-                        if (RandomChance)
+                        if (random.Next(0, 101) <= t.Chance)
                         {
-                            if (!dd.ContainsKey(t.ressourceType)) dd[t.ressourceType] = 0;
+                            if (!foundLoot.ContainsKey(t.ressourceType)) foundLoot[t.ressourceType] = 0;
                             var rnd = DracarysModHelper.rand.Next(1, t.Count + 1);
-                            dd[t.ressourceType] += rnd;
+                            foundLoot[t.ressourceType] += rnd;
                             JsonDatas.AddRemoveLoot(t.ressourceType, rnd, true);
                         }
                     }
                 }
 
-                foreach (var VARIABLE in dd)
+                foreach (var loot in foundLoot)
                 {
-                    msg += $"" + VARIABLE.Key + " : " + VARIABLE.Value + "\n";
+                    msg += $"" + loot.Key + " : " + loot.Value + "\n";
                 }
 
                 if (msg != "") DracarysModHelper.Notify(msg);

@@ -5,7 +5,7 @@ public class RelationShips
     public static RelationshipGroup SurvivorGroup { get; set; }
     public static RelationshipGroup EnemySurvivorGroup { get; set; }
     public static RelationshipGroup DealerGroup { get; set; }
-    public static RelationshipGroup CargobobDriver { get; set; }
+    public static RelationshipGroup CargobobDriverGroup { get; set; }
     public static RelationshipGroup ZombieGroup { get; set; }
     public static RelationshipGroup AnimalGroup { get; set; }
     public static RelationshipGroup HostileAnimalGroup { get; set; }
@@ -24,7 +24,7 @@ public class RelationShips
         ZombieGroup = World.AddRelationshipGroup("ZOMBIES");
         SurvivorGroup = World.AddRelationshipGroup("SURVIVORS");
         DealerGroup = World.AddRelationshipGroup("DEALERS");
-        CargobobDriver = World.AddRelationshipGroup("CARGOBOB_DRIVERS");
+        CargobobDriverGroup = World.AddRelationshipGroup("CARGOBOB_DRIVERS");
         EnemySurvivorGroup = World.AddRelationshipGroup("ENEMY_SURVIVORS");
         AnimalGroup = World.AddRelationshipGroup("ANIMALS");
         HostileAnimalGroup = World.AddRelationshipGroup("INFECTED_ANIMALS");
@@ -78,6 +78,6 @@ public class RelationShips
 
         // Only this call passes the third argument, so only the cargobob drivers' relation to the
         // player is also set from the player's side.
-        CargobobDriver.SetRelationshipBetweenGroups(DracarysModHelper.player.RelationshipGroup, Relationship.Like, true);
+        CargobobDriverGroup.SetRelationshipBetweenGroups(DracarysModHelper.player.RelationshipGroup, Relationship.Like, true);
     }
 }
