@@ -26,7 +26,7 @@ public class ItemsFunctionnality : Script
             JsonDatas.GetSourceName(JsonDatas.SourceType.Flashlight),
         })
     { IsRecipe = true };
-    public static SecondaryMenu WorbenchSMenu = new SecondaryMenu(new string[]
+    public static SecondaryMenu WorkbenchSMenu = new SecondaryMenu(new string[]
         {
             JsonDatas.GetSourceName(JsonDatas.SourceType.WeaponParts),
         });
@@ -349,9 +349,8 @@ public class ItemsFunctionnality : Script
             {
                 bool hasBottle = JsonDatas.GetSourceCount(JsonDatas.GetSourceName(JsonDatas.SourceType.Bottle)) >= 1;
                 bool hasWater = JsonDatas.GetSourceCount(JsonDatas.GetSourceName(JsonDatas.SourceType.Water)) >= 1;
-                // This flag is true while clean water is still below the backpack maximum.
-                bool maxReached = JsonDatas.GetSourceCount(JsonDatas.GetSourceName(JsonDatas.SourceType.CleanWater)) < JsonDatas.GetBackpackMax();
-                if (hasBottle && hasWater && maxReached)
+                bool belowMax = JsonDatas.GetSourceCount(JsonDatas.GetSourceName(JsonDatas.SourceType.CleanWater)) < JsonDatas.GetBackpackMax();
+                if (hasBottle && hasWater && belowMax)
                 {
                     JsonDatas.AddRemoveLoot(JsonDatas.GetSourceName(JsonDatas.SourceType.Bottle), 1, false);
                     JsonDatas.AddRemoveLoot(JsonDatas.GetSourceName(JsonDatas.SourceType.Water), 1, false);
@@ -362,9 +361,8 @@ public class ItemsFunctionnality : Script
             {
                 bool hasFood = JsonDatas.GetSourceCount(JsonDatas.GetSourceName(JsonDatas.SourceType.RawFood)) >= 2;
                 bool hasWater = JsonDatas.GetSourceCount(JsonDatas.GetSourceName(JsonDatas.SourceType.CleanWater)) >= 2;
-                // This flag is true while cooked food is still below the backpack maximum.
-                bool maxReached = JsonDatas.GetSourceCount(JsonDatas.GetSourceName(JsonDatas.SourceType.CookedFood)) < JsonDatas.GetBackpackMax();
-                if (hasFood && hasWater && maxReached)
+                bool belowMax = JsonDatas.GetSourceCount(JsonDatas.GetSourceName(JsonDatas.SourceType.CookedFood)) < JsonDatas.GetBackpackMax();
+                if (hasFood && hasWater && belowMax)
                 {
                     JsonDatas.AddRemoveLoot(JsonDatas.GetSourceName(JsonDatas.SourceType.RawFood), 2, false);
                     JsonDatas.AddRemoveLoot(JsonDatas.GetSourceName(JsonDatas.SourceType.CleanWater), 2, false);
@@ -438,9 +436,9 @@ public class ItemsFunctionnality : Script
                                 // of 3 selects row 1.
                                 if (currentItem.Storage[item.Key] == 0)
                                 {
-                                    bool shouldDecremenet = Pick.SelectedIndex == Pick.Items.Count - 1;
+                                    bool shouldDecrement = Pick.SelectedIndex == Pick.Items.Count - 1;
                                     Pick.Remove(MenuItem);
-                                    if (shouldDecremenet && Pick.Items.Count > 0)
+                                    if (shouldDecrement && Pick.Items.Count > 0)
                                         Pick.SelectedIndex = Pick.Items.Count - 1;
                                 }
                             }
@@ -485,9 +483,9 @@ public class ItemsFunctionnality : Script
                                 // the same selection fix as in Pick.
                                 if (JsonDatas.GetSourceCount(item.Key) == 0)
                                 {
-                                    bool shouldDecremenet = Add.SelectedIndex == Add.Items.Count - 1;
+                                    bool shouldDecrement = Add.SelectedIndex == Add.Items.Count - 1;
                                     Add.Remove(MenuItem);
-                                    if (shouldDecremenet && Add.Items.Count > 0)
+                                    if (shouldDecrement && Add.Items.Count > 0)
                                         Add.SelectedIndex = Add.Items.Count - 1;
                                 }
                             }

@@ -14,8 +14,8 @@ using Font = GTA.UI.Font;
 public class RandomVehicles : Script
 {
     Vector3 LastPlayerPos;
-    public int VehiclesSpawnInterval = Game.GameTime;
-    public int RepairingTime = Game.GameTime;
+    public int LastVehicleSpawnTime = Game.GameTime;
+    public int RepairStartTime = Game.GameTime;
 
     Random rng = new Random();
 
@@ -260,12 +260,12 @@ public class RandomVehicles : Script
                     // The animation length equals RepairTimeOut, so the timer and the animation
                     // end together. Moving cancels the animation.
                     DracarysModHelper.player.Task.PlayAnimation("mini@repair", "fixing_a_player", 3.0f, -3.0f, RepairTimeOut, AnimationFlags.CancelableWithMovement, 0);
-                    RepairingTime = Game.GameTime;
+                    RepairStartTime = Game.GameTime;
                     RepairingSteps = RepairSteps.Repairing;
                     break;
 
                 case RepairSteps.Repairing:
-                    if (Game.GameTime - RepairingTime > RepairTimeOut)
+                    if (Game.GameTime - RepairStartTime > RepairTimeOut)
                     {
                         RepairingSteps = RepairSteps.Finished;
                     }
@@ -276,7 +276,7 @@ public class RandomVehicles : Script
                         if (!DracarysModHelper.IsPlayingAnim(DracarysModHelper.player, "mini@repair", "fixing_a_player"))
                         {
                             DracarysModHelper.player.IsPositionFrozen = false;
-                            RepairingSteps = RepairingSteps = RepairSteps.None;
+                            RepairingSteps = RepairSteps.None;
                             Function.Call(Hash.SET_CURRENT_PED_WEAPON, DracarysModHelper.player, SavedWeapon, true);
                         }
                     }
@@ -304,7 +304,7 @@ public class RandomVehicles : Script
     {
         // A spawn is tried at most once every 180000 ms (3 minutes), and only while fewer than 3
         // broken cars are tracked.
-        if (Game.GameTime - VehiclesSpawnInterval > 180000 && Zombies.IsZombiesEnabled && RandomBrokenVehicles.Count < 3)
+        if (Game.GameTime - LastVehicleSpawnTime > 180000 && Zombies.IsZombiesEnabled && RandomBrokenVehicles.Count < 3)
         {
             // Calculer un point aléatoire autour du joueur
             double angle = rng.NextDouble() * Math.PI * 2;
@@ -323,7 +323,7 @@ public class RandomVehicles : Script
             // tried next tick.
             if (dotProduct < 0.5f)
             {
-                VehiclesSpawnInterval = Game.GameTime;
+                LastVehicleSpawnTime = Game.GameTime;
                 LastPlayerPos = DracarysModHelper.player.Position;
                 Vehicle[] nearbyVehicles = World.GetNearbyVehicles(randomSpawnPoint, 5f);
                 if (nearbyVehicles.Length != 0)

@@ -123,8 +123,8 @@ namespace Zombimod {
         /// default components, so free options show no recipe.
         /// </summary>
         public static void UpdateGunsmithSecondary(GB_Types type, string key) {
-            GunsmithType gtype_comp = Get_GB_Type(type, key);
-            CanDraw = (gtype_comp != GunsmithType.None) && !(gtype_comp == GunsmithType.DefaultComp);
+            GunsmithType gtype = Get_GB_Type(type, key);
+            CanDraw = (gtype != GunsmithType.None) && !(gtype == GunsmithType.DefaultComp);
             if (CanDraw) {
                 Dictionary<string, int> CostRequired = Get_GB_Cost(type, key);
                 // Elements must be rebuilt from the cost keys before counts are set. The indexer
@@ -228,7 +228,7 @@ namespace Zombimod {
                             JsonDatas.AddRemoveLoot(JsonDatas.GetSourceName(JsonDatas.SourceType.WeaponParts), 4, false);
                         }
                     };
-                    // Displayed ammo cost per category. It must mirror the WeaponCost values in
+                    // Displayed ammo cost per category. It must mirror the AmmoCost values in
                     // Activated below. Categories not listed show 0.
                     weap.Value.g_craftAmmo.Selected += (a, b) => {
                         var item = new string[] { JsonDatas.GetSourceName(JsonDatas.SourceType.WeaponParts) };
@@ -260,31 +260,31 @@ namespace Zombimod {
                     // rounds, Heavy takes 5 parts for 200 rounds. An unlisted category costs 0 and
                     // gives 0 rounds.
                     weap.Value.g_craftAmmo.Activated += (a, b) => {
-                        int WeaponCost = 0;
+                        int AmmoCost = 0;
                         int ammoCount = 0;
                         switch (weaponType.Name) {
                             case "Pistols":
-                                WeaponCost = 1;
+                                AmmoCost = 1;
                                 ammoCount = 10;
                                 break;
                             case "SMGs":
                             case "Rifles":
                             case "MGs":
-                                WeaponCost = 3;
+                                AmmoCost = 3;
                                 ammoCount = 30;
                                 break;
                             case "Shotguns":
                             case "Snipers":
-                                WeaponCost = 4;
+                                AmmoCost = 4;
                                 ammoCount = 10;
                                 break;
                             case "Heavy":
-                                WeaponCost = 5;
+                                AmmoCost = 5;
                                 ammoCount = 200;
                                 break;
                         }
-                        if (JsonDatas.GetSourceCount(JsonDatas.GetSourceName(JsonDatas.SourceType.WeaponParts)) >= WeaponCost) {
-                            JsonDatas.AddRemoveLoot(JsonDatas.GetSourceName(JsonDatas.SourceType.WeaponParts), WeaponCost, false);
+                        if (JsonDatas.GetSourceCount(JsonDatas.GetSourceName(JsonDatas.SourceType.WeaponParts)) >= AmmoCost) {
+                            JsonDatas.AddRemoveLoot(JsonDatas.GetSourceName(JsonDatas.SourceType.WeaponParts), AmmoCost, false);
                             player.Weapons[(WeaponHash)weap.Value.Hash].Ammo += ammoCount;
                         }
                        
@@ -293,7 +293,7 @@ namespace Zombimod {
                     // Ammo crafting is offered to every category except Melee and Heavy. The
                     // single hash exception lets one Heavy weapon still get it, because || binds
                     // looser than &&.
-                    if (weaponType.Name != "Melee" && weaponType.Name != "Heavy"||weap.Value.Hash==1119849093)
+                    if (weaponType.Name != "Melee" && weaponType.Name != "Heavy"||(WeaponHash)weap.Value.Hash==WeaponHash.Minigun)
                         weap.Value.g_weap.Add(weap.Value.g_craftAmmo);
                     weap.Value.g_weap.AddSubMenu(weap.Value.g_comps);
                     weap.Value.g_weap.AddSubMenu(weap.Value.g_camos);
@@ -445,7 +445,7 @@ namespace Zombimod {
                             UpdateGunsmithSecondary(GB_Types.CamoTint, "");
                         };
                         weap.Value.g_camotints.Add(camotint_item);
-                        WeaponComponent currentCamo = null;
+                        WeaponComponent activeCamo = null;
                         weap.Value.g_camotints.Opening += (a, b) => {
                             if (player.Weapons.HasWeapon((WeaponHash)weap.Value.Hash)) {
                                 foreach (var camoAssoc in weap.Value.Camos) {
@@ -468,21 +468,21 @@ namespace Zombimod {
                         // charged only when it differs from the current index, so reselecting the
                         // same colour costs nothing.
                         camotint_item.Activated += (sender, args) => {
-                            currentCamo = null;
+                            activeCamo = null;
                             foreach (var item in weap.Value.Camos) {
                                 Weapon CurrentWeap = player.Weapons[(WeaponHash)weap.Value.Hash];
                                 WeaponComponentHash CurrentCamo = (WeaponComponentHash)item.Value.Hash;
                                 WeaponComponent PlayerCamo = player.Weapons[(WeaponHash)weap.Value.Hash]?.Components[CurrentCamo];
                                 if (PlayerCamo.Active) {
-                                    currentCamo = PlayerCamo;
+                                    activeCamo = PlayerCamo;
                                     break;
                                 }
                             }
-                            if (currentCamo != null) {
-                                int CamoTint = Function.Call<int>(Hash.GET_PED_WEAPON_COMPONENT_TINT_INDEX, player, weap.Value.Hash, currentCamo.ComponentHash);
+                            if (activeCamo != null) {
+                                int CamoTint = Function.Call<int>(Hash.GET_PED_WEAPON_COMPONENT_TINT_INDEX, player, weap.Value.Hash, activeCamo.ComponentHash);
                                 if (CamoTint != camoIndex.Key) {
                                     if (GunsmithTryToBuy(GB_Types.CamoTint, camotint_item.Title)) {
-                                        Function.Call(Hash.SET_PED_WEAPON_COMPONENT_TINT_INDEX, player, weap.Value.Hash, currentCamo.ComponentHash, camoIndex.Key);
+                                        Function.Call(Hash.SET_PED_WEAPON_COMPONENT_TINT_INDEX, player, weap.Value.Hash, activeCamo.ComponentHash, camoIndex.Key);
                                         foreach (var tint in weap.Value.g_camotints)
                                             tint.RightBadgeSet = null;
                                         camotint_item.RightBadgeSet = new BadgeSet("commonmenu", "shop_gunclub_icon_a", "shop_gunclub_icon_b");
@@ -608,11 +608,7 @@ namespace Zombimod {
                                 // enumeration.
                                 foreach (NativeSubmenuItem item in weaponMenu.Menu.Items.ToList()) {
                                     if (item.Menu.Name == weap.Key) {
-                                        // The menu reference is saved and restored around Remove,
-                                        // so the same menu object can be re-added later.
-                                        NativeMenu tmp = weap.Value.g_weap;
                                         weaponMenu.Menu.Remove(item);
-                                        weap.Value.g_weap = tmp;
                                     }
                                 }
                             }
