@@ -104,18 +104,15 @@ public class Abilities : Script
 
         // Bottom slot: 16% of the width from the left, 97% down; each next bar sits 23 pixels
         // higher (18 height plus 5 gap).
-        PointF BaseBargel = new PointF(screenWidth / 2 - screenWidth * 0.34f, screenHeight / 2 + screenHeight * 0.47f); //down left
-        PointF downRightHungerBack = new PointF(BaseBargel.X, BaseBargel.Y - barsize.Height + -offsetYBase);
-        PointF downRightThirstBack = new PointF(downRightHungerBack.X, downRightHungerBack.Y - barsize.Height + -offsetYBase);
+        PointF firstBar = new PointF(screenWidth / 2 - screenWidth * 0.34f, screenHeight / 2 + screenHeight * 0.47f); //down left
+        PointF secondBar = new PointF(firstBar.X, firstBar.Y - barsize.Height + -offsetYBase);
+        PointF thirdBar = new PointF(secondBar.X, secondBar.Y - barsize.Height + -offsetYBase);
 
 
 
 
 
 
-        PointF firstBar = BaseBargel;
-        PointF secondBar = downRightHungerBack;
-        PointF thirdBar = downRightThirstBack;
 
         if (!ZombiModDatas.Settings.EnableHungerThirst)
         {
@@ -155,18 +152,15 @@ public class Abilities : Script
         Stamina.Scale = Hunger.Scale;
         Stamina.Inset = Hunger.Inset;
 
-        PointF BaseBargel = new PointF(screenWidth / 2 - screenWidth * 0.34f, screenHeight / 2 + screenHeight * 0.47f); //down left
-        PointF downRightHungerBack = new PointF(BaseBargel.X, BaseBargel.Y - Hunger.Scale.Height + -offsetYBase);
-        PointF downRightThirstBack = new PointF(downRightHungerBack.X, downRightHungerBack.Y - Hunger.Scale.Height + -offsetYBase);
+        PointF firstBar = new PointF(screenWidth / 2 - screenWidth * 0.34f, screenHeight / 2 + screenHeight * 0.47f); //down left
+        PointF secondBar = new PointF(firstBar.X, firstBar.Y - Hunger.Scale.Height + -offsetYBase);
+        PointF thirdBar = new PointF(secondBar.X, secondBar.Y - Hunger.Scale.Height + -offsetYBase);
 
 
 
 
 
 
-        PointF firstBar = BaseBargel;
-        PointF secondBar = downRightHungerBack;
-        PointF thirdBar = downRightThirstBack;
 
         Hunger.InitBar(firstBar);
         Thirst.InitBar(secondBar);

@@ -154,7 +154,7 @@ public class Fuel : Script
                     // bone; vehicles without that bone can never be refuelled.
                     if (Veh.Bones.Contains("wheel_lr") && player.Position.DistanceTo(Veh.Bones.FirstOrDefault(b => b.Name == "wheel_lr").Position) < 1.2f)
                     {
-                        float fuelLevel = (float)Vehicles[Veh] / 100.0f;
+                        float fuelLevel = Vehicles[Veh] / 100.0f;
 
                         UpdateFuelDisplay(fuelLevel, Veh);
 
@@ -170,8 +170,8 @@ public class Fuel : Script
                                     {
                                         if (player.Weapons.Current.Hash == WeaponHash.PetrolCan)
                                         {
-                                            int x = 1;
-                                            Vehicles[Veh] += x;
+                                            int refuelStep = 1;
+                                            Vehicles[Veh] += refuelStep;
                                             Vehicles[Veh] = Math.Min(100, Vehicles[Veh]);
                                             // The label shows can ammo as a percentage of 4500; it
                                             // is set before the ammo is spent, so it trails one
@@ -184,7 +184,7 @@ public class Fuel : Script
                                             }
                                             // One percent of fuel costs 45 can ammo (4500 maps to
                                             // 100%), so a full can of 4500 holds 100 steps.
-                                            player.Weapons[WeaponHash.PetrolCan].Ammo -= (int)MapRange(x, 0, 100, 0, 4500);
+                                            player.Weapons[WeaponHash.PetrolCan].Ammo -= (int)MapRange(refuelStep, 0, 100, 0, 4500);
                                             if (player.Weapons[WeaponHash.PetrolCan].Ammo <= 0)
                                             {
                                                 // The can is removed once empty, which stops
@@ -355,7 +355,7 @@ public class Fuel : Script
                 }
             }
 
-            float fuelLevel = (float)Vehicles[vehicle] / 100.0f;
+            float fuelLevel = Vehicles[vehicle] / 100.0f;
             UpdateFuelDisplay(fuelLevel);
             if (fuelLevel <= 0f)
             {
@@ -380,16 +380,16 @@ public class Fuel : Script
 
         // The colour moves from red when empty toward yellow (petrol) or blue-green (electric)
         // when full.
-        int dimr = (int)(255 * (1 - fuelLevel));
-        int dimg = isElectric ? ((int)(160 * fuelLevel)) : ((int)(255 * fuelLevel));
-        int dimb = isElectric ? ((int)(255 * fuelLevel)) : 0;
+        int red = (int)(255 * (1 - fuelLevel));
+        int green = isElectric ? ((int)(160 * fuelLevel)) : ((int)(255 * fuelLevel));
+        int blue = isElectric ? ((int)(255 * fuelLevel)) : 0;
 
-        bar.Color = Color.FromArgb(150, dimr, dimg, dimb);
+        bar.Color = Color.FromArgb(150, red, green, blue);
 
         double colorMod = 0.5;
         // The backbar is drawn first at half brightness, so the empty part of the gauge shows a
         // dim copy of the colour.
-        backbar.Color = Color.FromArgb((int)bar.Color.A, (int)(dimr * colorMod), (int)(dimg * colorMod), (int)(dimb * colorMod));
+        backbar.Color = Color.FromArgb(bar.Color.A, (int)(red * colorMod), (int)(green * colorMod), (int)(blue * colorMod));
 
         background.Draw();
         backbar.Draw();

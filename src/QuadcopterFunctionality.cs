@@ -30,16 +30,15 @@ public static class RopePhysics
         Vector3 destinationPosition = (CustomPos == Vector3.Zero) ? target.GetOffsetPosition(destinationOffset) : CustomPos + destinationOffset;
 
         // On enregistre la position et la vélocité
-        Vector3 impulsionPos = entity.Position;
+        Vector3 entityPosition = entity.Position;
         Vector3 entityVelocity = entity.Velocity;
 
         //Calcul de l'impulsion
-        Vector3 delta = destinationPosition - impulsionPos;
+        Vector3 delta = destinationPosition - entityPosition;
         Vector3 impulsion = angularFrequency * angularFrequency * delta - 2 * dampingRatio * angularFrequency * entityVelocity;
-        Vector3 force = impulsion;
 
         // Appliquer la force directement
-        entity.ApplyForce(force * deltaTime, new Vector3(0, 0, 0), ForceType.MaxForceRot);
+        entity.ApplyForce(impulsion * deltaTime, new Vector3(0, 0, 0), ForceType.MaxForceRot);
 
         var quadRotation = GameplayCamera.Rotation;
         quadRotation.X = 0;
@@ -404,9 +403,9 @@ public class QuadcopterFunctionnality : Script
         public float DurabilityDecreaseRate { get; set; }
         public Dictionary<string, int> Recipe { get; set; }
 
-        public QT_Weapon(string name, float ddr, Dictionary<string, int> recipe)
+        public QT_Weapon(string name, float durabilityDecreaseRate, Dictionary<string, int> recipe)
         {
-            Name = name; DurabilityDecreaseRate = ddr; Recipe = recipe;
+            Name = name; DurabilityDecreaseRate = durabilityDecreaseRate; Recipe = recipe;
         }
     }
 
@@ -444,8 +443,8 @@ public class QuadcopterFunctionnality : Script
         Silencer
     }
 
-    private float w = 7;
-    private float z = .09f;
+    private float angularFrequency = 7;
+    private float dampingRatio = .09f;
 
 
     public static void QT_Light(Prop obj, Vector3 Direction)
@@ -550,7 +549,7 @@ public class QuadcopterFunctionnality : Script
                         Vector3 targetPos = QuadcopterTarget.Bones[Bone.SkelHead].Position;
                         if (Game.GameTime - LastQuadcopterShot > 2000)
                         {
-                            World.ShootSingleBulletIgnoreEntity(obj.Position, targetPos, weaponDamage, (WeaponAsset)JsonDatas.ZombiModDatas.Quadcopter.Weapon.WeaponEquiped, Game.Player.Character, false, false, false, -1, Game.Player.Character);
+                            World.ShootSingleBulletIgnoreEntity(obj.Position, targetPos, weaponDamage, JsonDatas.ZombiModDatas.Quadcopter.Weapon.WeaponEquiped, Game.Player.Character, false, false, false, -1, Game.Player.Character);
                             LastQuadcopterShot = Game.GameTime;
                             isShooting = true;
                         }
@@ -574,7 +573,7 @@ public class QuadcopterFunctionnality : Script
                         }
                         if (Game.GameTime - LastQuadcopterShot > 2000)
                         {
-                            World.ShootSingleBulletIgnoreEntity(obj.Position, CustomEndPos, weaponDamage, (WeaponAsset)JsonDatas.ZombiModDatas.Quadcopter.Weapon.WeaponEquiped, Game.Player.Character, false, false, false, -1, Game.Player.Character);
+                            World.ShootSingleBulletIgnoreEntity(obj.Position, CustomEndPos, weaponDamage, JsonDatas.ZombiModDatas.Quadcopter.Weapon.WeaponEquiped, Game.Player.Character, false, false, false, -1, Game.Player.Character);
                             LastQuadcopterShot = Game.GameTime;
                             isShooting = true;
                         }    
@@ -640,7 +639,7 @@ public class QuadcopterFunctionnality : Script
                 else
                 {
                     //Effets de corde
-                    RopePhysics.ApplyRopePhysics(CurrentQuadcopter, Game.Player.Character, destinationOffset, w, z, lastFrameTime);
+                    RopePhysics.ApplyRopePhysics(CurrentQuadcopter, Game.Player.Character, destinationOffset, angularFrequency, dampingRatio, lastFrameTime);
                 }
 
 
